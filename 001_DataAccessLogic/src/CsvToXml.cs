@@ -1,0 +1,105 @@
+using Microsoft.VisualBasic.FileIO;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml.Linq;
+
+/// <summary>
+/// Convert CSV to XML
+/// </summary>
+public class CsvToXml
+{
+    public List<string> ConvertCsvToXml(string sourcePath, ref List<string> DistinctParentCategory)
+    {
+        var exists = File.Exists(sourcePath);
+        if (!exists)
+        {
+            return null;
+        }
+
+        var cleanedCsv = LoadCsv(sourcePath, ref DistinctParentCategory);
+        
+        return cleanedCsv;
+    }
+
+    public MemoryStream GetXml(List<string> formatedLines)
+    {
+        try
+        {
+            var result = new MemoryStream();
+
+            var headers = formatedLines[0].Split(',').Select(x => x.Trim('\"').Replace(" ", string.Empty)).ToArray();
+
+            var xml = new XElement("VendorParts",
+                from line in formatedLines.Where((line, index) => index > 0)
+                select new XElement("Part",
+                    line.Split(',').Select((field, index) => new XElement(headers[index], field)))
+            );
+
+            xml.Save(result);
+            return result;
+        }
+        catch (Exception ex)
+        {
+            return null;
+        }
+    }
+
+    private List<string> LoadCsv(string sourcePath, ref List<string> DistinctParentCategory)
+    {
+        List<string> tempResult = new List<string>();
+        using (var fileStream = new TextFieldParser(sourcePath, System.Text.Encoding.GetEncoding("iso-8859-1")))
+        {
+            fileStream.SetDelimiters(",");
+            fileStream.HasFieldsEnclosedInQuotes = true;
+            fileStream.TrimWhiteSpace = false;
+
+            //This doesn't strip newlines within the fields (will make it's way into the generated XML).
+            var fields = fileStream.ReadFields();
+            if (fields != null && fields.Length > 0)
+            {
+                tempResult.Add(string.Join(",", fields));
+            }
+
+            while (!fileStream.EndOfData)
+            {
+                var line = fileStream.ReadLine();
+                if (!string.IsNullOrEmpty(line))
+                {
+                    string ParentCategoryCode = line.Substring(0, line.IndexOf(","));
+
+                    if (!string.IsNullOrEmpty(ParentCategoryCode))
+                    {
+                        if (DistinctParentCategory != null)
+                        {
+                            if (DistinctParentCategory.Count > 0)
+                            {
+                                var ParentCategory = DistinctParentCategory.Where(x => x.ToString().Trim().ToLower() == ParentCategoryCode.ToString().Trim().ToLower()).FirstOrDefault();
+                                if (string.IsNullOrEmpty(ParentCategory))
+                                {
+                                    DistinctParentCategory.Add(ParentCategoryCode);
+                                }
+                            }
+                            else
+                            {
+                                DistinctParentCategory.Add(ParentCategoryCode);
+                            }
+                        }
+                        else
+                        {
+                            DistinctParentCategory = new List<string>();
+                            DistinctParentCategory.Add(ParentCategoryCode);
+                        }
+                    }
+                }
+
+                //This doesn't strip newlines within the fields (will make it's way into the generated XML).
+                tempResult.Add(line);
+            }
+        }
+
+        return tempResult;
+    }
+}

@@ -1,0 +1,212 @@
+using System;
+using System.Collections;
+using MySql.Data.MySqlClient;
+namespace DataAccessLogic
+{
+    /// <summary>
+    /// This class holds the implementation for SP parameters
+    /// </summary>
+    [Serializable]
+    public class DBUtility
+    {
+        /// <summary>
+        /// Hashtable to hold all the Store procedure parameters
+        /// </summary>
+        private Hashtable _htParamCollection;
+
+        /// <summary>
+        /// Hashtable to hold all the output parameters the Store procedure parameters
+        /// </summary>
+        private Hashtable _htParamOutPut;
+
+        /// <summary>
+        /// Constructor of DBUtility class
+        /// </summary>
+        public DBUtility()
+        {
+            _htParamCollection = new System.Collections.Hashtable();
+            _htParamOutPut = new System.Collections.Hashtable();
+        }
+
+        /// <summary>
+        /// Add the Store procedure parameters to hashtable
+        /// </summary>
+        /// <param name="psParamName">Parameter Name</param>
+        /// <param name="puType">Parameter DataType</param>
+        /// <param name="puDirection">Parameter Direction</param>
+        /// <param name="piSize">Parameter Size</param>
+        /// <param name="psValue">Parameter Value</param>
+        public void AddParameters(string psParamName, DBUtilDBType puType, DBUtilDirection puDirection, int piSize, object psValue)
+        {
+            try
+            {
+                UtilParams objParams = new UtilParams();
+                objParams.ParamName = psParamName;
+                objParams.ParamType = puType;
+                objParams.Direction = (System.Data.ParameterDirection)puDirection;
+                if (puDirection == DBUtilDirection.Out)
+                    _htParamOutPut.Add(psParamName, "");
+                objParams.ParamSize = piSize;
+                objParams.ParamValue = psValue;
+                _htParamCollection.Add(psParamName, objParams);
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Get DB Connection
+        /// </summary>
+        /// <returns> Database connection </returns>
+        public MySqlConnection GetConnection()
+        {
+            String sConnectionString;
+            try
+            {
+                  sConnectionString = System.Configuration.ConfigurationManager.ConnectionStrings["DefaultConnection"].ConnectionString;
+                MySqlConnection objcon = new MySqlConnection(sConnectionString);
+                if (objcon.State != System.Data.ConnectionState.Open)
+                {
+                    objcon.Open();
+                }
+                return objcon;
+            }
+            catch (MySql.Data.MySqlClient.MySqlException MySqlException)
+            {
+                throw MySqlException;
+            }
+        }
+
+        /// <summary>
+        /// Execute Store Procedure with Dataset.
+        /// </summary>
+        /// <param name="psStoreProcName">Store procedure name</param>
+        /// <returns> dataset </returns>
+        public System.Data.DataSet Execute_StoreProc_DataSet(string psStoreProcName)
+        {
+            System.Data.DataSet objDataSet = new System.Data.DataSet();
+            UtilParams objParams;
+            MySqlConnection objConn = null;
+            MySqlParameter objMySqlParam = null;
+            MySqlCommand objOracleCmd = null;
+            MySqlDataAdapter objDataAdapter = null;
+
+            try
+            {
+                objConn = GetConnection();
+                objOracleCmd = new MySqlCommand(psStoreProcName, objConn);
+                objOracleCmd.CommandType = System.Data.CommandType.StoredProcedure;
+                IDictionaryEnumerator objEnum = _htParamCollection.GetEnumerator();
+                while (objEnum.MoveNext())
+                {
+                    objParams = (UtilParams)objEnum.Value;
+                    objMySqlParam = new MySqlParameter();
+                    objMySqlParam.ParameterName = objParams.ParamName;
+                    objMySqlParam.MySqlDbType = objParams.ParamType;
+                    objMySqlParam.Direction = objParams.Direction;
+                    if (objParams.Direction == System.Data.ParameterDirection.Output)
+                        objMySqlParam.Size = objParams.ParamSize;
+                    objMySqlParam.Value = objParams.ParamValue;
+                    objOracleCmd.Parameters.Add(objMySqlParam);
+                }
+                objDataAdapter = new MySqlDataAdapter(objOracleCmd);
+                objDataAdapter.Fill(objDataSet);
+                return objDataSet;
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+            finally
+            {
+                objOracleCmd.Dispose();
+                objDataAdapter.Dispose();
+                if (objConn.State == System.Data.ConnectionState.Open)
+                {
+                    objConn.Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Execute Store procedure
+        /// </summary>
+        /// <param name="psStoreProcName">Store procedure name</param>
+        /// <returns> true or false </returns>
+        public bool Execute_StoreProc(string psStoreProcName)
+        {
+            string psOutputParamValue;
+            UtilParams objParams;
+            MySqlConnection objConn = null;
+            MySqlParameter objMySqlParam = null;
+            MySqlCommand objOracleCmd = null;
+            try
+            {
+                objConn = GetConnection();
+                objOracleCmd = new MySqlCommand(psStoreProcName, objConn);
+                objOracleCmd.CommandType = System.Data.CommandType.StoredProcedure;
+                IDictionaryEnumerator objEnum = _htParamCollection.GetEnumerator();
+                while (objEnum.MoveNext())
+                {
+                    objParams = (UtilParams)objEnum.Value;
+                    objMySqlParam = new MySqlParameter();
+                    objMySqlParam.ParameterName = objParams.ParamName;
+                    objMySqlParam.MySqlDbType = objParams.ParamType;
+                    objMySqlParam.Direction = objParams.Direction;
+                    objMySqlParam.Size = objParams.ParamSize;
+                    objMySqlParam.Value = objParams.ParamValue;
+                    objOracleCmd.Parameters.Add(objMySqlParam);
+                }
+                objOracleCmd.ExecuteNonQuery();
+
+                objEnum = _htParamCollection.GetEnumerator();
+                while (objEnum.MoveNext())
+                {
+                    objParams = (UtilParams)objEnum.Value;
+                    if (objParams.Direction == System.Data.ParameterDirection.Output)
+                    {
+                        psOutputParamValue = objOracleCmd.Parameters[objEnum.Key.ToString()].Value.ToString();
+                        _htParamOutPut[objEnum.Key.ToString()] = psOutputParamValue;
+                    }
+                }
+                if (objConn != null)
+                {
+                    if (objConn.State == System.Data.ConnectionState.Open)
+                    {
+                        objConn.Close();
+                    }
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+            finally
+            {
+                objOracleCmd.Dispose();
+                if (objConn.State == System.Data.ConnectionState.Open)
+                {
+                    objConn.Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Read the value of Output parameters
+        /// </summary>
+        public string getOutputParameterValue(string psOutputParamName)
+        {
+            try
+            {
+                return _htParamOutPut[psOutputParamName].ToString();
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using System.Web.UI.HtmlControls;
+
+public partial class Admin_Pages_DownloadLogFIle
+{
+    protected HtmlForm form1;
+}

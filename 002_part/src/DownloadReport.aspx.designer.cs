@@ -1,0 +1,6 @@
+using System.Web.UI.HtmlControls;
+
+public partial class Admin_Pages_DownloadReport
+{
+    protected HtmlForm form1;
+}

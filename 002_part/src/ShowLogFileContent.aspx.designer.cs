@@ -1,0 +1,2 @@
+public partial class Admin_Pages_ShowLogFileContent {
+}

@@ -1,0 +1,479 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using BusinessLogic;
+using System.Data;
+using System.Web.Services;
+using System.Globalization;
+using System.Threading;
+using System.Text.RegularExpressions;
+
+public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
+{
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        try
+        {
+            if (!IsPostBack)
+            {
+                SID.Value = Guid.NewGuid().ToString();
+                txtFromDate.Text = DateTime.Now.AddMonths(-1).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+                txtToDate.Text = DateTime.Now.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+                txtFromDate.Attributes.Add("readonly", "readonly");
+                txtToDate.Attributes.Add("readonly", "readonly");
+
+                FillDropDown();
+            }
+        }
+        catch (Exception ex)
+        {
+            BusinessClass.AddErrorLog("Report > Page_Load", ex);
+        }
+    }
+
+    private void FillDropDown()
+    {
+        try
+        {
+            DataTable dtCategory = BC.GetCategoryDetails();
+            if (dtCategory != null && dtCategory.Rows.Count > 0)
+            {
+                string strTreeView = "";
+                DataRow[] drCategory = dtCategory.Select("ParentCategoryID Is NULL");
+                if (drCategory != null && drCategory.Length > 0)
+                {
+                    strTreeView += "<ul>";
+                    foreach (DataRow r1 in drCategory)
+                    {
+                        strTreeView += "<li>";
+                        strTreeView += "<input id='" + r1["ID"] + "' type='checkbox' class='chkcategory' />";
+                        strTreeView += r1["CategoryName"];
+                        DataRow[] drCategory2 = dtCategory.Select("ParentCategoryID=" + r1["ID"]);
+                        if (drCategory2 != null && drCategory2.Length > 0)
+                        {
+                            strTreeView += "<ul>";
+                            foreach (DataRow r2 in drCategory2)
+                            {
+                                strTreeView += "<li>";
+                                strTreeView += "<input id='" + r2["ID"] + "' type='checkbox' class='chkcategory' />";
+                                strTreeView += r2["CategoryName"];
+                                DataRow[] drCategory3 = dtCategory.Select("ParentCategoryID=" + r2["ID"]);
+                                if (drCategory3 != null && drCategory3.Length > 0)
+                                {
+                                    strTreeView += "<ul>";
+                                    foreach (DataRow r3 in drCategory3)
+                                    {
+                                        strTreeView += "<li>";
+                                        strTreeView += "<input id='" + r3["ID"] + "' type='checkbox' class='chkcategory' />";
+                                        strTreeView += r3["CategoryName"];
+                                        strTreeView += "</li>";
+                                    }
+                                    strTreeView += "</ul>";
+                                }
+                                strTreeView += "</li>";
+                            }
+                            strTreeView += "</ul>";
+                        }
+                        strTreeView += "</li>";
+                    }
+                    strTreeView += "</ul>";
+
+                    if (strTreeView.Length > 0)
+                    {
+                        tree.InnerHtml = strTreeView;
+                    }
+                }
+            }
+        }
+        catch (Exception ex)
+        {
+            BusinessClass.AddErrorLog("Report > FillDropDown", ex);
+        }
+    }
+
+    private static bool IsColumnName(string column)
+    {
+        return Regex.IsMatch(column, "^[A-Za-z0-9_]+$");
+    }
+
+    private static string SqlInList(string values)
+    {
+        List<string> items = new List<string>();
+        foreach (string part in values.Split(','))
+        {
+            string item = part.Trim();
+            if (item == "")
+            {
+                continue;
+            }
+            long number;
+            if (long.TryParse(item, NumberStyles.Integer, CultureInfo.InvariantCulture, out number))
+            {
+                items.Add(number.ToString(CultureInfo.InvariantCulture));
+            }
+            else
+            {
+                if (item.Length >= 2 && item.StartsWith("'") && item.EndsWith("'"))
+                {
+                    item = item.Substring(1, item.Length - 2).Replace("''", "'");
+                }
+                items.Add("'" + item.Replace("'", "''") + "'");
+            }
+        }
+        return string.Join(",", items);
+    }
+
+    [WebMethod]
+    public static string GetWeeklyReport(string Column1, string Column2, string Column3, string Column4, string _FromDate, string _ToDate, string Seller, string CityName, string Category, int StartIndex, int EndIndex, string SID)
+    {
+        string strOuputResult = "";
+        try
+        {
+            string _columns = "";
+            string _weekofyear = "";
+            List<string> lstweekofyear = new List<string>();
+            List<string> lstcolumn = new List<string>();
+            string _DateColumn = "";
+            string _filter = "";
+            if (Column1.Trim() != "") { lstcolumn.Add(Column1.Trim()); }
+            if (Column2.Trim() != "") { lstcolumn.Add(Column2.Trim()); }
+            if (Column3.Trim() != "") { lstcolumn.Add(Column3.Trim()); }
+            if (Column4.Trim() != "") { lstcolumn.Add(Column4.Trim()); }
+            lstcolumn.RemoveAll(x => !IsColumnName(x));
+
+            if (lstcolumn.Count > 0)
+            #region code WithOut DateTime
+            {
+                if (lstcolumn.Contains("ProductName"))
+                {
+                    int i = lstcolumn.FindIndex((x) => x == "ProductName");
+                    string _Product = lstcolumn[i];
+                    lstcolumn.Remove(_Product);
+                    lstcolumn.Add(_Product);
+                }
+
+                if (lstcolumn.Contains("0") || lstcolumn.Contains("1") || lstcolumn.Contains("2"))
+                {
+                    int i = lstcolumn.FindIndex((x) => (x == "0" || x == "1" || x == "2"));
+                    string _Amount = lstcolumn[i];
+                    _DateColumn = _Amount;
+                }
+
+                _columns = string.Join<string>(",", lstcolumn);
+            }
+            #endregion
+
+            BusinessLogic.BusinessClass BC = new BusinessLogic.BusinessClass();
+            if (_FromDate.Trim() != "" && _ToDate.Trim() != "")
+            #region Code
+            {
+                DateTime _d1 = BC.ConvertToDateTime(_FromDate.Trim());
+                DateTime _d2 = BC.ConvertToDateTime(_ToDate.Trim());
+                CultureInfo ci = new CultureInfo("hi-IN");
+                DateTimeFormatInfo fi = DateTimeFormatInfo.GetInstance(ci);
+                ci.DateTimeFormat.FirstDayOfWeek = DayOfWeek.Monday;
+                Thread.CurrentThread.CurrentCulture = ci;
+
+                if (_d1.Year == _d2.Year)
+                {
+                    int _fStartWeek = ci.Calendar.GetWeekOfYear(_d1, fi.CalendarWeekRule, fi.FirstDayOfWeek);
+                    int _fEndWeek = ci.Calendar.GetWeekOfYear(_d2, fi.CalendarWeekRule, fi.FirstDayOfWeek);
+                    for (int m = _fStartWeek; m <= _fEndWeek; m++)
+                    {
+                        lstweekofyear.Add(m + "_" + _d1.Year);
+                    }
+                }
+                else
+                {
+                    DateTime _Date = Convert.ToDateTime(_d1);
+                    int _Year = (_d2.Year - _Date.Year);
+                    int _iendWeek = 53;
+                    for (int k = 0; k <= _Year; k++)
+                    {
+                        DateTime? _d3 = null; int _temp = 0;
+                        if (k == 0) { _d3 = _Date; }
+                        else if (k != 0 && k != _Year) { _d3 = new DateTime(_Date.AddYears(k).Year, 1, 1); }
+                        else if (k == _Year) { _d3 = _d2; }
+                        _temp = ci.Calendar.GetWeekOfYear(Convert.ToDateTime(_d3), fi.CalendarWeekRule, fi.FirstDayOfWeek); if (k == _Year) { _iendWeek = _temp; _temp = 1; }
+                        for (int m = _temp; m <= _iendWeek; m++)
+                        {
+                            lstweekofyear.Add(m + "_" + _d3.Value.Year);
+                        }
+                    }
+                }
+            }
+            #endregion
+
+            if (lstweekofyear.Count > 0)
+            {
+                _weekofyear = string.Join<string>(",", lstweekofyear);
+            }
+
+            if (_columns != "" || _DateColumn != "")
+            {
+                if (_weekofyear != "")
+                {
+                    if (Seller != "" || CityName != "" || Category != "")
+                    {
+                        if (Seller != "")
+                        {
+                            _filter = _filter + " and SellerID in (" + SqlInList(Seller) + ") ";
+                        }
+                        if (CityName != "")
+                        {
+                            bool flag = false;
+                            if (CityName.Contains("'',"))
+                            {
+                                CityName = CityName.Replace("'',", "");
+                                flag = true;
+                            }
+                            else if (CityName.Contains("''"))
+                            {
+                                CityName = CityName.Replace("''", "");
+                                flag = true;
+                            }
+
+                            _filter = _filter + " and CityName  in (" + SqlInList(CityName) + ") ";
+
+                            if(flag)
+                            {
+                                _filter += " or CityName  is null ";
+                            }
+                        }
+                        if (Category != "")
+                        {
+                            Category = Category.Substring(0, Category.Length - 1);
+                            _filter = _filter + " and CategoryID in (" + SqlInList(Category) + ") ";
+                        }
+                    }
+
+                    DataTable _DataTable = BC.GetWeeklyReport(_columns, _weekofyear, _DateColumn, _filter);
+                    if (_DataTable != null && _DataTable.Rows.Count > 0)
+                    {
+                        if (HttpContext.Current.Session["ReportData"] != null)
+                        {
+                            List<ReportSessionData> RD = (List<ReportSessionData>)HttpContext.Current.Session["ReportData"];
+                            if (RD != null && RD.Count > 0)
+                            {
+                                var _sessionData = RD.Where(x => x.SID == SID).FirstOrDefault();
+                                if (_sessionData != null)
+                                {
+                                    _sessionData.ReportData.ReportDataTable = _DataTable;
+                                }
+                                else
+                                {
+                                    ReportSessionData _newsessionData = new ReportSessionData();
+                                    _newsessionData.SID = SID;
+
+                                    ReportData _newData = new ReportData();
+                                    _newData.ReportDataTable = _DataTable;
+                                    _newsessionData.ReportData = _newData;
+                                    RD.Add(_newsessionData);
+
+                                    HttpContext.Current.Session["ReportData"] = RD;
+                                }
+                            }
+                        }
+                        else
+                        {
+                            List<ReportSessionData> _RD = new List<ReportSessionData>();
+                            ReportSessionData _newsessionData = new ReportSessionData();
+
+                            _newsessionData.SID = SID;
+
+                            ReportData _newData = new ReportData();
+                            _newData.ReportDataTable = _DataTable;
+                            _newsessionData.ReportData = _newData;
+
+                            _RD.Add(_newsessionData);
+
+                            HttpContext.Current.Session["ReportData"] = _RD;
+                        }
+
+                        strOuputResult = GetReportData(StartIndex, EndIndex, null, null, SID);
+                    }
+                }
+            }
+        }
+        catch (Exception ex)
+        {
+            strOuputResult = "";
+            BusinessClass.AddErrorLog("Report > GetWeeklyReport", ex);
+        }
+        return strOuputResult;
+    }
+
+    [WebMethod]
+    public static string GetReportData(int startindex, int endindex, string sortcolumn = null, string sortdirection = null, string SID = null)
+    {
+        string strOuputResult = "";
+        try
+        {
+            BusinessLogic.BusinessClass _BusinessClass = new BusinessLogic.BusinessClass();
+            if (_BusinessClass.CheckUserLoginOrNot())
+            {
+                if (HttpContext.Current.Session["ReportData"] != null)
+                {
+                    DataTable _DataTable = null;
+                    List<ReportSessionData> _SessionList = (List<ReportSessionData>)HttpContext.Current.Session["ReportData"];
+                    if (_SessionList != null && _SessionList.Count > 0)
+                    {
+                        ReportSessionData _SessionData = _SessionList.Where(x => x.SID == SID).FirstOrDefault();
+                        if (_SessionData != null)
+                        {
+                            _DataTable = _SessionData.ReportData.ReportDataTable;
+                        }
+                    }
+
+                    if (_DataTable != null && _DataTable.Rows.Count > 0)
+                    {
+                        var data = (from d in _DataTable.AsEnumerable() select d).Skip(startindex).Take(endindex);
+                        if (data != null && data.Count() > 0)
+                        {
+                            DataTable _NewDataTable = data.CopyToDataTable();
+                            if (_NewDataTable != null && _NewDataTable.Rows.Count > 0)
+                            {
+                                if (!string.IsNullOrEmpty(sortdirection) && !string.IsNullOrEmpty(sortcolumn))
+                                {
+                                    _NewDataTable.DefaultView.Sort = sortcolumn + " " + sortdirection;
+                                    _NewDataTable = _NewDataTable.DefaultView.ToTable();
+                                }
+                                strOuputResult = _DataTable.Rows.Count + "~!@#" + _BusinessClass.GetJson(_NewDataTable);
+                            }
+                        }
+                    }
+                }
+            }
+            else
+            {
+                strOuputResult = "-1";
+            }
+        }
+        catch (Exception ex)
+        {
+            strOuputResult = "";
+            BusinessClass.AddErrorLog("Report > GetReportData", ex);
+        }
+        return strOuputResult;
+    }
+
+    [WebMethod]
+    public static string DeleteSessionData(string SID)
+    {
+        string output = "";
+        try
+        {
+            if (!string.IsNullOrEmpty(SID.Trim()))
+            {
+                if (HttpContext.Current.Session["ReportData"] != null)
+                {
+                    List<ReportSessionData> _RD = (List<ReportSessionData>)HttpContext.Current.Session["ReportData"];
+
+                    if (_RD != null && _RD.Count > 0)
+                    {
+                        var _sessionData = _RD.Where(x => x.SID == SID).FirstOrDefault();
+                        if (_sessionData != null)
+                        {
+                            _RD.Remove(_sessionData);
+
+                            if (_RD.Count <= 0)
+                            {
+                                HttpContext.Current.Session["ReportData"] = null;
+                            }
+
+                            output = "1";
+                        }
+                    }
+                }
+            }
+        }
+        catch (Exception ex)
+        {
+            BusinessClass.AddErrorLog("Report > DeleteSessionData", ex);
+            return "";
+        }
+        return output;
+    }
+
+    [WebMethod]
+    public static string GetSellerDetails(int start, int end, string filter)
+    {
+        string output = "";
+        try
+        {
+            BusinessLogic.BusinessClass _BusinessClass = new BusinessLogic.BusinessClass();
+            if (_BusinessClass.CheckUserLoginOrNot())
+            {
+                DataTable dtoutput = null;
+                if (start == 0 && end == 0)
+                {
+                    dtoutput = _BusinessClass.GetSellerDetails(null, null, filter);
+                }
+                else
+                {
+                    dtoutput = _BusinessClass.GetSellerDetails(start, end, filter.Trim());
+                }
+                if (dtoutput != null && dtoutput.Rows.Count > 0)
+                {
+                    output += _BusinessClass.GetJson(dtoutput);
+                }
+            }
+            else
+            {
+                output = "-1";
+            }
+        }
+        catch (Exception ex)
+        {
+            BusinessClass.AddErrorLog("Report > GetSellerDetails", ex);
+            return "";
+        }
+        return output;
+    }
+
+    [WebMethod]
+    public static string GetLocationDetails(int start, int end, string filter)
+    {
+        string output = "";
+        try
+        {
+            BusinessLogic.BusinessClass _BusinessClass = new BusinessLogic.BusinessClass();
+            if (_BusinessClass.CheckUserLoginOrNot())
+            {
+                DataTable dtoutput = null;
+                if (start == 0 && end == 0)
+                {
+                    dtoutput = _BusinessClass.GetLocationDetails(null, null, filter);
+                }
+                else
+                {
+                    dtoutput = _BusinessClass.GetLocationDetails(start, end, filter.Trim());
+                }
+                if (dtoutput != null && dtoutput.Rows.Count > 0)
+                {
+                    DataTable dt1 = new DataTable();
+                    DataColumn d1 = new DataColumn("ID", typeof(int));
+                    d1.AutoIncrement = true;
+                    d1.AutoIncrementSeed = 1;
+                    d1.AutoIncrementStep = 1;
+                    dt1.Columns.Add(d1);
+                    dt1.Merge(dtoutput);
+                    output += _BusinessClass.GetJson(dt1);
+                }
+            }
+            else
+            {
+                output = "-1";
+            }
+        }
+        catch (Exception ex)
+        {
+            BusinessClass.AddErrorLog("Report > GetLocationDetails", ex);
+            return "";
+        }
+        return output;
+    }
+}

@@ -1,0 +1,81 @@
+using System;
+using System.Text;
+using System.Net;
+using System.IO;
+using System.Web.Script.Serialization;
+
+namespace MercadoLibre.Classes
+{
+    class CategoryApi
+    {
+        public JSON_ITEM GetProductDetailsByCategoryCode(string _CategoryCode, int? _Limit, int? _offset, int MaxRequestCount)
+        {
+            JSON_ITEM item = null;
+            int count = 0;
+            string category_code = _CategoryCode;
+            int? limit = _Limit;
+            int? offset = _offset;
+           
+            do
+            {
+                try
+                {
+                    string url = "";
+                    if (limit != null && offset != null)
+                    {
+                        url = "https://api.mercadolibre.com/sites/MLM/search?category=" + category_code + "&limit=" + limit.ToString() + "&offset=" + offset;
+                    }
+                    else
+                    {
+                        url = "https://api.mercadolibre.com/sites/MLM/search?category=" + category_code;
+                    }
+                    HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
+                    request.Method = "GET";
+                    request.ContentType = "application/x-www-form-urlencoded";
+                    HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                    Encoding encode = System.Text.Encoding.GetEncoding("utf-8");
+                    StreamReader readStream = new StreamReader(response.GetResponseStream(), encode);
+                    string dccResults = string.Empty;
+                    dccResults = readStream.ReadToEnd();
+                    JavaScriptSerializer objTest = new JavaScriptSerializer();
+                    item = objTest.Deserialize<JSON_ITEM>(dccResults);
+                    response.Close();                    
+                    dccResults = null;
+                    encode = null;
+                    readStream.Close();
+                    readStream.Dispose();
+                    request = null;
+                    objTest = null;
+                    count = 0;
+                }
+                catch (Exception ex)
+                {
+                    count = count + 1;
+                    category_code= _CategoryCode;
+                    limit = _Limit;
+                    offset = _offset;
+                    if (count >= MaxRequestCount)
+                    {
+                        AddException("GetProductDetailsByCategoryCode > Category = " + category_code + " count =" + count.ToString(), ex,"Category");
+                        ErrorLog.WriteDataExtractionErrorLog("GetProductDetailsByCategoryCode > Category = " + category_code, ex.Message.ToString(), "Category");
+                    }
+
+                }
+
+            }
+            while (count != 0 && count < MaxRequestCount);
+            return item;
+        }
+
+        public static void AddException(string MethodName, Exception Ex, string TypeOfThread)
+        {
+            try
+            {
+                ErrorLog.WriteLog(MethodName, Ex.Message.ToString(), (Ex.InnerException != null) ? Ex.InnerException.ToString() : "", TypeOfThread);
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Text;
+using System.Net;
+using System.IO;
+using System.Runtime.Serialization.Json;
+using System.Web.Script.Serialization;
+using System.Net.NetworkInformation;
+
+
+namespace MercadoLibre.Classes
+{
+    class SellerApi
+    {
+        public Json_Seller GetSellerDetailsBySellerID(string _SellerID, int MaxRequestCount)
+        {
+            Json_Seller seller = null;
+            int count = 0;
+            string seller_id = _SellerID;
+            do
+            {
+                try
+                {
+                    HttpWebRequest request = WebRequest.Create("https://api.mercadolibre.com/users/" + seller_id) as HttpWebRequest;
+                    request.Method = "GET";
+                    request.ContentType = "application/x-www-form-urlencoded";
+                    HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                    Encoding encode = System.Text.Encoding.GetEncoding("utf-8");
+                    StreamReader readStream = new StreamReader(response.GetResponseStream(), encode);
+                    string dccResults = string.Empty;
+                    dccResults = readStream.ReadToEnd();
+                    JavaScriptSerializer objTest = new JavaScriptSerializer();
+                    seller = objTest.Deserialize<Json_Seller>(dccResults);
+                    response.Close();
+                    dccResults = null;
+                    encode = null;
+                    readStream.Close();
+                    readStream.Dispose();
+                    request = null;
+                    objTest = null;
+                    count = 0;
+                }
+                catch (Exception ex)
+                {
+                    count = count + 1;
+                    seller_id = _SellerID;
+                    seller = null;
+                    if (count >= MaxRequestCount)
+                    {
+                        AddException("GetSellerDetailsBySellerID > Seller = " + seller_id + " count =" + count.ToString(), ex, "Seller");
+                        ErrorLog.WriteDataExtractionErrorLog("GetSellerDetailsBySellerID > Seller = " + seller_id, ex.Message.ToString(), "Seller");
+                    }
+                }
+
+            }
+            while (count != 0 && count < MaxRequestCount);
+            return seller;
+        }
+
+        public static void AddException(string MethodName, Exception Ex, string TypeOfThread)
+        {
+            try
+            {
+                ErrorLog.WriteLog(MethodName, Ex.Message.ToString(), (Ex.InnerException != null) ? Ex.InnerException.ToString() : "", TypeOfThread);
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}
