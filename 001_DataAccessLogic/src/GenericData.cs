@@ -42,6 +42,13 @@ public static class Helper
 }
 
 /// <summary>
+/// Base of the generic record lists
+/// </summary>
+public class GenericClass
+{
+}
+
+/// <summary>
 /// Summary description for GenericRecordList
 /// </summary>
 public class GenericRecordList<T> : GenericClass

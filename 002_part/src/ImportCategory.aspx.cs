@@ -96,7 +96,7 @@ public partial class Admin_Pages_ImportCategory : AdminBaseClass
 
                                 CsvToXml CTX = new CsvToXml();
                                 List<string> lstCategoryIDs = new List<string>();
-                                List<string> lstCSV = CTX.ConvertCsvToXml(strCSVFilePath, out lstCategoryIDs);
+                                List<string> lstCSV = CTX.ConvertCsvToXml(strCSVFilePath, ref lstCategoryIDs);
 
                                 DataTable dtErrorLogData = new DataTable();
                                 if (lstCSV != null && lstCSV.Count > 0)

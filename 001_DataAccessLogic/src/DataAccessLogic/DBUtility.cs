@@ -42,7 +42,7 @@ namespace DataAccessLogic
             {
                 UtilParams objParams = new UtilParams();
                 objParams.ParamName = psParamName;
-                objParams.ParamType = puType;
+                objParams.ParamType = (MySqlDbType)puType;
                 objParams.Direction = (System.Data.ParameterDirection)puDirection;
                 if (puDirection == DBUtilDirection.Out)
                     _htParamOutPut.Add(psParamName, "");

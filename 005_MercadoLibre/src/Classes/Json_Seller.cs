@@ -15,6 +15,19 @@ namespace MercadoLibre.Classes
         public String zip_code { get; set; }
     }
    
+    public class SellerReputation
+    {
+    }
+
+    public class BuyerReputation
+    {
+    }
+
+    public class Status
+    {
+        public string site_status { get; set; }
+    }
+
     public class Json_Seller
     {
         /// <summary>

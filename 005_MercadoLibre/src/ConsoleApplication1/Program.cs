@@ -11,6 +11,7 @@ namespace ConsoleApplication1
     using System.Web.Script.Serialization;
     using System.Timers;
     using System.Diagnostics;
+    using ThreadStatus = MercadoLibre.MercadoLibreService.ThreadStatus;
 
     class Program
     {

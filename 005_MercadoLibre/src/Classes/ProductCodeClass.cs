@@ -1,6 +1,6 @@
 namespace MercadoLibre.Classes
 {
-    public class ProductAndCategoryCodes
+    public class ProductCodeClass
     {
 
         private string _ProductCode;
