@@ -245,7 +245,7 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
                 {
                     DateTime FromDate = _objFromDate;
                     int Years = _objToDate.Year - FromDate.Year;
-                    int TempToWeek = 52;
+                    int TempToWeek = 53;
                     for (int year = 0; year <= Years; year++)
                     {
                         DateTime? checkdate = null;

@@ -235,7 +235,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     {
                         ScheduleDisableStatus.Attributes.CssStyle.Add("display", "inline-block");
 
-                        ScheduleEnableStatus.CssClass = ScheduleDisableStatus.CssClass + " Enable";
+                        ScheduleEnableStatus.CssClass = ScheduleEnableStatus.CssClass.Replace("Disable", "") + " Enable";
                         ScheduleEnableStatus.Text = "Enabled";
                         ScheduleStatusDiv.InnerHtml = ddlScheduleDuration.SelectedItem.Value.ToString() + " " + SysScheduleMonthDay + "  " + SysScheduleWeekDay + "  at  " + txtScheduleTime.Text.ToString();
                     }
