@@ -2,10 +2,10 @@
 <asp:Content ContentPlaceHolderID="Main" runat="server">
     <p>CSV with the columns CategoryCode, CategoryName, ParentCategoryCode, XTimes:
         <asp:FileUpload ID="FileUploadCategory" runat="server" />
-        <asp:RequiredFieldValidator ID="reqCategoryUpload" runat="server" ControlToValidate="FileUploadCategory" ErrorMessage="Choose a CSV file." />
-        <asp:RegularExpressionValidator ID="REVCategoryUpload" runat="server" ControlToValidate="FileUploadCategory"
+        <asp:RequiredFieldValidator Display="Dynamic" ID="reqCategoryUpload" runat="server" ControlToValidate="FileUploadCategory" ValidationGroup="Upload" ErrorMessage="Choose a CSV file." />
+        <asp:RegularExpressionValidator Display="Dynamic" ID="REVCategoryUpload" runat="server" ControlToValidate="FileUploadCategory" ValidationGroup="Upload"
             ValidationExpression=".*\.[cC][sS][vV]$" ErrorMessage="Only .csv files." />
-        <asp:LinkButton ID="lnkUpload" runat="server" Text="Import" OnClick="lnkUpload_Click" /></p>
+        <asp:LinkButton ID="lnkUpload" runat="server" ValidationGroup="Upload" Text="Import" OnClick="lnkUpload_Click" /></p>
     <p><asp:Label ID="ErrorMessage" runat="server" /></p>
     <div id="ErrorLogMessageDiv" runat="server" style="display:none">
         <a id="ErrorLogMessage" runat="server" target="_blank"></a>

@@ -16,13 +16,13 @@
     <p>Categories</p>
     <div id="tree" runat="server"></div>
     <asp:HiddenField ID="SID" runat="server" />
-    <p><asp:LinkButton ID="btnSearch" runat="server" Text="Show the report" OnClientClick="return search(0)" />
+    <p><asp:LinkButton ID="btnSearch" runat="server" Text="Show the report" OnClientClick="return report(0)" />
         <a id="Download" style="display:none">Download (.xls)</a></p>
     <p id="Total"></p>
     <table id="Rows"></table>
-    <p id="Pages" style="display:none"><a href="#" onclick="return search(start - 20)">Previous</a> <a href="#" onclick="return search(start + 20)">Next</a></p>
+    <p id="Pages" style="display:none"><a href="#" onclick="return report(start - 20)">Previous</a> <a href="#" onclick="return report(start + 20)">Next</a></p>
     <script>
-        var start = 0, sort = '', direction = '';
+        var start = 0, total = 0, sort = '', direction = '';
         function day(input, box) { $(box).value = input.value.split('-').reverse().join('/'); }
         // Lists the sellers or cities whose name holds the filter; their ticks go to the hidden field as a comma list.
         function find(method, filter, list, field) {
@@ -42,8 +42,8 @@
             if (box.checked) chosen.push(box.value);
             $(field).value = chosen.join(',');
         }
-        function search(from) {
-            if (from < 0) return false;
+        function report(from) {
+            if (from < 0 || (from && from >= total)) return false;
             var categories = '';
             document.querySelectorAll('.chkcategory:checked').forEach(function (c) { categories += c.id + ','; });
             var a = { Column1: $('ddlColumn1').value, Column2: $('ddlColumn2').value, Column3: $('ddlColumn3').value, Column4: $('ddlColumn4').value,
@@ -52,7 +52,8 @@
                 SortColumn: sort, SortDirection: direction, SID: $('SID').value };
             return pm('GetReportData', a, function (d) {
                 if (!d) { $('Total').textContent = 'No report: choose a column and the dates.'; return; }
-                var total = d.split('~!@#')[0], rows = JSON.parse(d.split('~!@#')[1]);
+                var rows = JSON.parse(d.split('~!@#')[1]);
+                total = Number(d.split('~!@#')[0]);
                 start = from;
                 $('Total').textContent = 'Total ' + total + ' rows' + (rows.length ? ', showing ' + (from + 1) + ' to ' + (from + rows.length) : '') + '.';
                 $('Pages').style.display = total > 20 ? '' : 'none';
@@ -75,7 +76,7 @@
         function order(column) {
             direction = sort == column && direction == 'asc' ? 'desc' : 'asc';
             sort = column;
-            return search(0);
+            return report(0);
         }
         addEventListener('pagehide', function () {
             fetch(location.pathname + '/DeleteSessionData', { method: 'POST', keepalive: true,
