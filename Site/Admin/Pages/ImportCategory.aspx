@@ -17,7 +17,8 @@
                 <tr><th>Code</th><th>Name</th><th>Parent code</th><th>Parent name</th><th>XTimes</th><th>Permalink</th></tr>
                 <tr id="itemPlaceholder" runat="server" />
             </table>
-            <asp:DataPager ID="DataPager1" runat="server" PageSize="20"><Fields><asp:NumericPagerField /></Fields></asp:DataPager>
+            <asp:DataPager ID="DataPager1" runat="server" PageSize="20"><Fields><asp:NumericPagerField />
+                <asp:NextPreviousPagerField ButtonType="Link" ShowFirstPageButton="true" ShowLastPageButton="true" ShowPreviousPageButton="false" ShowNextPageButton="false" /></Fields></asp:DataPager>
         </LayoutTemplate>
         <ItemTemplate>
             <tr><td><%# Eval("CategoryCode") %></td><td><%# Eval("CategoryName") %></td><td><%# Eval("ParentCategoryCode") %></td>
