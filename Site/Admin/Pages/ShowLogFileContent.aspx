@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="ShowLogFileContent.aspx.cs" Inherits="Admin_Pages_ShowLogFileContent" %>
