@@ -321,7 +321,7 @@ public partial class Admin_Pages_ImportCategory : AdminBaseClass
     {
         try
         {
-            string url = "https://api.mercadolibre.com/categories/" + CategoryCode;
+            string url = (System.Configuration.ConfigurationManager.AppSettings["MercadoLibreApiUrl"] ?? "https://api.mercadolibre.com") + "/categories/" + CategoryCode;
             HttpWebRequest hwrequest = (HttpWebRequest)WebRequest.Create(url);
             HttpWebResponse hwresponse = (HttpWebResponse)hwrequest.GetResponse();
             StreamReader reader = new StreamReader(hwresponse.GetResponseStream());

@@ -23,11 +23,11 @@ namespace MercadoLibre.Classes
                     string url = "";
                     if (limit != null && offset != null)
                     {
-                        url = "https://api.mercadolibre.com/sites/MLM/search?category=" + category_code + "&limit=" + limit.ToString() + "&offset=" + offset;
+                        url = Common.ApiUrl + "/sites/MLM/search?category=" + category_code + "&limit=" + limit.ToString() + "&offset=" + offset;
                     }
                     else
                     {
-                        url = "https://api.mercadolibre.com/sites/MLM/search?category=" + category_code;
+                        url = Common.ApiUrl + "/sites/MLM/search?category=" + category_code;
                     }
                     HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
                     request.Method = "GET";

@@ -6,6 +6,7 @@ namespace MercadoLibre.Classes
 {
     class Common
     {
+        public static string ApiUrl = System.Configuration.ConfigurationManager.AppSettings["MercadoLibreApiUrl"] ?? "https://api.mercadolibre.com";
         public string ConvertListToJson(object obj)
         {
             try

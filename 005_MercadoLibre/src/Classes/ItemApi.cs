@@ -18,7 +18,7 @@ namespace MercadoLibre.Classes
             {
                 try
                 {
-                    HttpWebRequest request = WebRequest.Create("https://api.mercadolibre.com/items/" + Item_ID) as HttpWebRequest;
+                    HttpWebRequest request = WebRequest.Create(Common.ApiUrl + "/items/" + Item_ID) as HttpWebRequest;
                     request.Method = "GET";
                     request.ContentType = "application/x-www-form-urlencoded";
                     HttpWebResponse response = (HttpWebResponse)request.GetResponse();

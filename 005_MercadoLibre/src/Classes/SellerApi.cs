@@ -20,7 +20,7 @@ namespace MercadoLibre.Classes
             {
                 try
                 {
-                    HttpWebRequest request = WebRequest.Create("https://api.mercadolibre.com/users/" + seller_id) as HttpWebRequest;
+                    HttpWebRequest request = WebRequest.Create(Common.ApiUrl + "/users/" + seller_id) as HttpWebRequest;
                     request.Method = "GET";
                     request.ContentType = "application/x-www-form-urlencoded";
                     HttpWebResponse response = (HttpWebResponse)request.GetResponse();

@@ -1600,12 +1600,12 @@ namespace ConsoleApplication1
                         ThreadClass objCategoryThreadClass = objCategoryThreadClassList.Where(x => x.ThreadName.ToString().Trim().ToLower() == ThreadName.ToString().Trim().ToLower()).FirstOrDefault();
                         if (objCategoryThreadClass != null)
                         {
-                            objCategoryThreadClass.CurrentURL = "https://api.mercadolibre.com//sites/MLM/search?category=" + objCategory.CategoryCode;
+                            objCategoryThreadClass.CurrentURL = Common.ApiUrl + "//sites/MLM/search?category=" + objCategory.CategoryCode;
 
                             ErrorLog.WriteToTextFile("Call Thread Name : " + ThreadName + " Category Code :" + objCategory.CategoryCode + "     Fetch Data", "Category", ThreadName);
                             objCategoryThreadClass.CurrentStatus = ThreadStatus.Running.ToString();
                             objThreadJSON.CurrentStatus = ThreadStatus.Running.ToString();
-                            objThreadJSON.CurrentUrl = "https://api.mercadolibre.com//sites/MLM/search?category=" + objCategory.CategoryCode;
+                            objThreadJSON.CurrentUrl = Common.ApiUrl + "//sites/MLM/search?category=" + objCategory.CategoryCode;
                             int? i = objThreadJSONList.FindIndex(x => x.ThreadName == objThreadJSON.ThreadName);
                             objThreadJSONList[Convert.ToInt32(i)] = objThreadJSON;
                             i = null;
@@ -2383,12 +2383,12 @@ namespace ConsoleApplication1
                         ThreadClass objItemThreadClass = objItemThreadClassList.Where(x => x.ThreadName.ToString().Trim().ToLower() == ThreadName.ToString().Trim().ToLower()).FirstOrDefault();
                         if (objItemThreadClass != null)
                         {
-                            objItemThreadClass.CurrentURL = "https://api.mercadolibre.com/items/" + objProductCodeClass.ProductCode;
+                            objItemThreadClass.CurrentURL = Common.ApiUrl + "/items/" + objProductCodeClass.ProductCode;
 
                             ErrorLog.WriteToTextFile("Call Thread Name : " + ThreadName + " Item Code :" + objProductCodeClass.ProductCode + "     Fetch Data", "Item", ThreadName);
                             objItemThreadClass.CurrentStatus = ThreadStatus.Running.ToString();
                             objThreadJSON.CurrentStatus = ThreadStatus.Running.ToString();
-                            objThreadJSON.CurrentUrl = "https://api.mercadolibre.com/items/" + objProductCodeClass.ProductCode;
+                            objThreadJSON.CurrentUrl = Common.ApiUrl + "/items/" + objProductCodeClass.ProductCode;
                             int? i = objItemThreadJSONList.FindIndex(x => x.ThreadName == objThreadJSON.ThreadName);
                             objItemThreadJSONList[Convert.ToInt32(i)] = objThreadJSON;
                             i = null;
@@ -3447,12 +3447,12 @@ namespace ConsoleApplication1
                         ThreadClass objSellerThreadClass = objSellerThreadClassList.Where(x => x.ThreadName.ToString().Trim().ToLower() == ThreadName.ToString().Trim().ToLower()).FirstOrDefault();
                         if (objSellerThreadClass != null)
                         {
-                            objSellerThreadClass.CurrentURL = "https://api.mercadolibre.com/users/" + objSellerCodeClass.ID;
+                            objSellerThreadClass.CurrentURL = Common.ApiUrl + "/users/" + objSellerCodeClass.ID;
 
                             ErrorLog.WriteToTextFile("Call Thread Name : " + ThreadName + " Seller Code :" + objSellerCodeClass.ID + "     Fetch Data", "Seller", ThreadName);
                             objSellerThreadClass.CurrentStatus = ThreadStatus.Running.ToString();
                             objThreadJSON.CurrentStatus = ThreadStatus.Running.ToString();
-                            objThreadJSON.CurrentUrl = "https://api.mercadolibre.com/users/" + objSellerCodeClass.ID;
+                            objThreadJSON.CurrentUrl = Common.ApiUrl + "/users/" + objSellerCodeClass.ID;
                             int? i = objSellerThreadJSONList.FindIndex(x => x.ThreadName == objThreadJSON.ThreadName);
                             objSellerThreadJSONList[Convert.ToInt32(i)] = objThreadJSON;
 
