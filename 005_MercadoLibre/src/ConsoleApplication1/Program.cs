@@ -1532,7 +1532,12 @@ namespace ConsoleApplication1
                         IsLockCategoryThread = true;
 
                         ThreadClass objCategoryThreadClass = objCategoryThreadClassList.Where(x => x.ThreadName.ToString().Trim().ToLower() == _ThreadName.ToString().Trim().ToLower()).FirstOrDefault();
-                        Thread thread = new Thread(delegate() { StartSyncing(_ThreadName, _NumberOfTime, ObjCategoryQueue.Dequeue(), objThreadJSON); CompleteCategoryThread(objTimer); });
+                        if (objCategoryThreadClass.Thread != null || ObjCategoryQueue.Count <= 0)
+                        {
+                            return;
+                        }
+                        Category objCategory = ObjCategoryQueue.Dequeue();
+                        Thread thread = new Thread(delegate() { StartSyncing(_ThreadName, _NumberOfTime, objCategory, objThreadJSON); CompleteCategoryThread(objTimer); });
                         thread.IsBackground = true;
                         thread.Name = _ThreadName;
                         objCategoryThreadClass.Thread = thread;
@@ -2314,7 +2319,12 @@ namespace ConsoleApplication1
                             IsLockItemThread = true;
 
                             ThreadClass objItemThreadClass = objItemThreadClassList.Where(x => x.ThreadName.ToString().Trim().ToLower() == _ThreadName.ToString().Trim().ToLower()).FirstOrDefault();
-                            Thread thread = new Thread(delegate() { StartItemSyncing(_ThreadName, _NumberOfTime, ObjItemQueue.Dequeue(), objThreadJSON); CompleteItemThread(objTimer); });
+                            if (objItemThreadClass.Thread != null || ObjItemQueue.Count <= 0)
+                            {
+                                return;
+                            }
+                            ProductCodeClass objProductCodeClass = ObjItemQueue.Dequeue();
+                            Thread thread = new Thread(delegate() { StartItemSyncing(_ThreadName, _NumberOfTime, objProductCodeClass, objThreadJSON); CompleteItemThread(objTimer); });
                             thread.IsBackground = true;
                             thread.Name = _ThreadName;
                             objItemThreadClass.Thread = thread;
@@ -3379,7 +3389,12 @@ namespace ConsoleApplication1
                         IsLockSellerThread = true;
 
                         ThreadClass objCategoryThreadClass = objSellerThreadClassList.Where(x => x.ThreadName.ToString().Trim().ToLower() == _ThreadName.ToString().Trim().ToLower()).FirstOrDefault();
-                        Thread thread = new Thread(delegate () { StartSellerSyncing(_ThreadName, _NumberOfTime, ObjSellerQueue.Dequeue(), objThreadJSON); CompleteSellerThread(objTimer); });
+                        if (objCategoryThreadClass.Thread != null || ObjSellerQueue.Count <= 0)
+                        {
+                            return;
+                        }
+                        SellerCodeClass objSellerCodeClass = ObjSellerQueue.Dequeue();
+                        Thread thread = new Thread(delegate () { StartSellerSyncing(_ThreadName, _NumberOfTime, objSellerCodeClass, objThreadJSON); CompleteSellerThread(objTimer); });
                         thread.IsBackground = true;
                         thread.Name = _ThreadName;
                         objCategoryThreadClass.Thread = thread;
