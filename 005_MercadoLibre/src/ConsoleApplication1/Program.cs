@@ -1917,7 +1917,7 @@ namespace ConsoleApplication1
                                     IsItemThreadRunning = true;
                                     GenerateItemThreads();
                                 }
-                                else
+                                else if (!IsFetchItemData)
                                 {
                                     Environment.Exit(0);
                                 }
@@ -2948,7 +2948,7 @@ namespace ConsoleApplication1
                                     IsSellerThreadRunning = true;
                                     GenerateSellerThreads();
                                 }
-                                else
+                                else if (!IsFetchSellerData)
                                 {
                                     Environment.Exit(0);
                                 }
