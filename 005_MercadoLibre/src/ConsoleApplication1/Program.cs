@@ -549,7 +549,7 @@ namespace ConsoleApplication1
 
                         SystemFlag ObjSystemFlag = _objSystemFlag;
 
-                        List<ThreadJSON> ObjCategory = objThreadJSONList;
+                        List<ThreadJSON> ObjCategory = objSellerThreadJSONList;
 
                         System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
                         String Json = serializer.Serialize(ObjCategory);
