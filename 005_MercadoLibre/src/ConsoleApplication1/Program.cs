@@ -690,7 +690,7 @@ namespace ConsoleApplication1
                                     {
                                         if (offset == 0)
                                         {
-                                            offset = ObjJSON_ITEM.paging.limit + 1;
+                                            offset = ObjJSON_ITEM.paging.limit;
                                         }
                                         else
                                         {
