@@ -1735,7 +1735,7 @@ namespace MercadoLibre
                 // One executable serves all three syncs, chosen by the argument below. If the
                 // ConsoleApplicationExePath key is missing, ToString throws; the catch logs it,
                 // and the completion handler still resets the category flags.
-                string strConsoleApplicationEXEPath = System.Configuration.ConfigurationManager.AppSettings["ConsoleApplicationExePath"].ToString();
+                string strConsoleApplicationEXEPath = System.IO.Path.GetFullPath(System.Configuration.ConfigurationManager.AppSettings["ConsoleApplicationExePath"].ToString());
 
                 //Create new instance of Category EXE process...
                 ObjCategoryProcess = new System.Diagnostics.Process();
@@ -2231,7 +2231,7 @@ namespace MercadoLibre
                 }
                 #endregion
 
-                string strConsoleApplicationEXEPath = System.Configuration.ConfigurationManager.AppSettings["ConsoleApplicationExePath"].ToString();
+                string strConsoleApplicationEXEPath = System.IO.Path.GetFullPath(System.Configuration.ConfigurationManager.AppSettings["ConsoleApplicationExePath"].ToString());
 
                 //Create new instance of Item EXE process...
                 ObjItemProcess = new System.Diagnostics.Process();
@@ -2742,7 +2742,7 @@ namespace MercadoLibre
                 }
                 #endregion
 
-                string strConsoleApplicationEXEPath = System.Configuration.ConfigurationManager.AppSettings["ConsoleApplicationExePath"].ToString();
+                string strConsoleApplicationEXEPath = System.IO.Path.GetFullPath(System.Configuration.ConfigurationManager.AppSettings["ConsoleApplicationExePath"].ToString());
 
                 //Create new instance of Seller EXE process...
                 ObjSellerProcess = new System.Diagnostics.Process();
