@@ -162,6 +162,12 @@ public class CrawlerTests : IClassFixture<StandIn>
     }
 
     [Fact]
+    public void ImportCategoryAsksTheConfiguredApiForThePermalink()
+    {
+        Assert.Equal("https://computacion.mercadolibre.com.mx/", Admin_Pages_ImportCategory.GetCategoryDetailsByCategoryCodeFromAPI("MLM1648").permalink);
+    }
+
+    [Fact]
     public void ServiceStartsAManualCategoryRunAndStopsIt()
     {
         Flag("SysWindowServiceSettingThreadCallTime", "0.05");
