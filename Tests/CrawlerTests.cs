@@ -18,16 +18,28 @@ public class StandIn : IDisposable
 
     public StandIn()
     {
-        if (!CrawlerTests.Answers("http://127.0.0.1:8090/"))
+        if (!Answers("http://127.0.0.1:8090/"))
         {
             process = Process.Start(new ProcessStartInfo("mono", "stubs/bin/MercadoLibreApiStub.exe stubs/data.json") { WorkingDirectory = Root, UseShellExecute = false });
-            CrawlerTests.Until(() => CrawlerTests.Answers("http://127.0.0.1:8090/"), 10);
+            Until(() => Answers("http://127.0.0.1:8090/"), 10);
         }
     }
 
     public void Dispose()
     {
         if (process != null) { process.Kill(); process.Dispose(); }
+    }
+
+    public static bool Answers(string url)
+    {
+        try { WebRequest.Create(url).GetResponse().Close(); return true; }
+        catch (WebException e) { return e.Response != null; }
+    }
+
+    public static void Until(Func<bool> done, int seconds)
+    {
+        DateTime end = DateTime.Now.AddSeconds(seconds);
+        while (!done() && DateTime.Now < end) Thread.Sleep(500);
     }
 }
 
@@ -39,6 +51,7 @@ public class CrawlerTests : IClassFixture<StandIn>
 {
     private static readonly string Bin = Path.Combine(StandIn.Root, "005_MercadoLibre", "bin");
     private static readonly string[] Codes = { "MLM1001", "MLM1002", "MLM1003", "MLM1004", "MLM1005", "MLM2001", "MLM2002" };
+    private readonly BusinessClass bc = new BusinessClass();
     private readonly MercadoLibre asmx = new MercadoLibre();
     private readonly JavaScriptSerializer json = new JavaScriptSerializer();
 
@@ -53,20 +66,6 @@ public class CrawlerTests : IClassFixture<StandIn>
         Admin_Pages_ThreadSetting.CreateNumberOfThreadsByThreadType("category", "2", "0");
         Admin_Pages_ThreadSetting.CreateNumberOfThreadsByThreadType("item", "2", "0");
         Admin_Pages_ThreadSetting.CreateNumberOfThreadsByThreadType("seller", "2", "0");
-    }
-
-    private readonly BusinessClass bc = new BusinessClass();
-
-    public static bool Answers(string url)
-    {
-        try { WebRequest.Create(url).GetResponse().Close(); return true; }
-        catch (WebException e) { return e.Response != null; }
-    }
-
-    public static void Until(Func<bool> done, int seconds)
-    {
-        DateTime end = DateTime.Now.AddSeconds(seconds);
-        while (!done() && DateTime.Now < end) Thread.Sleep(500);
     }
 
     private static List<object[]> Sql(string sql, params object[] values)
@@ -179,12 +178,12 @@ public class CrawlerTests : IClassFixture<StandIn>
         {
             DateTime start = DateTime.Now.AddSeconds(-1);
             Admin_Pages_ThreadSetting.ChangeThreadOperationByThreadType("category", "start");
-            Until(() => Logged("Category-*.txt", start) && FlagRow("SysCategoryScheduleRoutineCurrentStatus").Value == "Running", 60);
+            StandIn.Until(() => Logged("Category-*.txt", start) && FlagRow("SysCategoryScheduleRoutineCurrentStatus").Value == "Running", 60);
             Assert.True(Logged("Category-*.txt", start));
             Assert.Equal("Running", FlagRow("SysCategoryScheduleRoutineCurrentStatus").Value);
 
             Admin_Pages_ThreadSetting.ChangeThreadOperationByThreadType("category", "stop");
-            Until(() => FlagRow("SysCategoryScheduleRoutineCurrentStatus").Value == "Stopped", 30);
+            StandIn.Until(() => FlagRow("SysCategoryScheduleRoutineCurrentStatus").Value == "Stopped", 30);
             Assert.Equal("Stopped", FlagRow("SysCategoryScheduleRoutineCurrentStatus").Value);
             Assert.Equal("", FlagRow("SysManuallyCategoryThreadOperation").Value);
         }
