@@ -549,7 +549,7 @@ namespace ConsoleApplication1
 
                         SystemFlag ObjSystemFlag = _objSystemFlag;
 
-                        List<ThreadJSON> ObjCategory = objThreadJSONList;
+                        List<ThreadJSON> ObjCategory = objSellerThreadJSONList;
 
                         System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
                         String Json = serializer.Serialize(ObjCategory);
@@ -690,7 +690,7 @@ namespace ConsoleApplication1
                                     {
                                         if (offset == 0)
                                         {
-                                            offset = ObjJSON_ITEM.paging.limit + 1;
+                                            offset = ObjJSON_ITEM.paging.limit;
                                         }
                                         else
                                         {
@@ -1532,7 +1532,12 @@ namespace ConsoleApplication1
                         IsLockCategoryThread = true;
 
                         ThreadClass objCategoryThreadClass = objCategoryThreadClassList.Where(x => x.ThreadName.ToString().Trim().ToLower() == _ThreadName.ToString().Trim().ToLower()).FirstOrDefault();
-                        Thread thread = new Thread(delegate() { StartSyncing(_ThreadName, _NumberOfTime, ObjCategoryQueue.Dequeue(), objThreadJSON); CompleteCategoryThread(objTimer); });
+                        if (objCategoryThreadClass.Thread != null || ObjCategoryQueue.Count <= 0)
+                        {
+                            return;
+                        }
+                        Category objCategory = ObjCategoryQueue.Dequeue();
+                        Thread thread = new Thread(delegate() { StartSyncing(_ThreadName, _NumberOfTime, objCategory, objThreadJSON); CompleteCategoryThread(objTimer); });
                         thread.IsBackground = true;
                         thread.Name = _ThreadName;
                         objCategoryThreadClass.Thread = thread;
@@ -1600,12 +1605,12 @@ namespace ConsoleApplication1
                         ThreadClass objCategoryThreadClass = objCategoryThreadClassList.Where(x => x.ThreadName.ToString().Trim().ToLower() == ThreadName.ToString().Trim().ToLower()).FirstOrDefault();
                         if (objCategoryThreadClass != null)
                         {
-                            objCategoryThreadClass.CurrentURL = "https://api.mercadolibre.com//sites/MLM/search?category=" + objCategory.CategoryCode;
+                            objCategoryThreadClass.CurrentURL = Common.ApiUrl + "//sites/MLM/search?category=" + objCategory.CategoryCode;
 
                             ErrorLog.WriteToTextFile("Call Thread Name : " + ThreadName + " Category Code :" + objCategory.CategoryCode + "     Fetch Data", "Category", ThreadName);
                             objCategoryThreadClass.CurrentStatus = ThreadStatus.Running.ToString();
                             objThreadJSON.CurrentStatus = ThreadStatus.Running.ToString();
-                            objThreadJSON.CurrentUrl = "https://api.mercadolibre.com//sites/MLM/search?category=" + objCategory.CategoryCode;
+                            objThreadJSON.CurrentUrl = Common.ApiUrl + "//sites/MLM/search?category=" + objCategory.CategoryCode;
                             int? i = objThreadJSONList.FindIndex(x => x.ThreadName == objThreadJSON.ThreadName);
                             objThreadJSONList[Convert.ToInt32(i)] = objThreadJSON;
                             i = null;
@@ -1912,7 +1917,7 @@ namespace ConsoleApplication1
                                     IsItemThreadRunning = true;
                                     GenerateItemThreads();
                                 }
-                                else
+                                else if (!IsFetchItemData)
                                 {
                                     Environment.Exit(0);
                                 }
@@ -2314,7 +2319,12 @@ namespace ConsoleApplication1
                             IsLockItemThread = true;
 
                             ThreadClass objItemThreadClass = objItemThreadClassList.Where(x => x.ThreadName.ToString().Trim().ToLower() == _ThreadName.ToString().Trim().ToLower()).FirstOrDefault();
-                            Thread thread = new Thread(delegate() { StartItemSyncing(_ThreadName, _NumberOfTime, ObjItemQueue.Dequeue(), objThreadJSON); CompleteItemThread(objTimer); });
+                            if (objItemThreadClass.Thread != null || ObjItemQueue.Count <= 0)
+                            {
+                                return;
+                            }
+                            ProductCodeClass objProductCodeClass = ObjItemQueue.Dequeue();
+                            Thread thread = new Thread(delegate() { StartItemSyncing(_ThreadName, _NumberOfTime, objProductCodeClass, objThreadJSON); CompleteItemThread(objTimer); });
                             thread.IsBackground = true;
                             thread.Name = _ThreadName;
                             objItemThreadClass.Thread = thread;
@@ -2383,12 +2393,12 @@ namespace ConsoleApplication1
                         ThreadClass objItemThreadClass = objItemThreadClassList.Where(x => x.ThreadName.ToString().Trim().ToLower() == ThreadName.ToString().Trim().ToLower()).FirstOrDefault();
                         if (objItemThreadClass != null)
                         {
-                            objItemThreadClass.CurrentURL = "https://api.mercadolibre.com/items/" + objProductCodeClass.ProductCode;
+                            objItemThreadClass.CurrentURL = Common.ApiUrl + "/items/" + objProductCodeClass.ProductCode;
 
                             ErrorLog.WriteToTextFile("Call Thread Name : " + ThreadName + " Item Code :" + objProductCodeClass.ProductCode + "     Fetch Data", "Item", ThreadName);
                             objItemThreadClass.CurrentStatus = ThreadStatus.Running.ToString();
                             objThreadJSON.CurrentStatus = ThreadStatus.Running.ToString();
-                            objThreadJSON.CurrentUrl = "https://api.mercadolibre.com/items/" + objProductCodeClass.ProductCode;
+                            objThreadJSON.CurrentUrl = Common.ApiUrl + "/items/" + objProductCodeClass.ProductCode;
                             int? i = objItemThreadJSONList.FindIndex(x => x.ThreadName == objThreadJSON.ThreadName);
                             objItemThreadJSONList[Convert.ToInt32(i)] = objThreadJSON;
                             i = null;
@@ -2938,7 +2948,7 @@ namespace ConsoleApplication1
                                     IsSellerThreadRunning = true;
                                     GenerateSellerThreads();
                                 }
-                                else
+                                else if (!IsFetchSellerData)
                                 {
                                     Environment.Exit(0);
                                 }
@@ -3379,7 +3389,12 @@ namespace ConsoleApplication1
                         IsLockSellerThread = true;
 
                         ThreadClass objCategoryThreadClass = objSellerThreadClassList.Where(x => x.ThreadName.ToString().Trim().ToLower() == _ThreadName.ToString().Trim().ToLower()).FirstOrDefault();
-                        Thread thread = new Thread(delegate () { StartSellerSyncing(_ThreadName, _NumberOfTime, ObjSellerQueue.Dequeue(), objThreadJSON); CompleteSellerThread(objTimer); });
+                        if (objCategoryThreadClass.Thread != null || ObjSellerQueue.Count <= 0)
+                        {
+                            return;
+                        }
+                        SellerCodeClass objSellerCodeClass = ObjSellerQueue.Dequeue();
+                        Thread thread = new Thread(delegate () { StartSellerSyncing(_ThreadName, _NumberOfTime, objSellerCodeClass, objThreadJSON); CompleteSellerThread(objTimer); });
                         thread.IsBackground = true;
                         thread.Name = _ThreadName;
                         objCategoryThreadClass.Thread = thread;
@@ -3447,12 +3462,12 @@ namespace ConsoleApplication1
                         ThreadClass objSellerThreadClass = objSellerThreadClassList.Where(x => x.ThreadName.ToString().Trim().ToLower() == ThreadName.ToString().Trim().ToLower()).FirstOrDefault();
                         if (objSellerThreadClass != null)
                         {
-                            objSellerThreadClass.CurrentURL = "https://api.mercadolibre.com/users/" + objSellerCodeClass.ID;
+                            objSellerThreadClass.CurrentURL = Common.ApiUrl + "/users/" + objSellerCodeClass.ID;
 
                             ErrorLog.WriteToTextFile("Call Thread Name : " + ThreadName + " Seller Code :" + objSellerCodeClass.ID + "     Fetch Data", "Seller", ThreadName);
                             objSellerThreadClass.CurrentStatus = ThreadStatus.Running.ToString();
                             objThreadJSON.CurrentStatus = ThreadStatus.Running.ToString();
-                            objThreadJSON.CurrentUrl = "https://api.mercadolibre.com/users/" + objSellerCodeClass.ID;
+                            objThreadJSON.CurrentUrl = Common.ApiUrl + "/users/" + objSellerCodeClass.ID;
                             int? i = objSellerThreadJSONList.FindIndex(x => x.ThreadName == objThreadJSON.ThreadName);
                             objSellerThreadJSONList[Convert.ToInt32(i)] = objThreadJSON;
 
