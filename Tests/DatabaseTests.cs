@@ -65,7 +65,8 @@ public class DatabaseTests
         return json.Deserialize<List<SellerCodeClass>>(asmx.GetSellerCodes("0", "1000000")).Select(c => c.ID).ToList();
     }
 
-    private static string Week(DateTime day)
+    // A week column as Report.aspx.cs names it.
+    internal static string Week(DateTime day)
     {
         return CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(day, CalendarWeekRule.FirstDay, DayOfWeek.Monday) + "_" + day.Year;
     }

@@ -118,11 +118,6 @@ public class SiteTests : IDisposable
 
     private string Flag(string name) { return flags.Single(f => f.SystemFlagName == name).Value; }
 
-    private static string Week(DateTime day)
-    {
-        return CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(day, CalendarWeekRule.FirstDay, DayOfWeek.Monday) + "_" + day.Year;
-    }
-
     // Categories T{u} > C{u}, seller S{u} in city Z{u} with products A{u} (4 sold) and B{u} (3 sold) in C{u}.
     private string[] StoreReportData(Browser site)
     {
@@ -237,8 +232,8 @@ public class SiteTests : IDisposable
         Assert.StartsWith("2~!@#", report);
         Dictionary<string, object> row = ((object[])json.DeserializeObject(report.Substring(5))).Cast<Dictionary<string, object>>().Single();
         Assert.Equal("A" + u, row["ProductCode"]);
-        Assert.Equal(4, Convert.ToInt32(row[Week(DateTime.Today)]));
-        Assert.StartsWith("2~!@#[{\"ProductCode\":\"A" + u, (string)site.Call("Report.aspx", "GetReportData", Report(data, "ProductCode", "0", Week(DateTime.Today), "s" + u)));
+        Assert.Equal(4, Convert.ToInt32(row[DatabaseTests.Week(DateTime.Today)]));
+        Assert.StartsWith("2~!@#[{\"ProductCode\":\"A" + u, (string)site.Call("Report.aspx", "GetReportData", Report(data, "ProductCode", "0", DatabaseTests.Week(DateTime.Today), "s" + u)));
     }
 
     [Fact]
