@@ -283,13 +283,15 @@ public class SiteTests : IDisposable
         try
         {
             Browser site = Browser.LoggedIn();
-            string page = site.Get("Logs.aspx"), yesterday = DateTime.Today.AddDays(-1).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+            string page = site.Get("Logs.aspx");
             Assert.Contains("<a href='ShowLogFileContent.aspx?FN=" + category + "'>Show</a>", page);
             Assert.Contains("<a href='DownloadLogFIle.aspx?FN=" + item + "'>Download</a>", page);
             page = site.PostBack("Logs.aspx", page, "ctl00$Main$btnFilters", "ctl00$Main$HdfSelected", "Item");
             Assert.Contains(item, page);
             Assert.DoesNotContain(category, page);
-            Assert.DoesNotContain(item, site.PostBack("Logs.aspx", page, "ctl00$Main$btnFilters", "ctl00$Main$txtFromDate", yesterday, "ctl00$Main$txtToDate", yesterday));
+            page = site.PostBack("Logs.aspx", page, "ctl00$Main$btnFilters", "ctl00$Main$txtFromDate", "01/01/2020", "ctl00$Main$txtToDate", "02/01/2020");
+            Assert.DoesNotContain(item, page);
+            Assert.Contains("No log files for these dates and types.", page);
 
             Assert.Equal("category run " + u, site.Get("ShowLogFileContent.aspx?FN=" + category));
             HttpResponseMessage download = site.Send("DownloadLogFIle.aspx?FN=" + item);

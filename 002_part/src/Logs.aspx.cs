@@ -78,6 +78,7 @@ public partial class Admin_Pages_Logs : global::BaseLogic.AdminBaseClass
     {
         try
         {
+            this.IsFirstTimeLoad = false;
             this.FillAllLogFiles(this.HdfSelected.Value.ToString().Trim());
             //populate the results passing in new values for StartRowIndex & Page Size
             var pager = (this.LVLogFiles.FindControl("DataPager1") as DataPager);
@@ -87,7 +88,6 @@ public partial class Admin_Pages_Logs : global::BaseLogic.AdminBaseClass
                 // re-set the page size
                 pager.PageSize = 10;
             }
-            this.IsFirstTimeLoad = false;
         }
         catch (Exception ex)
         {
