@@ -183,7 +183,7 @@ public class CrawlerTests : IClassFixture<StandIn>
             Assert.Equal("Running", FlagRow("SysCategoryScheduleRoutineCurrentStatus").Value);
 
             Admin_Pages_ThreadSetting.ChangeThreadOperationByThreadType("category", "stop");
-            StandIn.Until(() => FlagRow("SysCategoryScheduleRoutineCurrentStatus").Value == "Stopped", 30);
+            StandIn.Until(() => FlagRow("SysCategoryScheduleRoutineCurrentStatus").Value == "Stopped" && FlagRow("SysManuallyCategoryThreadOperation").Value == "", 30);
             Assert.Equal("Stopped", FlagRow("SysCategoryScheduleRoutineCurrentStatus").Value);
             Assert.Equal("", FlagRow("SysManuallyCategoryThreadOperation").Value);
         }
