@@ -171,9 +171,7 @@ public class CrawlerTests : IClassFixture<StandIn>
     {
         Flag("SysWindowServiceSettingThreadCallTime", "0.05");
         Admin_Pages_ThreadSetting.CreateNumberOfThreadsByThreadType("category", "1", "600");
-        var info = new ProcessStartInfo("mono-service", "-l:" + Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lock") + " -d:. --no-daemon MercadoLibreService.exe") { WorkingDirectory = Bin, UseShellExecute = false };
-        info.EnvironmentVariables["MONO_IOMAP"] = "all";
-        Process service = Process.Start(info);
+        Process service = StartService();
         try
         {
             DateTime start = DateTime.Now.AddSeconds(-1);
@@ -190,8 +188,43 @@ public class CrawlerTests : IClassFixture<StandIn>
         finally
         {
             Flag("SysWindowServiceSettingThreadCallTime", "0.16");
-            Process.Start("kill", service.Id.ToString()).WaitForExit();
-            service.WaitForExit(30000);
+            StopService(service);
         }
+    }
+
+    // Due now: UpdateSchedule writes the next Daily time after now, one day on from the due one.
+    [Fact]
+    public void ServiceRunsADueScheduledCycleOfCategoryItemAndSeller()
+    {
+        Assert.Equal("1", Admin_Pages_ThreadSetting.UpdateSchedule("Daily", "", "", DateTime.Now.ToString("HH:mm"), true));
+        DateTime next = Convert.ToDateTime(FlagRow("SysScheduleLastSyncCompletedDatetime").Value);
+        Flag("SysScheduleLastSyncCompletedDatetime", next.AddDays(-1).ToString());
+        Process service = StartService();
+        try
+        {
+            StandIn.Until(() => FlagRow("SysScheduleRoutineCurrentStatus").Value == "Stopped" && FlagRow("SysScheduleLastSyncCompletedDatetime").Value != next.AddDays(-1).ToString(), 240);
+            Assert.Equal(next, Convert.ToDateTime(FlagRow("SysScheduleLastSyncCompletedDatetime").Value));
+            Assert.Equal(new[] { "Stopped", "Stopped", "Stopped" }, new[] { "Category", "Item", "Seller" }.Select(t => FlagRow("Sys" + t + "ScheduleRoutineCurrentStatus").Value).ToArray());
+            Assert.Equal(new object[] { "Teléfono A1 128 GB", false }, Sql("SELECT ProductName, WaitsForCrawl FROM Product WHERE ProductCode = 'MLM1002'").Single());
+            Assert.Equal("TIENDA_UNO", Sql("SELECT SellerName FROM Seller WHERE ID = 501").Single()[0]);
+        }
+        finally
+        {
+            Admin_Pages_ThreadSetting.UpdateSchedule("Daily", "", "", "00:00", false);
+            StopService(service);
+        }
+    }
+
+    private static Process StartService()
+    {
+        var info = new ProcessStartInfo("mono-service", "-l:" + Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lock") + " -d:. --no-daemon MercadoLibreService.exe") { WorkingDirectory = Bin, UseShellExecute = false };
+        info.EnvironmentVariables["MONO_IOMAP"] = "all";
+        return Process.Start(info);
+    }
+
+    private static void StopService(Process service)
+    {
+        Process.Start("kill", service.Id.ToString()).WaitForExit();
+        service.WaitForExit(30000);
     }
 }

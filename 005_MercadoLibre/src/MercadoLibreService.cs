@@ -3457,6 +3457,9 @@ namespace MercadoLibre
                                             // this Starting value, which reaches it through the
                                             // next refresh.
                                             objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, ThreadStatus.Starting.ToString(), objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                            // Mirrors the write into the cached entry, so ChangeLastScheduleDateTime
+                                            // keeps the cycle open for the queued routine until the next refresh.
+                                            objSystemFlag.Value = ThreadStatus.Starting.ToString();
                                             objMercadoLibreService.Dispose();
                                             i = 0;
                                         }
@@ -3495,6 +3498,7 @@ namespace MercadoLibre
                                             objMercadoLibreService.Timeout = 1000 * 60 * 60;
                                             // Queues the seller routine in the same way.
                                             objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, ThreadStatus.Starting.ToString(), objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                            objSystemFlag.Value = ThreadStatus.Starting.ToString();
                                             objMercadoLibreService.Dispose();
                                             i = 0;
                                         }
