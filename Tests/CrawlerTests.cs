@@ -198,11 +198,12 @@ public class CrawlerTests : IClassFixture<StandIn>
     {
         Assert.Equal("1", Admin_Pages_ThreadSetting.UpdateSchedule("Daily", "", "", DateTime.Now.ToString("HH:mm"), true));
         DateTime next = Convert.ToDateTime(FlagRow("SysScheduleLastSyncCompletedDatetime").Value);
-        Flag("SysScheduleLastSyncCompletedDatetime", next.AddDays(-1).ToString());
+        string due = next.AddDays(-1).ToString();
+        Flag("SysScheduleLastSyncCompletedDatetime", due);
         Process service = StartService();
         try
         {
-            StandIn.Until(() => FlagRow("SysScheduleRoutineCurrentStatus").Value == "Stopped" && FlagRow("SysScheduleLastSyncCompletedDatetime").Value != next.AddDays(-1).ToString(), 240);
+            StandIn.Until(() => FlagRow("SysScheduleRoutineCurrentStatus").Value == "Stopped" && FlagRow("SysScheduleLastSyncCompletedDatetime").Value != due, 240);
             Assert.Equal(next, Convert.ToDateTime(FlagRow("SysScheduleLastSyncCompletedDatetime").Value));
             Assert.Equal(new[] { "Stopped", "Stopped", "Stopped" }, new[] { "Category", "Item", "Seller" }.Select(t => FlagRow("Sys" + t + "ScheduleRoutineCurrentStatus").Value).ToArray());
             Assert.Equal(new object[] { "Teléfono A1 128 GB", false }, Sql("SELECT ProductName, WaitsForCrawl FROM Product WHERE ProductCode = 'MLM1002'").Single());
