@@ -46,7 +46,28 @@ public class CsvAndDataTests : IDisposable
     {
         List<string> codes = null;
         Assert.Null(new CsvToXml().ConvertCsvToXml(Path.Combine(folder, "none.csv"), ref codes));
-        Assert.Null(new CsvToXml().GetXml(new List<string> { "Code,Name", "MLM1,\"A, B\"" }));
+        Assert.Null(new CsvToXml().GetXml(new List<string> { "Code,Name", "MLM1,A,B" }));
+    }
+
+    [Fact]
+    public void CsvFieldsInQuotesKeepTheirCommasAndQuotes()
+    {
+        string path = WriteCsv("CategoryCode,CategoryName,XTimes", "MLM1,\"Ropa, Bolsas y Calzado\",2", "MLM2,\"Llaves \"\"L\"\"\",");
+        List<string> codes = new List<string>();
+        XElement xml = XElement.Load(new MemoryStream(new CsvToXml().GetXml(new CsvToXml().ConvertCsvToXml(path, ref codes)).ToArray()));
+        Assert.Equal(new[] { "Ropa, Bolsas y Calzado", "2", "Llaves \"L\"", "" }, xml.Elements("Part").SelectMany(p => new[] { p.Element("CategoryName").Value, p.Element("XTimes").Value }));
+
+        DataTable table = new BusinessClass().ConvertCSVtoDataTable(path);
+        Assert.Equal("Ropa, Bolsas y Calzado", table.Rows[0]["CategoryName"]);
+        Assert.Equal("2", table.Rows[0]["XTimes"]);
+    }
+
+    [Fact]
+    public void CsvOfOneColumnGivesItsCodes()
+    {
+        List<string> codes = new List<string>();
+        Assert.Equal(3, new CsvToXml().ConvertCsvToXml(WriteCsv("CategoryCode", "MLM1", "MLM2"), ref codes).Count);
+        Assert.Equal(new[] { "MLM1", "MLM2" }, codes);
     }
 
     [Fact]
@@ -76,6 +97,28 @@ public class CsvAndDataTests : IDisposable
         Assert.Equal("", flag.Value);
         Assert.True(flag.IsActive);
         Assert.Null(flag.Title);
+
+        table = new DataTable();
+        table.Columns.Add("ProductCode", typeof(string));
+        table.Columns.Add("SoldQuantity", typeof(int));
+        table.Rows.Add("MLM1", 5);
+        table.Rows.Add("MLM2", DBNull.Value);
+        Assert.Equal(new int?[] { 5, null }, Helper.DataTableToList<Product>(table).Select(p => p.SoldQuantity));
+    }
+
+    private class InitPage : BaseClass
+    {
+        public void CompleteInit() { OnInitComplete(EventArgs.Empty); }
+    }
+
+    [Fact]
+    public void BasePageRaisesInitComplete()
+    {
+        InitPage page = new InitPage();
+        bool raised = false;
+        page.InitComplete += (sender, e) => raised = true;
+        page.CompleteInit();
+        Assert.True(raised);
     }
 
     [Fact]

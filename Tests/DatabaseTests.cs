@@ -111,6 +111,33 @@ public class DatabaseTests
         Assert.True(Directory.Exists(flags.Single(f => f.SystemFlagName == "SysLogFilePath").Value));
     }
 
+    // The checks and the data layer where the database cannot be reached: each throws the driver's error.
+    [Fact]
+    public void ChecksFailWhenTheDatabaseCannotBeReached()
+    {
+        string config = Path.Combine(Path.GetTempPath(), "nodb-" + u + ".config");
+        File.WriteAllText(config, "<configuration><connectionStrings><add name=\"DefaultConnection\" connectionString=\"server=127.0.0.1;port=1;database=mercadolibre;uid=mercadolibre;pwd=mercadolibre;\" /></connectionStrings></configuration>");
+        AppDomain domain = AppDomain.CreateDomain("nodb", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+        try
+        {
+            domain.DoCallBack(CallWithoutDatabase);
+            Assert.Equal(string.Join(",", Enumerable.Repeat("MySqlException", 6)), domain.GetData("errors"));
+        }
+        finally
+        {
+            AppDomain.Unload(domain);
+            File.Delete(config);
+        }
+    }
+
+    private static void CallWithoutDatabase()
+    {
+        MercadoLibre asmx = new MercadoLibre();
+        Action[] calls = { () => new DataAccessLogic.DBUtility().Execute_StoreProc_DataSet("GetCategoryData"), () => new DataAccessLogic.DBUtility().Execute_StoreProc("CheckNewItemFound"),
+            () => asmx.CheckProductExistsByProductCode("P1"), () => asmx.CheckCategoryExistsByCategoryCode("C1"), () => asmx.CheckNewItemFound(), () => asmx.CheckNewSellerFound() };
+        AppDomain.CurrentDomain.SetData("errors", string.Join(",", calls.Select(call => { try { call(); return "none"; } catch (Exception e) { return e.GetType().Name; } })));
+    }
+
     [Fact]
     public void ImportStoresTheTreeAndReturnsTheRejectedRows()
     {

@@ -13,6 +13,7 @@ public class BaseClass : Page
 
     protected override void OnInitComplete(EventArgs e)
     {
+        base.OnInitComplete(e);
     }
     #endregion
 }

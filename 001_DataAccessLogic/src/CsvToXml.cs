@@ -35,7 +35,7 @@ public class CsvToXml
             var xml = new XElement("VendorParts",
                 from line in formatedLines.Where((line, index) => index > 0)
                 select new XElement("Part",
-                    line.Split(',').Select((field, index) => new XElement(headers[index], field)))
+                    (new TextFieldParser(new StringReader(line)) { Delimiters = new[] { "," }, TrimWhiteSpace = false }.ReadFields() ?? new[] { line }).Select((field, index) => new XElement(headers[index], field)))
             );
 
             xml.Save(result);
@@ -68,7 +68,7 @@ public class CsvToXml
                 var line = fileStream.ReadLine();
                 if (!string.IsNullOrEmpty(line))
                 {
-                    string ParentCategoryCode = line.Substring(0, line.IndexOf(","));
+                    string ParentCategoryCode = line.Split(',')[0];
 
                     if (!string.IsNullOrEmpty(ParentCategoryCode))
                     {

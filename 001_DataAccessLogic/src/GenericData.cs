@@ -21,7 +21,7 @@ public static class Helper
                     try
                     {
                         PropertyInfo propertyInfo = obj.GetType().GetProperty(prop.Name);
-                        propertyInfo.SetValue(obj, Convert.ChangeType(row[prop.Name], propertyInfo.PropertyType), null);
+                        propertyInfo.SetValue(obj, Convert.ChangeType(row[prop.Name], Nullable.GetUnderlyingType(propertyInfo.PropertyType) ?? propertyInfo.PropertyType), null);
                     }
                     catch
                     {

@@ -40,7 +40,7 @@ public class MercadoLibre : System.Web.Services.WebService
             }
         }
         catch (Exception)
-        { result = ""; }
+        { throw; }
         return result;
     }
 
@@ -71,7 +71,7 @@ public class MercadoLibre : System.Web.Services.WebService
             }
         }
         catch (Exception)
-        { result = ""; }
+        { throw; }
         return result;
     }
      
@@ -102,7 +102,7 @@ public class MercadoLibre : System.Web.Services.WebService
             }
         }
         catch (Exception)
-        { result = ""; }
+        { throw; }
         return result;
     }
 
@@ -151,7 +151,7 @@ public class MercadoLibre : System.Web.Services.WebService
         }
 
         catch (Exception)
-        { result = ""; }
+        { throw; }
 
         return result;
     }
@@ -200,7 +200,7 @@ public class MercadoLibre : System.Web.Services.WebService
         }
 
         catch (Exception)
-        { result = ""; }
+        { throw; }
 
         return result;
     }
@@ -254,7 +254,7 @@ public class MercadoLibre : System.Web.Services.WebService
         }
 
         catch (Exception)
-        { result = false; }
+        { throw; }
 
         return result;
     }
@@ -312,7 +312,7 @@ public class MercadoLibre : System.Web.Services.WebService
         }
 
         catch (Exception)
-        { result = false; }
+        { throw; }
 
         return result;
     }
@@ -343,7 +343,7 @@ public class MercadoLibre : System.Web.Services.WebService
         }
 
         catch (Exception)
-        { result = false; }
+        { throw; }
 
         return result;
     }
@@ -374,7 +374,7 @@ public class MercadoLibre : System.Web.Services.WebService
         }
 
         catch (Exception)
-        { result = false; }
+        { throw; }
 
         return result;
     }
@@ -404,7 +404,7 @@ public class MercadoLibre : System.Web.Services.WebService
         }
 
         catch (Exception)
-        { result = false; }
+        { throw; }
 
         return result;
     }
@@ -433,7 +433,7 @@ public class MercadoLibre : System.Web.Services.WebService
         }
 
         catch (Exception)
-        { result = false; }
+        { throw; }
 
         return result;
     }
@@ -462,7 +462,7 @@ public class MercadoLibre : System.Web.Services.WebService
         }
 
         catch (Exception)
-        { result = false; }
+        { throw; }
 
         return result;
     }

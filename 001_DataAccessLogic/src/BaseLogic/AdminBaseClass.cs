@@ -30,8 +30,9 @@ namespace BaseLogic
                     SystemFlagList = BC.GetSystemFlags();
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
+                throw;
             }
         }
 

@@ -6,6 +6,7 @@ using System.IO;
 using DataAccessLogic;
 using System.Web.Script.Serialization;
 using System.Reflection;
+using Microsoft.VisualBasic.FileIO;
 
 namespace BusinessLogic
 {
@@ -43,7 +44,7 @@ namespace BusinessLogic
                     }
                     while (!sr.EndOfStream)
                     {
-                        string[] rows = sr.ReadLine().Split(',');
+                        string[] rows = new TextFieldParser(new StringReader(sr.ReadLine())) { Delimiters = new[] { "," }, TrimWhiteSpace = false }.ReadFields() ?? new[] { "" };
                         DataRow dr = dt.NewRow();
                         for (int i = 0; i < headers.Length; i++)
                         {

@@ -121,9 +121,9 @@ namespace DataAccessLogic
             }
             finally
             {
-                objOracleCmd.Dispose();
-                objDataAdapter.Dispose();
-                if (objConn.State == System.Data.ConnectionState.Open)
+                objOracleCmd?.Dispose();
+                objDataAdapter?.Dispose();
+                if (objConn != null && objConn.State == System.Data.ConnectionState.Open)
                 {
                     objConn.Close();
                 }
@@ -186,8 +186,8 @@ namespace DataAccessLogic
             }
             finally
             {
-                objOracleCmd.Dispose();
-                if (objConn.State == System.Data.ConnectionState.Open)
+                objOracleCmd?.Dispose();
+                if (objConn != null && objConn.State == System.Data.ConnectionState.Open)
                 {
                     objConn.Close();
                 }
