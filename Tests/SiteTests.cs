@@ -162,6 +162,7 @@ public class SiteTests : IDisposable
         {
             Assert.Equal("1", site.Call("Settings.aspx", "UpdateUserPassword", new { Password = "pw" + u }));
             Assert.Contains("value=\"user" + u + "\"", site.Get("Settings.aspx"));
+            Assert.DoesNotContain("pw" + u, site.Get("Settings.aspx"));
             Browser other = new Browser();
             other.LogIn("user" + u, "pw" + u);
             Assert.Equal("/Admin/Pages/ThreadSetting.aspx", other.Url);
@@ -198,12 +199,17 @@ public class SiteTests : IDisposable
         Assert.Equal("1", site.Call("ThreadSetting.aspx", "ChangeThrottleValue", new { TypeOfThread = "seller", ID = "ST2", Value = "9" }));
         object[] seller = (object[])((object[])site.Call("ThreadSetting.aspx", "GetThreadStatusByThreadType", new { }))[2];
         Assert.Equal(new[] { "7", "9", "7" }, json.Deserialize<List<ThreadJSON>>((string)seller[2]).Select(t => t.NumberOfTime));
+        SystemFlag slots = bc.GetSystemFlags().Single(f => f.SystemFlagName == "SysNumberOfSellerThreadJson");
+        List<ThreadJSON> crawled = json.Deserialize<List<ThreadJSON>>(slots.Value);
+        crawled[0].CurrentUrl = "http://s/items?ids=1&offset=50";
+        bc.UpdateSystemFlag(slots.ID, slots.SystemFlagName, slots.Title, slots.FlagGroupID, json.Serialize(crawled), slots.DefaultValue, slots.DisplayOrder, slots.IsActive, slots.IsDelete);
 
         Assert.Equal("1", site.Call("ThreadSetting.aspx", "UpdateThrottingTime", new { ThrottingTime = "5" }));
         string page = site.Get("ThreadSetting.aspx");
         Assert.Contains("<span id=\"CurrentThrottingTimeStatusDiv\">5 (seconds)</span>", page);
         Assert.Contains("value=\"3\" name=\"ctl00$Main$txtSellerNumberOfThread\"", page);
         Assert.Contains("<div id='ST3'>", page);
+        Assert.Contains("<span class='CurrentURL'>http://s/items?ids=1&amp;offset=50</span>", page);
     }
 
     [Fact]
@@ -214,6 +220,10 @@ public class SiteTests : IDisposable
         string page = site.Get("ThreadSetting.aspx");
         Assert.Contains("class=\"  Enable\">Enabled</span> <span id=\"ScheduleStatusDiv\">Weekly   Friday  at  03:15</span>", page);
         Assert.Contains("<option selected=\"selected\" value=\"Friday\">", page);
+        Assert.Equal("1", site.Call("ThreadSetting.aspx", "UpdateSchedule", new { ScheduleDuration = "Monthly", ScheduleWeekDay = "", ScheduleMonthDay = "31", ScheduleTime = "03:15", ScheduleActive = true }));
+        page = site.Get("ThreadSetting.aspx");
+        Assert.Contains("<span id=\"ScheduleStatusDiv\">Monthly 31    at  03:15</span>", page);
+        Assert.Contains("<option selected=\"selected\" value=\"31\">", page);
 
         Assert.Equal("1", site.Call("ThreadSetting.aspx", "UpdateSchedule", new { ScheduleDuration = "Weekly", ScheduleWeekDay = "Friday", ScheduleMonthDay = "", ScheduleTime = "03:15", ScheduleActive = false }));
         Assert.Contains("class=\" Disable\">Disabled</span>", site.Get("ThreadSetting.aspx"));
@@ -234,6 +244,7 @@ public class SiteTests : IDisposable
         Assert.Equal("A" + u, row["ProductCode"]);
         Assert.Equal(4, Convert.ToInt32(row[DatabaseTests.Week(DateTime.Today)]));
         Assert.StartsWith("2~!@#[{\"ProductCode\":\"A" + u, (string)site.Call("Report.aspx", "GetReportData", Report(data, "ProductCode", "0", DatabaseTests.Week(DateTime.Today), "s" + u)));
+        Assert.Equal("-1", new Browser().Call("Report.aspx", "GetWeeklyReport", Report(data, "ProductCode", "0", "", "s" + u)));
     }
 
     [Fact]

@@ -29,7 +29,7 @@ public partial class Admin_Pages_ImportCategory : AdminBaseClass
                 // Delete error log file which are generatd before current day.
                 string CURRENT_DIR = @"~/ImportExport";
                 System.IO.DirectoryInfo dirInfo = new System.IO.DirectoryInfo(Server.MapPath(CURRENT_DIR));
-                List<FileInfo> listLogFiles = dirInfo.GetFiles("CategoryImportLogFile_*.txt", SearchOption.AllDirectories).ToList();
+                List<FileInfo> listLogFiles = dirInfo.Exists ? dirInfo.GetFiles("CategoryImportLogFile_*.txt", SearchOption.AllDirectories).ToList() : null;
                 if (listLogFiles != null && listLogFiles.Count > 0)
                 {
                     listLogFiles = listLogFiles.Where(x => x.CreationTime < DateTime.Now.Date).ToList();
@@ -77,7 +77,7 @@ public partial class Admin_Pages_ImportCategory : AdminBaseClass
 
                             string _fileExt = System.IO.Path.GetExtension(myfile.FileName.ToString());
 
-                            if (Regex.IsMatch(_fileExt.ToString().ToLower(), @"(.csv)"))
+                            if (Regex.IsMatch(_fileExt.ToString().ToLower(), @"^\.csv$"))
                             {
                                 // If Directory is not exists then create directory
                                 if (!Directory.Exists(Server.MapPath(CSV_PATH)))
@@ -328,7 +328,7 @@ public partial class Admin_Pages_ImportCategory : AdminBaseClass
             string strContent = reader.ReadToEnd();
             reader.Close();
 
-            string strJson = System.Web.HttpUtility.UrlDecode(strContent);
+            string strJson = strContent;
             JavaScriptSerializer js = new JavaScriptSerializer();
             CategoryClassAPI ObjCategoryClassAPI = (CategoryClassAPI)js.Deserialize(strJson, typeof(CategoryClassAPI));
             return ObjCategoryClassAPI;

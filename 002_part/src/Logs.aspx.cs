@@ -174,8 +174,8 @@ public partial class Admin_Pages_Logs : global::BaseLogic.AdminBaseClass
                                 // Get log files
                                 lstFilteredLogFiles = new DirectoryInfo(strLogFilePath).
                                         GetFiles("*.*", SearchOption.AllDirectories).ToList().Where(
-                        x => x.CreationTime.Date >= FromDate.ToUniversalTime().Date
-                         && x.CreationTime.Date <= ToDate.ToUniversalTime().Date).ToList();
+                        x => x.CreationTime.Date >= FromDate.Date
+                         && x.CreationTime.Date <= ToDate.Date).ToList();
                             }
                             catch (Exception ex)
                             {
@@ -191,8 +191,8 @@ public partial class Admin_Pages_Logs : global::BaseLogic.AdminBaseClass
                                 // Get log files
                                 lstFilteredLogFiles.AddRange(new DirectoryInfo(strLogFilePath).
                                         GetFiles("*.*", SearchOption.AllDirectories).ToList().Where(
-                            x => x.CreationTime.Date >= FromDate.ToUniversalTime().Date
-                         && x.CreationTime.Date <= ToDate.ToUniversalTime().Date).ToList().Where(
+                            x => x.CreationTime.Date >= FromDate.Date
+                         && x.CreationTime.Date <= ToDate.Date).ToList().Where(
                          x => Path.GetFileName(x.FullName).ToLower().StartsWith("category")).ToList());
                             }
                             catch (Exception ex)
@@ -209,8 +209,8 @@ public partial class Admin_Pages_Logs : global::BaseLogic.AdminBaseClass
                                 // Get log files
                                 lstFilteredLogFiles.AddRange(new DirectoryInfo(strLogFilePath).
                                         GetFiles("*.*", SearchOption.AllDirectories).ToList().Where(
-                         x => x.CreationTime.Date >= FromDate.ToUniversalTime().Date
-                          && x.CreationTime.Date <= ToDate.ToUniversalTime().Date).Where(
+                         x => x.CreationTime.Date >= FromDate.Date
+                          && x.CreationTime.Date <= ToDate.Date).Where(
                           x => Path.GetFileName(x.FullName).ToLower().StartsWith("item")).ToList());
                             }
                             catch (Exception ex)
@@ -227,8 +227,8 @@ public partial class Admin_Pages_Logs : global::BaseLogic.AdminBaseClass
                                 // Get log files
                                 lstFilteredLogFiles.AddRange(new DirectoryInfo(strLogFilePath).
                                     GetFiles("*.*", SearchOption.AllDirectories).ToList().Where(
-                        x => x.CreationTime.Date >= FromDate.ToUniversalTime().Date
-                         && x.CreationTime.Date <= ToDate.ToUniversalTime().Date).Where(
+                        x => x.CreationTime.Date >= FromDate.Date
+                         && x.CreationTime.Date <= ToDate.Date).Where(
                          x => Path.GetFileName(x.FullName).ToLower().StartsWith("seller")).ToList());
                             }
                             catch (Exception ex)

@@ -219,6 +219,10 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
             }
 
             BusinessClass objBusinessClass = new BusinessClass();
+            if (!objBusinessClass.CheckUserLoginOrNot())
+            {
+                return "-1";
+            }
             if (_FromDate.Trim() != "" && _ToDate.Trim() != "")
             {
                 DateTime _objFromDate = objBusinessClass.ConvertToDateTime(_FromDate.Trim());

@@ -37,7 +37,6 @@ public partial class Admin_Pages_Settings : AdminBaseClass
             if (dt != null && dt.Rows.Count > 0)
             {
                 txtUserName.Text = dt.Rows[0]["UserName"].ToString().Trim();
-                txtPassword.Attributes.Add("value", dt.Rows[0]["Password"].ToString().Trim());
             }
 
             // Fill LogFile Path

@@ -58,8 +58,9 @@ public partial class Admin_Pages_ShowDataExtractionLogs : global::BaseLogic.Admi
                 }
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            BusinessClass.AddErrorLog("ShowDataExtractionLogs > Page_Load", ex);
         }
     }
 }

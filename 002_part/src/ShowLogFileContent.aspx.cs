@@ -55,6 +55,9 @@ public partial class Admin_Pages_ShowLogFileContent : global::BaseLogic.AdminBas
                 }
             }
         }
+        catch (System.Threading.ThreadAbortException)
+        {
+        }
         catch (Exception ex)
         {
             BusinessClass.AddErrorLog("ShowLogFileContent > Page_Load", ex);

@@ -833,15 +833,15 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                         string strHTML = "";
                         foreach (ThreadJSON item in lstThreadJSON)
                         {
-                            strHTML += "<div id='" + item.ThreadName + "'>";
+                            strHTML += "<div id='" + HttpUtility.HtmlEncode(item.ThreadName) + "'>";
                             strHTML += "<div style='display:inline-block;margin-left:10px;'>";
-                            strHTML += "<span>" + item.ThreadCaption + " : </span>";
+                            strHTML += "<span>" + HttpUtility.HtmlEncode(item.ThreadCaption) + " : </span>";
                             strHTML += "</div>";
                             strHTML += "<div style='display:inline-block;margin-left:10px;'>";
-                            strHTML += "<span class='CurrentStatus'>" + item.CurrentStatus + " : </span>";
+                            strHTML += "<span class='CurrentStatus'>" + HttpUtility.HtmlEncode(item.CurrentStatus) + " : </span>";
                             strHTML += "</div>";
                             strHTML += "<div style='display:inline-block;margin-left:10px;'>";
-                            strHTML += "<span class='CurrentURL'>" + item.CurrentUrl + "</span>";
+                            strHTML += "<span class='CurrentURL'>" + HttpUtility.HtmlEncode(item.CurrentUrl) + "</span>";
                             strHTML += "</div>";
                             strHTML += "</div>";
                         }
@@ -898,15 +898,15 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                         string strHTML = "";
                         foreach (ThreadJSON item in lstThreadJSON)
                         {
-                            strHTML += "<div id='" + item.ThreadName+"'>";
+                            strHTML += "<div id='" + HttpUtility.HtmlEncode(item.ThreadName)+"'>";
                             strHTML+="<div style='display:inline-block;margin-left:10px;'>";
-                            strHTML += "<span>" + item.ThreadCaption + " : </span>";
+                            strHTML += "<span>" + HttpUtility.HtmlEncode(item.ThreadCaption) + " : </span>";
                             strHTML += "</div>";
                             strHTML += "<div style='display:inline-block;margin-left:10px;'>";
-                            strHTML += "<span class='CurrentStatus'>" + item.CurrentStatus + ": </span>";
+                            strHTML += "<span class='CurrentStatus'>" + HttpUtility.HtmlEncode(item.CurrentStatus) + ": </span>";
                             strHTML += "</div>";
                             strHTML += "<div style='display:inline-block;margin-left:10px;'>";
-                            strHTML += "<span class='CurrentURL'>" + item.CurrentUrl + "</span>";
+                            strHTML += "<span class='CurrentURL'>" + HttpUtility.HtmlEncode(item.CurrentUrl) + "</span>";
                             strHTML += "</div>";
                             strHTML += "</div>";
                         }
@@ -962,15 +962,15 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                         string strHTML = "";
                         foreach (ThreadJSON item in lstThreadJSON)
                         {
-                            strHTML += "<div id='" + item.ThreadName+"'>";
+                            strHTML += "<div id='" + HttpUtility.HtmlEncode(item.ThreadName)+"'>";
                             strHTML += "<div style='display:inline-block;margin-left:10px;'>";
-                            strHTML += "<span>" + item.ThreadCaption + " : </span>";
+                            strHTML += "<span>" + HttpUtility.HtmlEncode(item.ThreadCaption) + " : </span>";
                             strHTML += "</div>";
                             strHTML += "<div style='display:inline-block;margin-left:10px;'>";
-                            strHTML += "<span class='CurrentStatus'>" + item.CurrentStatus + " : </span>";
+                            strHTML += "<span class='CurrentStatus'>" + HttpUtility.HtmlEncode(item.CurrentStatus) + " : </span>";
                             strHTML += "</div>";
                             strHTML += "<div style='display:inline-block;margin-left:10px;'>";
-                            strHTML += "<span class='CurrentURL'>" + item.CurrentUrl + "</span>";
+                            strHTML += "<span class='CurrentURL'>" + HttpUtility.HtmlEncode(item.CurrentUrl) + "</span>";
                             strHTML += "</div>";
                             strHTML += "</div>";
                         }
@@ -1260,7 +1260,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     {
                         DateTime currentDT = DateTime.Now;
                         TimeSpan ts = new TimeSpan(Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0);
-                        DateTime newdt = new DateTime(currentDT.Year, currentDT.Month, Convert.ToInt32(ScheduleMonthDay), Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0);
+                        DateTime newdt = new DateTime(currentDT.Year, currentDT.Month, Math.Min(Convert.ToInt32(ScheduleMonthDay), DateTime.DaysInMonth(currentDT.Year, currentDT.Month)), Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0);
                         if (currentDT >= Convert.ToDateTime(newdt))
                         {
                             if (currentDT.Date == newdt.Date)

@@ -167,6 +167,10 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
             #endregion
 
             BusinessLogic.BusinessClass BC = new BusinessLogic.BusinessClass();
+            if (!BC.CheckUserLoginOrNot())
+            {
+                return "-1";
+            }
             if (_FromDate.Trim() != "" && _ToDate.Trim() != "")
             #region Code
             {
@@ -236,12 +240,13 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
                                 flag = true;
                             }
 
-                            _filter = _filter + " and CityName  in (" + SqlInList(CityName) + ") ";
+                            _filter = _filter + " and (CityName  in (" + (CityName != "" ? SqlInList(CityName) : "NULL") + ") ";
 
                             if(flag)
                             {
                                 _filter += " or CityName  is null ";
                             }
+                            _filter += ") ";
                         }
                         if (Category != "")
                         {

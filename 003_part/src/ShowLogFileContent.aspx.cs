@@ -44,6 +44,9 @@ public partial class Admin_Pages_ShowLogFileContent : BaseLogic.AdminBaseClass
                 }
             }
         }
+        catch (System.Threading.ThreadAbortException)
+        {
+        }
         catch (Exception ex)
         {
             BusinessLogic.BusinessClass.AddErrorLog("ShowLogFileContent > Page_Load", ex);

@@ -91,7 +91,8 @@ public class Admin_Pages_Report : global::BaseLogic.AdminBaseClass, System.Web.S
                     }
                 }
             }
-        } catch (Exception) {
+        } catch (Exception ex) {
+            BusinessLogic.BusinessClass.AddErrorLog(MethodBase.GetCurrentMethod().Name, ex, null);
         }
     }
     
@@ -157,6 +158,9 @@ public class Admin_Pages_Report : global::BaseLogic.AdminBaseClass, System.Web.S
                 columnList = string.Join(",", columns);
             }
             BusinessLogic.BusinessClass business = new BusinessLogic.BusinessClass();
+            if (!business.CheckUserLoginOrNot()) {
+                return "-1";
+            }
             if (_FromDate.Trim() != "" && _ToDate.Trim() != "") {
                 DateTime fromDate = business.ConvertToDateTime(_FromDate.Trim());
                 DateTime toDate = business.ConvertToDateTime(_ToDate.Trim());

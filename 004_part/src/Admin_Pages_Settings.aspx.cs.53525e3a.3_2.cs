@@ -44,7 +44,6 @@ public class Admin_Pages_Settings : global::BaseLogic.AdminBaseClass, System.Web
             DataTable userDetails = BC.GetUserLoginDetailsByUserName(UserName);
             if (userDetails != null && userDetails.Rows.Count > 0) {
                 txtUserName.Text = userDetails.Rows[0]["UserName"].ToString().Trim();
-                txtPassword.Attributes.Add("value", userDetails.Rows[0]["Password"].ToString().Trim());
             }
             txtLogFilePath.Text = "";
             if (SystemFlagList != null && SystemFlagList.Count > 0) {

@@ -27,7 +27,8 @@
             <asp:ListItem>11</asp:ListItem><asp:ListItem>12</asp:ListItem><asp:ListItem>13</asp:ListItem><asp:ListItem>14</asp:ListItem><asp:ListItem>15</asp:ListItem>
             <asp:ListItem>16</asp:ListItem><asp:ListItem>17</asp:ListItem><asp:ListItem>18</asp:ListItem><asp:ListItem>19</asp:ListItem><asp:ListItem>20</asp:ListItem>
             <asp:ListItem>21</asp:ListItem><asp:ListItem>22</asp:ListItem><asp:ListItem>23</asp:ListItem><asp:ListItem>24</asp:ListItem><asp:ListItem>25</asp:ListItem>
-            <asp:ListItem>26</asp:ListItem><asp:ListItem>27</asp:ListItem><asp:ListItem>28</asp:ListItem>
+            <asp:ListItem>26</asp:ListItem><asp:ListItem>27</asp:ListItem><asp:ListItem>28</asp:ListItem><asp:ListItem>29</asp:ListItem><asp:ListItem>30</asp:ListItem>
+            <asp:ListItem>31</asp:ListItem>
         </asp:DropDownList>
         at <asp:TextBox ID="txtScheduleTime" runat="server" placeholder="HH:mm" size="5" />
         <asp:LinkButton ID="lnkScheduleSave" runat="server" Text="Save and enable" OnClientClick="return schedule(true)" /></p>
@@ -73,6 +74,7 @@
     <script>
         var colors = ['Ready', 'Starting', 'Started', 'Completed', 'Stopping', 'Stopped', 'Pausing', 'Paused', 'Running'], shown = {};
         function say(text) { $('StatusMessage').textContent = text; }
+        function esc(s) { return String(s == null ? '' : s).replace(/&/g, '&amp;').replace(/</g, '&lt;').replace(/"/g, '&quot;'); }
         function op(link, type, operation) {
             if (link.classList.contains('disabled')) return false;
             return pm('ChangeThreadOperationByThreadType', { TypeOfThread: type, CurrentThreadOperation: operation }, function (d) {
@@ -105,9 +107,9 @@
             var html = '';
             shown[type] = json;
             JSON.parse(json).forEach(function (t) {
-                html += '<div id="' + t.ThreadName + '">' + t.ThreadCaption + ' : <span class="CurrentStatus">' + t.CurrentStatus
-                    + '</span> : <span class="CurrentURL">' + t.CurrentUrl + '</span> <input size="3" value="' + t.NumberOfTime
-                    + '" /> s <a href="#" onclick="return throttleOf(\'' + type + '\', \'' + t.ThreadName + '\', this)">Set</a></div>';
+                html += '<div id="' + esc(t.ThreadName) + '">' + esc(t.ThreadCaption) + ' : <span class="CurrentStatus">' + esc(t.CurrentStatus)
+                    + '</span> : <span class="CurrentURL">' + esc(t.CurrentUrl) + '</span> <input size="3" value="' + esc(t.NumberOfTime)
+                    + '" /> s <a href="#" onclick="return throttleOf(\'' + type + '\', this.parentNode.id, this)">Set</a></div>';
             });
             $(type + 'ThreadsDiv').innerHTML = html;
         }
