@@ -75,7 +75,7 @@ namespace MercadoLibre
 
                 if (!string.IsNullOrEmpty(ErrorLogPath))
                 {
-                    var PathArray = ErrorLogPath.Split('\\');
+                    var PathArray = (ErrorLogPath + @"\" + ErrorLogFileName.Trim()).Split('\\');
                     if (PathArray.Length > 0)
                     {
                         var path = string.Join("\\", PathArray.Take(PathArray.Length - 1));
@@ -84,7 +84,7 @@ namespace MercadoLibre
                             Directory.CreateDirectory(path);
                         }
                     }
-                    sw = new StreamWriter(ErrorLogPath, true);
+                    sw = new StreamWriter(ErrorLogPath + @"\" + ErrorLogFileName.Trim(), true);
                     sw.WriteLine(DateTime.Now.ToString() + " : " + Message);
                     sw.Flush();
                     sw.Close();

@@ -1759,6 +1759,9 @@ namespace MercadoLibre
 
                 //Start application.
                 ObjCategoryProcess.Start();
+                // The redirected output is read and dropped, so a full pipe never blocks the tool.
+                ObjCategoryProcess.BeginOutputReadLine();
+                ObjCategoryProcess.BeginErrorReadLine();
                 // Blocks this worker until the executable exits. StopCategoryThread can end the
                 // wait early by killing the process.
                 ObjCategoryProcess.WaitForExit();
@@ -1774,6 +1777,8 @@ namespace MercadoLibre
             catch (Exception ex)
             {
                 Library.WriteErrorLog("BWCategory_DoWork", ex);
+                // A process that failed to start must not block every later run.
+                ObjCategoryProcess = null;
             }
         }
 
@@ -2252,6 +2257,9 @@ namespace MercadoLibre
                 ObjItemProcess.Exited += new EventHandler(ItemProcess_Exited);
                 //Start application.
                 ObjItemProcess.Start();
+                // The redirected output is read and dropped, so a full pipe never blocks the tool.
+                ObjItemProcess.BeginOutputReadLine();
+                ObjItemProcess.BeginErrorReadLine();
 
                 // Written while the executable runs; the worker stays blocked in WaitForExit below
                 // until it ends.
@@ -2297,6 +2305,8 @@ namespace MercadoLibre
             catch (Exception ex)
             {
                 Library.WriteErrorLog("BWItem_DoWork", ex);
+                // A process that failed to start must not block every later run.
+                ObjItemProcess = null;
             }
         }
 
@@ -2763,6 +2773,9 @@ namespace MercadoLibre
                 ObjSellerProcess.Exited += new EventHandler(SellerProcess_Exited);
                 //Start application.
                 ObjSellerProcess.Start();
+                // The redirected output is read and dropped, so a full pipe never blocks the tool.
+                ObjSellerProcess.BeginOutputReadLine();
+                ObjSellerProcess.BeginErrorReadLine();
 
                 if (objSystemFlag != null)
                 {
@@ -2806,6 +2819,8 @@ namespace MercadoLibre
             catch (Exception ex)
             {
                 Library.WriteErrorLog("BWSeller_DoWork", ex);
+                // A process that failed to start must not block every later run.
+                ObjSellerProcess = null;
             }
         }
 
@@ -3349,11 +3364,6 @@ namespace MercadoLibre
                     // another.
                     if (IsScheduledTime && !IsCategoryScheduleRunning && !IsScheduleRunning)
                     {
-                        // Both markers are raised before the status check below, so while they
-                        // stay set no later tick enters here. Only ChangeLastScheduleDateTime
-                        // lowers them.
-                        IsCategoryScheduleRunning = true;
-                        IsScheduleRunning = true;
                         // The category must already be reported as stopped, through the value read
                         // at the last refresh.
                         if (SysCategoryScheduleRoutineCurrentStatus.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower())
@@ -3362,6 +3372,11 @@ namespace MercadoLibre
                             // from a manual run that is still ending.
                             if (ObjCategoryProcess == null && BWCategory == null)
                             {
+                                // Both markers are raised only once the run starts, so while they
+                                // stay set no later tick enters here. Only ChangeLastScheduleDateTime
+                                // lowers them.
+                                IsCategoryScheduleRunning = true;
+                                IsScheduleRunning = true;
                                 #region "Update Category Flag"
                                 if (objSystemFlag != null)
                                 {
@@ -4249,6 +4264,7 @@ namespace MercadoLibre
                         // to the fetch.
                         objService = new MercadoLibreSevice.MercadoLibre();
                         String strJSON = objService.GetSystemFlags();
+                        objService.Dispose();
 
                         // An empty response counts as a failed attempt but is not logged, so three
                         // empty responses return null silently.

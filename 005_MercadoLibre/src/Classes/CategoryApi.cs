@@ -18,6 +18,8 @@ namespace MercadoLibre.Classes
            
             do
             {
+                HttpWebResponse response = null;
+                StreamReader readStream = null;
                 try
                 {
                     string url = "";
@@ -32,9 +34,9 @@ namespace MercadoLibre.Classes
                     HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
                     request.Method = "GET";
                     request.ContentType = "application/x-www-form-urlencoded";
-                    HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                    response = (HttpWebResponse)request.GetResponse();
                     Encoding encode = System.Text.Encoding.GetEncoding("utf-8");
-                    StreamReader readStream = new StreamReader(response.GetResponseStream(), encode);
+                    readStream = new StreamReader(response.GetResponseStream(), encode);
                     string dccResults = string.Empty;
                     dccResults = readStream.ReadToEnd();
                     JavaScriptSerializer objTest = new JavaScriptSerializer();
@@ -60,6 +62,17 @@ namespace MercadoLibre.Classes
                         ErrorLog.WriteDataExtractionErrorLog("GetProductDetailsByCategoryCode > Category = " + category_code, ex.Message.ToString(), "Category");
                     }
 
+                }
+                finally
+                {
+                    if (readStream != null)
+                    {
+                        readStream.Close();
+                    }
+                    if (response != null)
+                    {
+                        response.Close();
+                    }
                 }
 
             }

@@ -16,14 +16,16 @@ namespace MercadoLibre.Classes
             string Item_ID = _Item_ID;
             do
             {
+                HttpWebResponse response = null;
+                StreamReader readStream = null;
                 try
                 {
                     HttpWebRequest request = WebRequest.Create(Common.ApiUrl + "/items/" + Item_ID) as HttpWebRequest;
                     request.Method = "GET";
                     request.ContentType = "application/x-www-form-urlencoded";
-                    HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                    response = (HttpWebResponse)request.GetResponse();
                     Encoding encode = System.Text.Encoding.GetEncoding("utf-8");
-                    StreamReader readStream = new StreamReader(response.GetResponseStream(), encode);
+                    readStream = new StreamReader(response.GetResponseStream(), encode);
                     string dccResults = string.Empty;
                     dccResults = readStream.ReadToEnd();
                     JavaScriptSerializer objTest = new JavaScriptSerializer();
@@ -51,6 +53,17 @@ namespace MercadoLibre.Classes
                         ErrorLog.WriteDataExtractionErrorLog("GetItemDetailsByItemID > ItemCode = " + _Item_ID, ex.Message.ToString(), "Item");
                     }
 
+                }
+                finally
+                {
+                    if (readStream != null)
+                    {
+                        readStream.Close();
+                    }
+                    if (response != null)
+                    {
+                        response.Close();
+                    }
                 }
             } while (count != 0 && count < MaxRequestCount);
             return item;

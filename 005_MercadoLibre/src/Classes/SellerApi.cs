@@ -18,14 +18,16 @@ namespace MercadoLibre.Classes
             string seller_id = _SellerID;
             do
             {
+                HttpWebResponse response = null;
+                StreamReader readStream = null;
                 try
                 {
                     HttpWebRequest request = WebRequest.Create(Common.ApiUrl + "/users/" + seller_id) as HttpWebRequest;
                     request.Method = "GET";
                     request.ContentType = "application/x-www-form-urlencoded";
-                    HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                    response = (HttpWebResponse)request.GetResponse();
                     Encoding encode = System.Text.Encoding.GetEncoding("utf-8");
-                    StreamReader readStream = new StreamReader(response.GetResponseStream(), encode);
+                    readStream = new StreamReader(response.GetResponseStream(), encode);
                     string dccResults = string.Empty;
                     dccResults = readStream.ReadToEnd();
                     JavaScriptSerializer objTest = new JavaScriptSerializer();
@@ -48,6 +50,17 @@ namespace MercadoLibre.Classes
                     {
                         AddException("GetSellerDetailsBySellerID > Seller = " + seller_id + " count =" + count.ToString(), ex, "Seller");
                         ErrorLog.WriteDataExtractionErrorLog("GetSellerDetailsBySellerID > Seller = " + seller_id, ex.Message.ToString(), "Seller");
+                    }
+                }
+                finally
+                {
+                    if (readStream != null)
+                    {
+                        readStream.Close();
+                    }
+                    if (response != null)
+                    {
+                        response.Close();
                     }
                 }
 
