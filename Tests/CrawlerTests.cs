@@ -160,6 +160,30 @@ public class CrawlerTests : IClassFixture<StandIn>
         Assert.Contains("Seller = 599", File.ReadAllText(Path.Combine(LogFolder, "ErrorLog", "SellerDataExtractionErrorLog.txt")));
     }
 
+    // Two codes a page: the queue runs dry while more codes still wait.
+    [Fact]
+    public void ItemAndSellerRunsFetchTheNextPageWhenTheQueueRunsDry()
+    {
+        asmx.GetProductCodes("0", "1000000");
+        asmx.GetSellerCodes("0", "1000000");
+        asmx.AddProductDetails(json.Serialize(new[] { "MLM1055:MLM1001:501", "MLM1055:MLM1003:502", "MLM1055:MLM1005:599", "MLM1648:MLM2002:503" }.Select(s => s.Split(':'))
+            .Select(s => new PGI { CID = s[0], PC = s[1], SID = s[2], PN = "From the search", P = "1", SQ = "1", BM = "", PL = "", SN = "", CN = "" })));
+        Flag("SysGetItemLimitFromOurDatabese", "2");
+        Flag("SysGetSellerLimitFromOurDatabese", "2");
+        try
+        {
+            RunConsole("Item");
+            RunConsole("Seller");
+        }
+        finally
+        {
+            Flag("SysGetItemLimitFromOurDatabese", "1000");
+            Flag("SysGetSellerLimitFromOurDatabese", "1000");
+        }
+        Assert.Equal(new object[] { "Teléfono A1 64 GB", "Teléfono B2", "Teléfono C3", "Teclado inalámbrico" }, Sql("SELECT ProductName FROM Product WHERE FIND_IN_SET(ProductCode, @p0) ORDER BY ProductCode", string.Join(",", Codes)).Select(r => r[0]).ToArray());
+        Assert.Equal(new object[] { "TIENDA_UNO", "ELECTRO_DOS", "ACCESORIOS_TRES" }, Sql("SELECT NickName FROM Seller WHERE FIND_IN_SET(ID, '501,502,503') ORDER BY ID").Select(r => r[0]).ToArray());
+    }
+
     [Fact]
     public void ImportCategoryAsksTheConfiguredApiForThePermalink()
     {
@@ -212,6 +236,34 @@ public class CrawlerTests : IClassFixture<StandIn>
         finally
         {
             Admin_Pages_ThreadSetting.UpdateSchedule("Daily", "", "", "00:00", false);
+            StopService(service);
+        }
+    }
+
+    // A category status left Running (a service ended mid-run) holds a due cycle back; once it
+    // reads Stopped again, the cycle runs. The service's first pass comes about 31 s after its start.
+    [Fact]
+    public void ServiceRunsADueScheduledCycleOnceTheCategoryStatusReadsStoppedAgain()
+    {
+        Assert.Equal("1", Admin_Pages_ThreadSetting.UpdateSchedule("Daily", "", "", DateTime.Now.ToString("HH:mm"), true));
+        DateTime next = Convert.ToDateTime(FlagRow("SysScheduleLastSyncCompletedDatetime").Value);
+        string due = next.AddDays(-1).ToString();
+        Flag("SysScheduleLastSyncCompletedDatetime", due);
+        Flag("SysCategoryScheduleRoutineCurrentStatus", "Running");
+        Process service = StartService();
+        try
+        {
+            Thread.Sleep(45000);
+            DateTime stopped = DateTime.Now.AddSeconds(-1);
+            Flag("SysCategoryScheduleRoutineCurrentStatus", "Stopped");
+            StandIn.Until(() => FlagRow("SysScheduleRoutineCurrentStatus").Value == "Stopped" && FlagRow("SysScheduleLastSyncCompletedDatetime").Value != due, 240);
+            Assert.Equal(next, Convert.ToDateTime(FlagRow("SysScheduleLastSyncCompletedDatetime").Value));
+            Assert.True(Convert.ToDateTime(FlagRow("SysScheduleLastSyncDatetime").Value) >= stopped, "the due cycle never started");
+        }
+        finally
+        {
+            Admin_Pages_ThreadSetting.UpdateSchedule("Daily", "", "", "00:00", false);
+            Flag("SysCategoryScheduleRoutineCurrentStatus", "Stopped");
             StopService(service);
         }
     }

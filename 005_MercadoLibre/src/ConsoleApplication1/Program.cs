@@ -290,7 +290,7 @@ namespace ConsoleApplication1
                     Thread.Sleep(200);
 
                     JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    UniqueProductUrls = serializer.Serialize(((List<ThreadJSON>)(obj)).Select(x => x).ToArray());
+                    UniqueProductUrls = serializer.Serialize(((List<ThreadJSON>)(obj)).ToArray());
                     serializer = null;
 
                     return UniqueProductUrls;
@@ -667,7 +667,7 @@ namespace ConsoleApplication1
                     JSON_ITEM ObjJSON_ITEM = ObjCategoryApi.GetProductDetailsByCategoryCode(CategoryCode, Limit, offset, MaxRequestCount);
                     ObjCategoryApi = null;
 
-                    ErrorLog.WriteToTextFile("ThreadName : " + ThreadName + " Category Code : " + CategoryCode + " Limit : " + Limit + " Offset : " + offset + " Xtimes : " + Index + " of " + (Xtimes != null ? Xtimes.ToString() : "") + " Total : " + ObjJSON_ITEM.paging.total, "Category", ThreadName);
+                    ErrorLog.WriteToTextFile("ThreadName : " + ThreadName + " Category Code : " + CategoryCode + " Limit : " + Limit + " Offset : " + offset + " Xtimes : " + Index + " of " + (Xtimes != null ? Xtimes.ToString() : "") + " Total : " + (ObjJSON_ITEM != null ? ObjJSON_ITEM.paging.total : null), "Category", ThreadName);
                     ErrorLog.WriteToTextFile("-------------------------------------------------------------------------------", "Category", ThreadName);
 
                     int total = 0;
@@ -990,10 +990,10 @@ namespace ConsoleApplication1
                                             if (_objCategoryThreadClass != null)
                                             {
                                                 StopThread(_objCategoryThreadClass);
-                                                IsCategoryThreadRunning = false;
-                                                Environment.Exit(0);
                                             }
                                         }
+                                        IsCategoryThreadRunning = false;
+                                        Environment.Exit(0);
                                     }
                                 }
 
@@ -2243,7 +2243,7 @@ namespace ConsoleApplication1
                                 {
                                     if (ObjItemQueue.Count <= 0)
                                     {
-                                        if (IsFetchItemDetailsCompleted)
+                                        if (IsFetchItemDetailsCompleted || !IsFetchItemData)
                                         {
                                             IsThreadStop = false;
                                             if (objItemThreadClassList.Where(x => x.Thread != null).ToList().Count <= 0)
@@ -2892,6 +2892,7 @@ namespace ConsoleApplication1
             catch (Exception ex)
             {
                 IsFillItemQueue = false;
+                IsFetchItemData = false;
                 AddException("GetItemList",ex,"Item");
             }
         }
@@ -3316,7 +3317,7 @@ namespace ConsoleApplication1
                                 {
                                     if (ObjSellerQueue.Count <= 0)
                                     {
-                                        if (IsFetchSellerDetailsCompleted)
+                                        if (IsFetchSellerDetailsCompleted || !IsFetchSellerData)
                                         {
                                             IsThreadStop = false;
                                             if (objSellerThreadClassList.Where(x => x.Thread != null).ToList().Count <= 0)
@@ -3942,6 +3943,7 @@ namespace ConsoleApplication1
             }
             catch (Exception ex)
             {
+                IsFetchSellerData = false;
                 AddException("GetSellerList",ex,"Seller");
             }
         }
