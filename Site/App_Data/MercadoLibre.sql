@@ -1,5 +1,5 @@
 -- The MercadoLibre database for MariaDB 10.11: tables, the stored procedures the site and the
--- .asmx call (001_DataAccessLogic/src/DataAccessLogic/DBUtility.cs binds their parameters by name),
+-- .asmx call (Site/DataAccessLogic/DBUtility.cs binds their parameters by name),
 -- and the seed. scripts/db-setup.sh loads it into an empty database `mercadolibre`.
 
 CREATE TABLE Users (
