@@ -44,12 +44,12 @@ public class StandIn : IDisposable
 }
 
 // The crawler as the service runs it: ConsoleApplication1.exe and MercadoLibreService.exe from
-// 005_MercadoLibre/bin with their configs, against the stand-in, the site's MercadoLibre.asmx
+// MercadoLibre/bin with their configs, against the stand-in, the site's MercadoLibre.asmx
 // (127.0.0.1:8085) and the database. The routines are started and stopped as the ThreadSetting
 // page does. The codes and sellers of stubs/data.json belong to these tests.
 public class CrawlerTests : IClassFixture<StandIn>
 {
-    private static readonly string Bin = Path.Combine(StandIn.Root, "005_MercadoLibre", "bin");
+    private static readonly string Bin = Path.Combine(StandIn.Root, "MercadoLibre", "bin");
     private static readonly string[] Codes = { "MLM1001", "MLM1002", "MLM1003", "MLM1004", "MLM1005", "MLM2001", "MLM2002" };
     private readonly BusinessClass bc = new BusinessClass();
     private readonly MercadoLibre asmx = new MercadoLibre();
