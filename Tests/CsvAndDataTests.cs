@@ -111,14 +111,28 @@ public class CsvAndDataTests : IDisposable
         public void CompleteInit() { OnInitComplete(EventArgs.Empty); }
     }
 
+    // In an AppDomain of its own: a Page turns System.Web's configuration on for its domain,
+    // which hides the connection string from the tests that run after it.
     [Fact]
     public void BasePageRaisesInitComplete()
     {
+        AppDomain domain = AppDomain.CreateDomain("page", null, AppDomain.CurrentDomain.SetupInformation);
+        try
+        {
+            domain.DoCallBack(RaiseInitComplete);
+            Assert.Equal(true, domain.GetData("raised"));
+        }
+        finally
+        {
+            AppDomain.Unload(domain);
+        }
+    }
+
+    private static void RaiseInitComplete()
+    {
         InitPage page = new InitPage();
-        bool raised = false;
-        page.InitComplete += (sender, e) => raised = true;
+        page.InitComplete += (sender, e) => AppDomain.CurrentDomain.SetData("raised", true);
         page.CompleteInit();
-        Assert.True(raised);
     }
 
     [Fact]
