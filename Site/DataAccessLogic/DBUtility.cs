@@ -90,14 +90,14 @@ namespace DataAccessLogic
             UtilParams objParams;
             MySqlConnection objConn = null;
             MySqlParameter objMySqlParam = null;
-            MySqlCommand objOracleCmd = null;
+            MySqlCommand objMySqlCmd = null;
             MySqlDataAdapter objDataAdapter = null;
 
             try
             {
                 objConn = GetConnection();
-                objOracleCmd = new MySqlCommand(psStoreProcName, objConn);
-                objOracleCmd.CommandType = System.Data.CommandType.StoredProcedure;
+                objMySqlCmd = new MySqlCommand(psStoreProcName, objConn);
+                objMySqlCmd.CommandType = System.Data.CommandType.StoredProcedure;
                 IDictionaryEnumerator objEnum = _htParamCollection.GetEnumerator();
                 while (objEnum.MoveNext())
                 {
@@ -109,9 +109,9 @@ namespace DataAccessLogic
                     if (objParams.Direction == System.Data.ParameterDirection.Output)
                         objMySqlParam.Size = objParams.ParamSize;
                     objMySqlParam.Value = objParams.ParamValue;
-                    objOracleCmd.Parameters.Add(objMySqlParam);
+                    objMySqlCmd.Parameters.Add(objMySqlParam);
                 }
-                objDataAdapter = new MySqlDataAdapter(objOracleCmd);
+                objDataAdapter = new MySqlDataAdapter(objMySqlCmd);
                 objDataAdapter.Fill(objDataSet);
                 return objDataSet;
             }
@@ -121,7 +121,7 @@ namespace DataAccessLogic
             }
             finally
             {
-                objOracleCmd?.Dispose();
+                objMySqlCmd?.Dispose();
                 objDataAdapter?.Dispose();
                 if (objConn != null && objConn.State == System.Data.ConnectionState.Open)
                 {
@@ -141,12 +141,12 @@ namespace DataAccessLogic
             UtilParams objParams;
             MySqlConnection objConn = null;
             MySqlParameter objMySqlParam = null;
-            MySqlCommand objOracleCmd = null;
+            MySqlCommand objMySqlCmd = null;
             try
             {
                 objConn = GetConnection();
-                objOracleCmd = new MySqlCommand(psStoreProcName, objConn);
-                objOracleCmd.CommandType = System.Data.CommandType.StoredProcedure;
+                objMySqlCmd = new MySqlCommand(psStoreProcName, objConn);
+                objMySqlCmd.CommandType = System.Data.CommandType.StoredProcedure;
                 IDictionaryEnumerator objEnum = _htParamCollection.GetEnumerator();
                 while (objEnum.MoveNext())
                 {
@@ -157,9 +157,9 @@ namespace DataAccessLogic
                     objMySqlParam.Direction = objParams.Direction;
                     objMySqlParam.Size = objParams.ParamSize;
                     objMySqlParam.Value = objParams.ParamValue;
-                    objOracleCmd.Parameters.Add(objMySqlParam);
+                    objMySqlCmd.Parameters.Add(objMySqlParam);
                 }
-                objOracleCmd.ExecuteNonQuery();
+                objMySqlCmd.ExecuteNonQuery();
 
                 objEnum = _htParamCollection.GetEnumerator();
                 while (objEnum.MoveNext())
@@ -167,7 +167,7 @@ namespace DataAccessLogic
                     objParams = (UtilParams)objEnum.Value;
                     if (objParams.Direction == System.Data.ParameterDirection.Output)
                     {
-                        psOutputParamValue = objOracleCmd.Parameters[objEnum.Key.ToString()].Value.ToString();
+                        psOutputParamValue = objMySqlCmd.Parameters[objEnum.Key.ToString()].Value.ToString();
                         _htParamOutPut[objEnum.Key.ToString()] = psOutputParamValue;
                     }
                 }
@@ -186,7 +186,7 @@ namespace DataAccessLogic
             }
             finally
             {
-                objOracleCmd?.Dispose();
+                objMySqlCmd?.Dispose();
                 if (objConn != null && objConn.State == System.Data.ConnectionState.Open)
                 {
                     objConn.Close();
