@@ -16,7 +16,7 @@ namespace DataAccessLogic
         private MySqlDbType oParamType;
         private ParameterDirection oDirection;
         private Int32 iParamSize;
-        private object sParamValue;
+        private object oParamValue;
 
         /// <summary>
         /// Parameter Name property
@@ -59,8 +59,8 @@ namespace DataAccessLogic
         /// </summary>
         public object ParamValue
         {
-            get { return sParamValue; }
-            set { sParamValue = value; }
+            get { return oParamValue; }
+            set { oParamValue = value; }
         }
 
     }
