@@ -35,8 +35,8 @@ namespace DataAccessLogic
         /// <param name="puType">Parameter DataType</param>
         /// <param name="puDirection">Parameter Direction</param>
         /// <param name="piSize">Parameter Size</param>
-        /// <param name="psValue">Parameter Value</param>
-        public void AddParameters(string psParamName, DBUtilDBType puType, DBUtilDirection puDirection, int piSize, object psValue)
+        /// <param name="poValue">Parameter Value</param>
+        public void AddParameters(string psParamName, DBUtilDBType puType, DBUtilDirection puDirection, int piSize, object poValue)
         {
             try
             {
@@ -47,7 +47,7 @@ namespace DataAccessLogic
                 if (puDirection == DBUtilDirection.Out)
                     _htParamOutPut.Add(psParamName, "");
                 objParams.ParamSize = piSize;
-                objParams.ParamValue = psValue;
+                objParams.ParamValue = poValue;
                 _htParamCollection.Add(psParamName, objParams);
             }
             catch
@@ -137,7 +137,7 @@ namespace DataAccessLogic
         /// <returns> true or false </returns>
         public bool Execute_StoreProc(string psStoreProcName)
         {
-            string psOutputParamValue;
+            string sOutputParamValue;
             UtilParams objParams;
             MySqlConnection objConn = null;
             MySqlParameter objMySqlParam = null;
@@ -167,8 +167,8 @@ namespace DataAccessLogic
                     objParams = (UtilParams)objEnum.Value;
                     if (objParams.Direction == System.Data.ParameterDirection.Output)
                     {
-                        psOutputParamValue = objMySqlCmd.Parameters[objEnum.Key.ToString()].Value.ToString();
-                        _htParamOutPut[objEnum.Key.ToString()] = psOutputParamValue;
+                        sOutputParamValue = objMySqlCmd.Parameters[objEnum.Key.ToString()].Value.ToString();
+                        _htParamOutPut[objEnum.Key.ToString()] = sOutputParamValue;
                     }
                 }
                 if (objConn != null)
