@@ -73,9 +73,9 @@ namespace DataAccessLogic
                 }
                 return objcon;
             }
-            catch (MySql.Data.MySqlClient.MySqlException MySqlException)
+            catch (MySql.Data.MySqlClient.MySqlException ex)
             {
-                throw MySqlException;
+                throw ex;
             }
         }
 
