@@ -58,16 +58,16 @@ public class MercadoLibre : System.Web.Services.WebService
             StartIndex = Convert.ToInt32(_StartIndex.Trim());
             EndIndex = Convert.ToInt32(_EndIndex.Trim());
 
-            DataSet dsCategory;
+            DataSet dsProductCode;
 
             DBUtility dbUtility = new DBUtility();
             dbUtility.AddParameters("StartIndex", DBUtilDBType.Varchar, DBUtilDirection.In, StartIndex.ToString().Trim().Length, StartIndex);
             dbUtility.AddParameters("EndIndex", DBUtilDBType.Varchar, DBUtilDirection.In, EndIndex.ToString().Trim().Length, EndIndex);
-            dsCategory = dbUtility.Execute_StoreProc_DataSet("GetProductCodes");
+            dsProductCode = dbUtility.Execute_StoreProc_DataSet("GetProductCodes");
 
-            if (dsCategory != null && dsCategory.Tables.Count > 0)
+            if (dsProductCode != null && dsProductCode.Tables.Count > 0)
             {
-                result = GetJson(dsCategory.Tables[0]);
+                result = GetJson(dsProductCode.Tables[0]);
             }
         }
         catch (Exception)
@@ -89,16 +89,16 @@ public class MercadoLibre : System.Web.Services.WebService
             StartIndex = Convert.ToInt32(_StartIndex.Trim());
             EndIndex = Convert.ToInt32(_EndIndex.Trim());
 
-            DataSet dsCategory;
+            DataSet dsSellerCode;
 
             DBUtility dbUtility = new DBUtility();
             dbUtility.AddParameters("StartIndex", DBUtilDBType.Varchar, DBUtilDirection.In, StartIndex.ToString().Trim().Length, StartIndex);
             dbUtility.AddParameters("EndIndex", DBUtilDBType.Varchar, DBUtilDirection.In, EndIndex.ToString().Trim().Length, EndIndex);
-            dsCategory = dbUtility.Execute_StoreProc_DataSet("GetSellerCodes");
+            dsSellerCode = dbUtility.Execute_StoreProc_DataSet("GetSellerCodes");
 
-            if (dsCategory != null && dsCategory.Tables.Count > 0)
+            if (dsSellerCode != null && dsSellerCode.Tables.Count > 0)
             {
-                result = GetJson(dsCategory.Tables[0]);
+                result = GetJson(dsSellerCode.Tables[0]);
             }
         }
         catch (Exception)
