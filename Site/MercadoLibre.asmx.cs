@@ -274,11 +274,11 @@ public class MercadoLibre : System.Web.Services.WebService
                 List<Seller> _Seller = null;
 
                 var serializer = new JavaScriptSerializer();
-                Seller deserializedProduct = serializer.Deserialize<Seller>(XmlData);
-                if (deserializedProduct != null)
+                Seller deserializedSeller = serializer.Deserialize<Seller>(XmlData);
+                if (deserializedSeller != null)
                 {
                     _Seller = new List<Seller>();
-                    _Seller.Add(deserializedProduct);
+                    _Seller.Add(deserializedSeller);
                 }
                 XmlSerializer serializerXML = new XmlSerializer(typeof(List<Seller>), new XmlRootAttribute("SellerDetail"));
 
