@@ -44,11 +44,11 @@ namespace BusinessLogic
                     }
                     while (!sr.EndOfStream)
                     {
-                        string[] rows = new TextFieldParser(new StringReader(sr.ReadLine())) { Delimiters = new[] { "," }, TrimWhiteSpace = false }.ReadFields() ?? new[] { "" };
+                        string[] fields = new TextFieldParser(new StringReader(sr.ReadLine())) { Delimiters = new[] { "," }, TrimWhiteSpace = false }.ReadFields() ?? new[] { "" };
                         DataRow dr = dt.NewRow();
                         for (int i = 0; i < headers.Length; i++)
                         {
-                            dr[i] = rows[i];
+                            dr[i] = fields[i];
                         }
                         dt.Rows.Add(dr);
                     }
