@@ -380,8 +380,7 @@ namespace BusinessLogic
             try
             {
                 DBUtility objDBUtility = new DBUtility();
-                DataSet dsData = null;
-                dsData = objDBUtility.Execute_StoreProc_DataSet("GetSystemFlags");
+                DataSet dsData = objDBUtility.Execute_StoreProc_DataSet("GetSystemFlags");
                 if (dsData != null && dsData.Tables.Count > 0)
                 {
                     DataTable dtCategory = dsData.Tables[0];
