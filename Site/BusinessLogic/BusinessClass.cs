@@ -383,8 +383,7 @@ namespace BusinessLogic
                 DataSet dsData = objDBUtility.Execute_StoreProc_DataSet("GetSystemFlags");
                 if (dsData != null && dsData.Tables.Count > 0)
                 {
-                    DataTable dtCategory = dsData.Tables[0];
-                    lstSysFlag = Helper.DataTableToList<SystemFlag>(dtCategory);
+                    lstSysFlag = Helper.DataTableToList<SystemFlag>(dsData.Tables[0]);
                 }
             }
             catch (Exception)
