@@ -76,7 +76,7 @@ public class CsvToXml
                         {
                             if (DistinctParentCategory.Count > 0)
                             {
-                                var ParentCategory = DistinctParentCategory.Where(x => x.ToString().Trim().ToLower() == ParentCategoryCode.ToString().Trim().ToLower()).FirstOrDefault();
+                                var ParentCategory = DistinctParentCategory.Where(x => x.Trim().ToLower() == ParentCategoryCode.Trim().ToLower()).FirstOrDefault();
                                 if (string.IsNullOrEmpty(ParentCategory))
                                 {
                                     DistinctParentCategory.Add(ParentCategoryCode);

@@ -359,7 +359,7 @@ public class MercadoLibre : System.Web.Services.WebService
         {
 
             DBUtility dbUtility = new DBUtility();
-            dbUtility.AddParameters("_ProductCode", DBUtilDBType.Varchar, DBUtilDirection.In, ProductCode.ToString().Length, ProductCode);
+            dbUtility.AddParameters("_ProductCode", DBUtilDBType.Varchar, DBUtilDirection.In, ProductCode.Length, ProductCode);
             dbUtility.AddParameters("Result", DBUtilDBType.Boolean, DBUtilDirection.Out, result.ToString().Length, result);
             dbUtility.Execute_StoreProc("CheckProductExistsByProductCode");
             string _result = dbUtility.getOutputParameterValue("Result");
@@ -389,7 +389,7 @@ public class MercadoLibre : System.Web.Services.WebService
         try
         {
             DBUtility dbUtility = new DBUtility();
-            dbUtility.AddParameters("_CategoryCode", DBUtilDBType.Varchar, DBUtilDirection.In, CategoryCode.ToString().Length, CategoryCode);
+            dbUtility.AddParameters("_CategoryCode", DBUtilDBType.Varchar, DBUtilDirection.In, CategoryCode.Length, CategoryCode);
             dbUtility.AddParameters("Result", DBUtilDBType.Boolean, DBUtilDirection.Out, result.ToString().Length, result);
             dbUtility.Execute_StoreProc("CheckCategoryExistsByCategoryCode");
             string _result = dbUtility.getOutputParameterValue("Result");

@@ -227,10 +227,10 @@ namespace BusinessLogic
                 objDBUtility.AddParameters("WeekList", DBUtilDBType.Text, DBUtilDirection.In, WeekList.Length, WeekList);
                 objDBUtility.AddParameters("CategoryDepth", DBUtilDBType.Text, DBUtilDirection.In, CategoryDepth.Length, CategoryDepth);
                 objDBUtility.AddParameters("WhereClause", DBUtilDBType.Text, DBUtilDirection.In, WhereClause.Length, WhereClause);
-                objDBUtility.AddParameters("StartIndex", DBUtilDBType.Text, DBUtilDirection.In, StartIndex.ToString().Length, StartIndex);
-                objDBUtility.AddParameters("EndIndex", DBUtilDBType.Text, DBUtilDirection.In, EndIndex.ToString().Length, EndIndex);
-                objDBUtility.AddParameters("SortColumn", DBUtilDBType.Text, DBUtilDirection.In, String.IsNullOrEmpty(SortColumn) ? 0 : SortColumn.ToString().Length, SortColumn);
-                objDBUtility.AddParameters("SortDirection", DBUtilDBType.Text, DBUtilDirection.In, String.IsNullOrEmpty(SortDirection) ? 0 : SortDirection.ToString().Length, SortDirection);
+                objDBUtility.AddParameters("StartIndex", DBUtilDBType.Text, DBUtilDirection.In, StartIndex.Length, StartIndex);
+                objDBUtility.AddParameters("EndIndex", DBUtilDBType.Text, DBUtilDirection.In, EndIndex.Length, EndIndex);
+                objDBUtility.AddParameters("SortColumn", DBUtilDBType.Text, DBUtilDirection.In, String.IsNullOrEmpty(SortColumn) ? 0 : SortColumn.Length, SortColumn);
+                objDBUtility.AddParameters("SortDirection", DBUtilDBType.Text, DBUtilDirection.In, String.IsNullOrEmpty(SortDirection) ? 0 : SortDirection.Length, SortDirection);
 
                 dsResult = objDBUtility.Execute_StoreProc_DataSet("GET_WEEKLY_REPORT");
             }
@@ -344,7 +344,7 @@ namespace BusinessLogic
             {
                 StreamWriter sw = new StreamWriter(path, true);
 
-                sw.WriteLine("Method Name : " + MethodName + " Message : " + (Ex != null ? Ex.Message.ToString().Trim() : "") + " InnerException : " + (Ex != null ? Ex.InnerException != null ? Ex.InnerException.ToString().Trim() : "" : "") + " Datetime : " + System.DateTime.Now.ToLocalTime() + " str : " + str);
+                sw.WriteLine("Method Name : " + MethodName + " Message : " + (Ex != null ? Ex.Message.Trim() : "") + " InnerException : " + (Ex != null ? Ex.InnerException != null ? Ex.InnerException.ToString().Trim() : "" : "") + " Datetime : " + System.DateTime.Now.ToLocalTime() + " str : " + str);
                 sw.Flush();
                 sw.Close();
             }
@@ -400,11 +400,11 @@ namespace BusinessLogic
             {
                 objDBUtility = new DBUtility();
                 objDBUtility.AddParameters("_ID", DBUtilDBType.Integer, DBUtilDirection.In, ID.ToString().Trim().Length, ID);
-                objDBUtility.AddParameters("_SystemFlagName", DBUtilDBType.Varchar, DBUtilDirection.In, SystemFlagName.ToString().Trim().Length, SystemFlagName.Trim());
-                objDBUtility.AddParameters("_Title", DBUtilDBType.Varchar, DBUtilDirection.In, Title.ToString().Trim().Length, Title.Trim());
+                objDBUtility.AddParameters("_SystemFlagName", DBUtilDBType.Varchar, DBUtilDirection.In, SystemFlagName.Trim().Length, SystemFlagName.Trim());
+                objDBUtility.AddParameters("_Title", DBUtilDBType.Varchar, DBUtilDirection.In, Title.Trim().Length, Title.Trim());
                 objDBUtility.AddParameters("_FlagGroupID", DBUtilDBType.Integer, DBUtilDirection.In, FlagGroupID.ToString().Length, FlagGroupID);
-                objDBUtility.AddParameters("_Value", DBUtilDBType.Varchar, DBUtilDirection.In, Value.ToString().Trim().Length, Value.Trim());
-                objDBUtility.AddParameters("_DefaultValue", DBUtilDBType.Varchar, DBUtilDirection.In, DefaultValue.ToString().Trim().Length, DefaultValue.Trim());
+                objDBUtility.AddParameters("_Value", DBUtilDBType.Varchar, DBUtilDirection.In, Value.Trim().Length, Value.Trim());
+                objDBUtility.AddParameters("_DefaultValue", DBUtilDBType.Varchar, DBUtilDirection.In, DefaultValue.Trim().Length, DefaultValue.Trim());
                 objDBUtility.AddParameters("_DisplayOrder", DBUtilDBType.Integer, DBUtilDirection.In, DisplayOrder.ToString().Length, DisplayOrder);
                 objDBUtility.AddParameters("_IsActive", DBUtilDBType.Boolean, DBUtilDirection.In, IsActive.ToString().Length, IsActive);
                 objDBUtility.AddParameters("_IsDelete", DBUtilDBType.Boolean, DBUtilDirection.In, IsDelete.ToString().Length, IsDelete);
