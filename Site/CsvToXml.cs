@@ -50,22 +50,22 @@ public class CsvToXml
     private List<string> LoadCsv(string sourcePath, ref List<string> DistinctParentCategory)
     {
         List<string> tempResult = new List<string>();
-        using (var fileStream = new TextFieldParser(sourcePath, System.Text.Encoding.GetEncoding("iso-8859-1")))
+        using (var csvParser = new TextFieldParser(sourcePath, System.Text.Encoding.GetEncoding("iso-8859-1")))
         {
-            fileStream.SetDelimiters(",");
-            fileStream.HasFieldsEnclosedInQuotes = true;
-            fileStream.TrimWhiteSpace = false;
+            csvParser.SetDelimiters(",");
+            csvParser.HasFieldsEnclosedInQuotes = true;
+            csvParser.TrimWhiteSpace = false;
 
             //This doesn't strip newlines within the fields (will make it's way into the generated XML).
-            var fields = fileStream.ReadFields();
+            var fields = csvParser.ReadFields();
             if (fields != null && fields.Length > 0)
             {
                 tempResult.Add(string.Join(",", fields));
             }
 
-            while (!fileStream.EndOfData)
+            while (!csvParser.EndOfData)
             {
-                var line = fileStream.ReadLine();
+                var line = csvParser.ReadLine();
                 if (!string.IsNullOrEmpty(line))
                 {
                     string ParentCategoryCode = line.Split(',')[0];
