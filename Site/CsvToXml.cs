@@ -13,15 +13,12 @@ public class CsvToXml
 {
     public List<string> ConvertCsvToXml(string sourcePath, ref List<string> DistinctParentCategory)
     {
-        var exists = File.Exists(sourcePath);
-        if (!exists)
+        if (!File.Exists(sourcePath))
         {
             return null;
         }
 
-        var cleanedCsv = LoadCsv(sourcePath, ref DistinctParentCategory);
-        
-        return cleanedCsv;
+        return LoadCsv(sourcePath, ref DistinctParentCategory);
     }
 
     public MemoryStream GetXml(List<string> formatedLines)
