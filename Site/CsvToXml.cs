@@ -21,16 +21,16 @@ public class CsvToXml
         return LoadCsv(sourcePath, ref DistinctParentCategory);
     }
 
-    public MemoryStream GetXml(List<string> formatedLines)
+    public MemoryStream GetXml(List<string> formattedLines)
     {
         try
         {
             var result = new MemoryStream();
 
-            var headers = formatedLines[0].Split(',').Select(x => x.Trim('\"').Replace(" ", string.Empty)).ToArray();
+            var headers = formattedLines[0].Split(',').Select(x => x.Trim('\"').Replace(" ", string.Empty)).ToArray();
 
             var xml = new XElement("VendorParts",
-                from line in formatedLines.Where((line, index) => index > 0)
+                from line in formattedLines.Where((line, index) => index > 0)
                 select new XElement("Part",
                     (new TextFieldParser(new StringReader(line)) { Delimiters = new[] { "," }, TrimWhiteSpace = false }.ReadFields() ?? new[] { line }).Select((field, index) => new XElement(headers[index], field)))
             );
