@@ -465,8 +465,7 @@ namespace BusinessLogic
 
         public DateTime ParseMyFormatDateTime(String Date, string format)
         {
-            System.Globalization.CultureInfo cult = System.Globalization.CultureInfo.CurrentCulture;
-            return DateTime.ParseExact(Date, format, cult);
+            return DateTime.ParseExact(Date, format, System.Globalization.CultureInfo.CurrentCulture);
         }
 
         #endregion
