@@ -53,10 +53,8 @@ public class MercadoLibre : System.Web.Services.WebService
         string result = "";
         try
         {
-            int? StartIndex = null;
-            int? EndIndex = null;
-            StartIndex = Convert.ToInt32(_StartIndex.Trim());
-            EndIndex = Convert.ToInt32(_EndIndex.Trim());
+            int? StartIndex = Convert.ToInt32(_StartIndex.Trim());
+            int? EndIndex = Convert.ToInt32(_EndIndex.Trim());
 
             DataSet dsProductCode;
 
@@ -84,10 +82,8 @@ public class MercadoLibre : System.Web.Services.WebService
         string result = "";
         try
         {
-            int? StartIndex = null;
-            int? EndIndex = null;
-            StartIndex = Convert.ToInt32(_StartIndex.Trim());
-            EndIndex = Convert.ToInt32(_EndIndex.Trim());
+            int? StartIndex = Convert.ToInt32(_StartIndex.Trim());
+            int? EndIndex = Convert.ToInt32(_EndIndex.Trim());
 
             DataSet dsSellerCode;
 
