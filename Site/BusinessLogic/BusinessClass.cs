@@ -421,8 +421,7 @@ namespace BusinessLogic
         {
             try
             {
-                JavaScriptSerializer js = new JavaScriptSerializer();
-                return js.Serialize(obj);
+                return new JavaScriptSerializer().Serialize(obj);
             }
             catch (Exception)
             {
