@@ -13,27 +13,24 @@ public class CsvToXml
 {
     public List<string> ConvertCsvToXml(string sourcePath, ref List<string> DistinctParentCategory)
     {
-        var exists = File.Exists(sourcePath);
-        if (!exists)
+        if (!File.Exists(sourcePath))
         {
             return null;
         }
 
-        var cleanedCsv = LoadCsv(sourcePath, ref DistinctParentCategory);
-        
-        return cleanedCsv;
+        return LoadCsv(sourcePath, ref DistinctParentCategory);
     }
 
-    public MemoryStream GetXml(List<string> formatedLines)
+    public MemoryStream GetXml(List<string> formattedLines)
     {
         try
         {
             var result = new MemoryStream();
 
-            var headers = formatedLines[0].Split(',').Select(x => x.Trim('\"').Replace(" ", string.Empty)).ToArray();
+            var headers = formattedLines[0].Split(',').Select(x => x.Trim('\"').Replace(" ", string.Empty)).ToArray();
 
             var xml = new XElement("VendorParts",
-                from line in formatedLines.Where((line, index) => index > 0)
+                from line in formattedLines.Where((line, index) => index > 0)
                 select new XElement("Part",
                     (new TextFieldParser(new StringReader(line)) { Delimiters = new[] { "," }, TrimWhiteSpace = false }.ReadFields() ?? new[] { line }).Select((field, index) => new XElement(headers[index], field)))
             );
@@ -50,22 +47,22 @@ public class CsvToXml
     private List<string> LoadCsv(string sourcePath, ref List<string> DistinctParentCategory)
     {
         List<string> tempResult = new List<string>();
-        using (var fileStream = new TextFieldParser(sourcePath, System.Text.Encoding.GetEncoding("iso-8859-1")))
+        using (var csvParser = new TextFieldParser(sourcePath, System.Text.Encoding.GetEncoding("iso-8859-1")))
         {
-            fileStream.SetDelimiters(",");
-            fileStream.HasFieldsEnclosedInQuotes = true;
-            fileStream.TrimWhiteSpace = false;
+            csvParser.SetDelimiters(",");
+            csvParser.HasFieldsEnclosedInQuotes = true;
+            csvParser.TrimWhiteSpace = false;
 
             //This doesn't strip newlines within the fields (will make it's way into the generated XML).
-            var fields = fileStream.ReadFields();
+            var fields = csvParser.ReadFields();
             if (fields != null && fields.Length > 0)
             {
                 tempResult.Add(string.Join(",", fields));
             }
 
-            while (!fileStream.EndOfData)
+            while (!csvParser.EndOfData)
             {
-                var line = fileStream.ReadLine();
+                var line = csvParser.ReadLine();
                 if (!string.IsNullOrEmpty(line))
                 {
                     string ParentCategoryCode = line.Split(',')[0];
@@ -76,7 +73,7 @@ public class CsvToXml
                         {
                             if (DistinctParentCategory.Count > 0)
                             {
-                                var ParentCategory = DistinctParentCategory.Where(x => x.ToString().Trim().ToLower() == ParentCategoryCode.ToString().Trim().ToLower()).FirstOrDefault();
+                                var ParentCategory = DistinctParentCategory.Where(x => x.Trim().ToLower() == ParentCategoryCode.Trim().ToLower()).FirstOrDefault();
                                 if (string.IsNullOrEmpty(ParentCategory))
                                 {
                                     DistinctParentCategory.Add(ParentCategoryCode);

@@ -53,21 +53,19 @@ public class MercadoLibre : System.Web.Services.WebService
         string result = "";
         try
         {
-            int? StartIndex = null;
-            int? EndIndex = null;
-            StartIndex = Convert.ToInt32(_StartIndex.Trim());
-            EndIndex = Convert.ToInt32(_EndIndex.Trim());
+            int? StartIndex = Convert.ToInt32(_StartIndex.Trim());
+            int? EndIndex = Convert.ToInt32(_EndIndex.Trim());
 
-            DataSet dsCategory;
+            DataSet dsProductCode;
 
             DBUtility dbUtility = new DBUtility();
             dbUtility.AddParameters("StartIndex", DBUtilDBType.Varchar, DBUtilDirection.In, StartIndex.ToString().Trim().Length, StartIndex);
             dbUtility.AddParameters("EndIndex", DBUtilDBType.Varchar, DBUtilDirection.In, EndIndex.ToString().Trim().Length, EndIndex);
-            dsCategory = dbUtility.Execute_StoreProc_DataSet("GetProductCodes");
+            dsProductCode = dbUtility.Execute_StoreProc_DataSet("GetProductCodes");
 
-            if (dsCategory != null && dsCategory.Tables.Count > 0)
+            if (dsProductCode != null && dsProductCode.Tables.Count > 0)
             {
-                result = GetJson(dsCategory.Tables[0]);
+                result = GetJson(dsProductCode.Tables[0]);
             }
         }
         catch (Exception)
@@ -84,21 +82,19 @@ public class MercadoLibre : System.Web.Services.WebService
         string result = "";
         try
         {
-            int? StartIndex = null;
-            int? EndIndex = null;
-            StartIndex = Convert.ToInt32(_StartIndex.Trim());
-            EndIndex = Convert.ToInt32(_EndIndex.Trim());
+            int? StartIndex = Convert.ToInt32(_StartIndex.Trim());
+            int? EndIndex = Convert.ToInt32(_EndIndex.Trim());
 
-            DataSet dsCategory;
+            DataSet dsSellerCode;
 
             DBUtility dbUtility = new DBUtility();
             dbUtility.AddParameters("StartIndex", DBUtilDBType.Varchar, DBUtilDirection.In, StartIndex.ToString().Trim().Length, StartIndex);
             dbUtility.AddParameters("EndIndex", DBUtilDBType.Varchar, DBUtilDirection.In, EndIndex.ToString().Trim().Length, EndIndex);
-            dsCategory = dbUtility.Execute_StoreProc_DataSet("GetSellerCodes");
+            dsSellerCode = dbUtility.Execute_StoreProc_DataSet("GetSellerCodes");
 
-            if (dsCategory != null && dsCategory.Tables.Count > 0)
+            if (dsSellerCode != null && dsSellerCode.Tables.Count > 0)
             {
-                result = GetJson(dsCategory.Tables[0]);
+                result = GetJson(dsSellerCode.Tables[0]);
             }
         }
         catch (Exception)
@@ -274,11 +270,11 @@ public class MercadoLibre : System.Web.Services.WebService
                 List<Seller> _Seller = null;
 
                 var serializer = new JavaScriptSerializer();
-                Seller deserializedProduct = serializer.Deserialize<Seller>(XmlData);
-                if (deserializedProduct != null)
+                Seller deserializedSeller = serializer.Deserialize<Seller>(XmlData);
+                if (deserializedSeller != null)
                 {
                     _Seller = new List<Seller>();
-                    _Seller.Add(deserializedProduct);
+                    _Seller.Add(deserializedSeller);
                 }
                 XmlSerializer serializerXML = new XmlSerializer(typeof(List<Seller>), new XmlRootAttribute("SellerDetail"));
 
@@ -359,7 +355,7 @@ public class MercadoLibre : System.Web.Services.WebService
         {
 
             DBUtility dbUtility = new DBUtility();
-            dbUtility.AddParameters("_ProductCode", DBUtilDBType.Varchar, DBUtilDirection.In, ProductCode.ToString().Length, ProductCode);
+            dbUtility.AddParameters("_ProductCode", DBUtilDBType.Varchar, DBUtilDirection.In, ProductCode.Length, ProductCode);
             dbUtility.AddParameters("Result", DBUtilDBType.Boolean, DBUtilDirection.Out, result.ToString().Length, result);
             dbUtility.Execute_StoreProc("CheckProductExistsByProductCode");
             string _result = dbUtility.getOutputParameterValue("Result");
@@ -389,7 +385,7 @@ public class MercadoLibre : System.Web.Services.WebService
         try
         {
             DBUtility dbUtility = new DBUtility();
-            dbUtility.AddParameters("_CategoryCode", DBUtilDBType.Varchar, DBUtilDirection.In, CategoryCode.ToString().Length, CategoryCode);
+            dbUtility.AddParameters("_CategoryCode", DBUtilDBType.Varchar, DBUtilDirection.In, CategoryCode.Length, CategoryCode);
             dbUtility.AddParameters("Result", DBUtilDBType.Boolean, DBUtilDirection.Out, result.ToString().Length, result);
             dbUtility.Execute_StoreProc("CheckCategoryExistsByCategoryCode");
             string _result = dbUtility.getOutputParameterValue("Result");

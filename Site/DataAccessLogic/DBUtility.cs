@@ -35,8 +35,8 @@ namespace DataAccessLogic
         /// <param name="puType">Parameter DataType</param>
         /// <param name="puDirection">Parameter Direction</param>
         /// <param name="piSize">Parameter Size</param>
-        /// <param name="psValue">Parameter Value</param>
-        public void AddParameters(string psParamName, DBUtilDBType puType, DBUtilDirection puDirection, int piSize, object psValue)
+        /// <param name="poValue">Parameter Value</param>
+        public void AddParameters(string psParamName, DBUtilDBType puType, DBUtilDirection puDirection, int piSize, object poValue)
         {
             try
             {
@@ -47,7 +47,7 @@ namespace DataAccessLogic
                 if (puDirection == DBUtilDirection.Out)
                     _htParamOutPut.Add(psParamName, "");
                 objParams.ParamSize = piSize;
-                objParams.ParamValue = psValue;
+                objParams.ParamValue = poValue;
                 _htParamCollection.Add(psParamName, objParams);
             }
             catch
@@ -73,9 +73,9 @@ namespace DataAccessLogic
                 }
                 return objcon;
             }
-            catch (MySql.Data.MySqlClient.MySqlException MySqlException)
+            catch (MySql.Data.MySqlClient.MySqlException ex)
             {
-                throw MySqlException;
+                throw ex;
             }
         }
 
@@ -90,14 +90,14 @@ namespace DataAccessLogic
             UtilParams objParams;
             MySqlConnection objConn = null;
             MySqlParameter objMySqlParam = null;
-            MySqlCommand objOracleCmd = null;
+            MySqlCommand objMySqlCmd = null;
             MySqlDataAdapter objDataAdapter = null;
 
             try
             {
                 objConn = GetConnection();
-                objOracleCmd = new MySqlCommand(psStoreProcName, objConn);
-                objOracleCmd.CommandType = System.Data.CommandType.StoredProcedure;
+                objMySqlCmd = new MySqlCommand(psStoreProcName, objConn);
+                objMySqlCmd.CommandType = System.Data.CommandType.StoredProcedure;
                 IDictionaryEnumerator objEnum = _htParamCollection.GetEnumerator();
                 while (objEnum.MoveNext())
                 {
@@ -109,9 +109,9 @@ namespace DataAccessLogic
                     if (objParams.Direction == System.Data.ParameterDirection.Output)
                         objMySqlParam.Size = objParams.ParamSize;
                     objMySqlParam.Value = objParams.ParamValue;
-                    objOracleCmd.Parameters.Add(objMySqlParam);
+                    objMySqlCmd.Parameters.Add(objMySqlParam);
                 }
-                objDataAdapter = new MySqlDataAdapter(objOracleCmd);
+                objDataAdapter = new MySqlDataAdapter(objMySqlCmd);
                 objDataAdapter.Fill(objDataSet);
                 return objDataSet;
             }
@@ -121,7 +121,7 @@ namespace DataAccessLogic
             }
             finally
             {
-                objOracleCmd?.Dispose();
+                objMySqlCmd?.Dispose();
                 objDataAdapter?.Dispose();
                 if (objConn != null && objConn.State == System.Data.ConnectionState.Open)
                 {
@@ -137,16 +137,16 @@ namespace DataAccessLogic
         /// <returns> true or false </returns>
         public bool Execute_StoreProc(string psStoreProcName)
         {
-            string psOutputParamValue;
+            string sOutputParamValue;
             UtilParams objParams;
             MySqlConnection objConn = null;
             MySqlParameter objMySqlParam = null;
-            MySqlCommand objOracleCmd = null;
+            MySqlCommand objMySqlCmd = null;
             try
             {
                 objConn = GetConnection();
-                objOracleCmd = new MySqlCommand(psStoreProcName, objConn);
-                objOracleCmd.CommandType = System.Data.CommandType.StoredProcedure;
+                objMySqlCmd = new MySqlCommand(psStoreProcName, objConn);
+                objMySqlCmd.CommandType = System.Data.CommandType.StoredProcedure;
                 IDictionaryEnumerator objEnum = _htParamCollection.GetEnumerator();
                 while (objEnum.MoveNext())
                 {
@@ -157,9 +157,9 @@ namespace DataAccessLogic
                     objMySqlParam.Direction = objParams.Direction;
                     objMySqlParam.Size = objParams.ParamSize;
                     objMySqlParam.Value = objParams.ParamValue;
-                    objOracleCmd.Parameters.Add(objMySqlParam);
+                    objMySqlCmd.Parameters.Add(objMySqlParam);
                 }
-                objOracleCmd.ExecuteNonQuery();
+                objMySqlCmd.ExecuteNonQuery();
 
                 objEnum = _htParamCollection.GetEnumerator();
                 while (objEnum.MoveNext())
@@ -167,8 +167,8 @@ namespace DataAccessLogic
                     objParams = (UtilParams)objEnum.Value;
                     if (objParams.Direction == System.Data.ParameterDirection.Output)
                     {
-                        psOutputParamValue = objOracleCmd.Parameters[objEnum.Key.ToString()].Value.ToString();
-                        _htParamOutPut[objEnum.Key.ToString()] = psOutputParamValue;
+                        sOutputParamValue = objMySqlCmd.Parameters[objEnum.Key.ToString()].Value.ToString();
+                        _htParamOutPut[objEnum.Key.ToString()] = sOutputParamValue;
                     }
                 }
                 if (objConn != null)
@@ -186,7 +186,7 @@ namespace DataAccessLogic
             }
             finally
             {
-                objOracleCmd?.Dispose();
+                objMySqlCmd?.Dispose();
                 if (objConn != null && objConn.State == System.Data.ConnectionState.Open)
                 {
                     objConn.Close();
