@@ -241,31 +241,31 @@ namespace ConsoleApplication1
             int? i = 0;
             lock (SystemFlagList)
             {
-                MercadoLibre user32 = null;
+                MercadoLibre objMercadoLibre = null;
                 do
                 {
                     try
                     {
-                        if (user32 == null)
+                        if (objMercadoLibre == null)
                         {
-                            user32 = new MercadoLibre();
-                            user32.Timeout = 3600000;
+                            objMercadoLibre = new MercadoLibre();
+                            objMercadoLibre.Timeout = 3600000;
                         }
 
                         Common ObjCommon = new Common();
-                        SystemFlagList = (List<SystemFlag>)ObjCommon.JsonToObject<List<SystemFlag>>(user32.GetSystemFlags());
-                        user32.Dispose();
-                        user32 = null;
+                        SystemFlagList = (List<SystemFlag>)ObjCommon.JsonToObject<List<SystemFlag>>(objMercadoLibre.GetSystemFlags());
+                        objMercadoLibre.Dispose();
+                        objMercadoLibre = null;
                         ObjCommon = null;
                         i = 0;
                     }
                     catch (Exception)
                     {
-                        if (user32 != null)
+                        if (objMercadoLibre != null)
                         {
-                            user32.Abort();
-                            user32.Dispose();
-                            user32 = null;
+                            objMercadoLibre.Abort();
+                            objMercadoLibre.Dispose();
+                            objMercadoLibre = null;
                         }
                         i = i + 1;
                     }
@@ -437,15 +437,15 @@ namespace ConsoleApplication1
             if (_objSystemFlag != null)
             {
                 int i = 0;
-                MercadoLibre user32 = null;
+                MercadoLibre objMercadoLibre = null;
                 do
                 {
                     try
                     {
-                        if (user32 == null)
+                        if (objMercadoLibre == null)
                         {
-                            user32 = new MercadoLibre();
-                            user32.Timeout = 3600000;
+                            objMercadoLibre = new MercadoLibre();
+                            objMercadoLibre.Timeout = 3600000;
                         }
 
                         SystemFlag ObjSystemFlag = _objSystemFlag;
@@ -456,10 +456,10 @@ namespace ConsoleApplication1
                         String Json = serializer.Serialize(ObjCategory);
                         serializer = null;
 
-                        user32.UpdateSystemFlag(ObjSystemFlag.ID, ObjSystemFlag.SystemFlagName, ObjSystemFlag.Title, ObjSystemFlag.FlagGroupID, Json, ObjSystemFlag.DefaultValue, ObjSystemFlag.DisplayOrder, ObjSystemFlag.IsActive, ObjSystemFlag.IsDelete);
+                        objMercadoLibre.UpdateSystemFlag(ObjSystemFlag.ID, ObjSystemFlag.SystemFlagName, ObjSystemFlag.Title, ObjSystemFlag.FlagGroupID, Json, ObjSystemFlag.DefaultValue, ObjSystemFlag.DisplayOrder, ObjSystemFlag.IsActive, ObjSystemFlag.IsDelete);
 
-                        user32.Dispose();
-                        user32 = null;
+                        objMercadoLibre.Dispose();
+                        objMercadoLibre = null;
 
                         i = 0;
                         ObjCategory = null;
@@ -469,11 +469,11 @@ namespace ConsoleApplication1
                     }
                     catch (Exception)
                     {
-                        if (user32 != null)
+                        if (objMercadoLibre != null)
                         {
-                            user32.Abort();
-                            user32.Dispose();
-                            user32 = null;
+                            objMercadoLibre.Abort();
+                            objMercadoLibre.Dispose();
+                            objMercadoLibre = null;
                         }
                         i = i + 1;
                     }
@@ -487,15 +487,15 @@ namespace ConsoleApplication1
             if (_objSystemFlag != null)
             {
                 int i = 0;
-                MercadoLibre user32 = null;
+                MercadoLibre objMercadoLibre = null;
                 do
                 {
                     try
                     {
-                        if (user32 == null)
+                        if (objMercadoLibre == null)
                         {
-                            user32 = new MercadoLibre();
-                            user32.Timeout = 3600000;
+                            objMercadoLibre = new MercadoLibre();
+                            objMercadoLibre.Timeout = 3600000;
                         }
 
                         SystemFlag ObjSystemFlag = _objSystemFlag;
@@ -506,10 +506,10 @@ namespace ConsoleApplication1
                         String Json = serializer.Serialize(ObjCategory);
                         serializer = null;
 
-                        user32.UpdateSystemFlag(ObjSystemFlag.ID, ObjSystemFlag.SystemFlagName, ObjSystemFlag.Title, ObjSystemFlag.FlagGroupID, Json, ObjSystemFlag.DefaultValue, ObjSystemFlag.DisplayOrder, ObjSystemFlag.IsActive, ObjSystemFlag.IsDelete);
+                        objMercadoLibre.UpdateSystemFlag(ObjSystemFlag.ID, ObjSystemFlag.SystemFlagName, ObjSystemFlag.Title, ObjSystemFlag.FlagGroupID, Json, ObjSystemFlag.DefaultValue, ObjSystemFlag.DisplayOrder, ObjSystemFlag.IsActive, ObjSystemFlag.IsDelete);
 
-                        user32.Dispose();
-                        user32 = null;
+                        objMercadoLibre.Dispose();
+                        objMercadoLibre = null;
 
                         i = 0;
                         ObjCategory = null;
@@ -519,11 +519,11 @@ namespace ConsoleApplication1
                     }
                     catch (Exception)
                     {
-                        if (user32 != null)
+                        if (objMercadoLibre != null)
                         {
-                            user32.Abort();
-                            user32.Dispose();
-                            user32 = null;
+                            objMercadoLibre.Abort();
+                            objMercadoLibre.Dispose();
+                            objMercadoLibre = null;
                         }
                         i = i + 1;
                     }
@@ -536,15 +536,15 @@ namespace ConsoleApplication1
             if (_objSystemFlag != null)
             {
                 int i = 0;
-                MercadoLibre user32 = null;
+                MercadoLibre objMercadoLibre = null;
                 do
                 {
                     try
                     {
-                        if (user32 == null)
+                        if (objMercadoLibre == null)
                         {
-                            user32 = new MercadoLibre();
-                            user32.Timeout = 3600000;
+                            objMercadoLibre = new MercadoLibre();
+                            objMercadoLibre.Timeout = 3600000;
                         }
 
                         SystemFlag ObjSystemFlag = _objSystemFlag;
@@ -555,10 +555,10 @@ namespace ConsoleApplication1
                         String Json = serializer.Serialize(ObjCategory);
                         serializer = null;
 
-                        user32.UpdateSystemFlag(ObjSystemFlag.ID, ObjSystemFlag.SystemFlagName, ObjSystemFlag.Title, ObjSystemFlag.FlagGroupID, Json, ObjSystemFlag.DefaultValue, ObjSystemFlag.DisplayOrder, ObjSystemFlag.IsActive, ObjSystemFlag.IsDelete);
+                        objMercadoLibre.UpdateSystemFlag(ObjSystemFlag.ID, ObjSystemFlag.SystemFlagName, ObjSystemFlag.Title, ObjSystemFlag.FlagGroupID, Json, ObjSystemFlag.DefaultValue, ObjSystemFlag.DisplayOrder, ObjSystemFlag.IsActive, ObjSystemFlag.IsDelete);
 
-                        user32.Dispose();
-                        user32 = null;
+                        objMercadoLibre.Dispose();
+                        objMercadoLibre = null;
 
                         i = 0;
                         ObjCategory = null;
@@ -568,11 +568,11 @@ namespace ConsoleApplication1
                     }
                     catch (Exception)
                     {
-                        if (user32 != null)
+                        if (objMercadoLibre != null)
                         {
-                            user32.Abort();
-                            user32.Dispose();
-                            user32 = null;
+                            objMercadoLibre.Abort();
+                            objMercadoLibre.Dispose();
+                            objMercadoLibre = null;
                         }
                         i = i + 1;
                     }
@@ -585,39 +585,39 @@ namespace ConsoleApplication1
         public static void UpdateSystemFlagValue(SystemFlag objSystemFlag)
         {
             int i;
-            MercadoLibre user32;
+            MercadoLibre objMercadoLibre;
             try
             {
                 lock (IsLockUpdateSystemFlag)
                 {
 
                     i = 0;
-                    user32 = null;
+                    objMercadoLibre = null;
                     do
                     {
                         try
                         {
-                            if (user32 == null)
+                            if (objMercadoLibre == null)
                             {
-                                user32 = new MercadoLibre();
-                                user32.Timeout = 3600000;
+                                objMercadoLibre = new MercadoLibre();
+                                objMercadoLibre.Timeout = 3600000;
                             }
 
-                            user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, objSystemFlag.Value, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                            objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, objSystemFlag.Value, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
 
-                            user32.Dispose();
-                            user32 = null;
+                            objMercadoLibre.Dispose();
+                            objMercadoLibre = null;
 
                             i = 0;
                         }
                         catch (Exception ex)
                         {
                             i = i + 1;
-                            if (user32 != null)
+                            if (objMercadoLibre != null)
                             {
-                                user32.Abort();
-                                user32.Dispose();
-                                user32 = null;
+                                objMercadoLibre.Abort();
+                                objMercadoLibre.Dispose();
+                                objMercadoLibre = null;
                             }
                             if (i >= MaxRequestCount)
                             {
@@ -770,27 +770,27 @@ namespace ConsoleApplication1
                                             serializer = null;
 
                                             int i = 0;
-                                            MercadoLibre user32 = null;
+                                            MercadoLibre objMercadoLibre = null;
                                             do
                                             {
                                                 try
                                                 {
-                                                    user32 = new MercadoLibre();
-                                                    user32.Timeout = 3600000;
-                                                    Json = user32.AddProductDetails(UniqueProductUrls);
-                                                    user32.Dispose();
-                                                    user32 = null;
+                                                    objMercadoLibre = new MercadoLibre();
+                                                    objMercadoLibre.Timeout = 3600000;
+                                                    Json = objMercadoLibre.AddProductDetails(UniqueProductUrls);
+                                                    objMercadoLibre.Dispose();
+                                                    objMercadoLibre = null;
                                                     UniqueProductUrls = null;
                                                     i = 0;
                                                 }
                                                 catch (Exception ex)
                                                 {
                                                     i = i + 1;
-                                                    if (user32 != null)
+                                                    if (objMercadoLibre != null)
                                                     {
-                                                        user32.Abort();
-                                                        user32.Dispose();
-                                                        user32 = null;
+                                                        objMercadoLibre.Abort();
+                                                        objMercadoLibre.Dispose();
+                                                        objMercadoLibre = null;
                                                     }
                                                     if (i >= MaxRequestCount)
                                                     {
@@ -1040,26 +1040,26 @@ namespace ConsoleApplication1
             {
                 string Json = "";
                 int i = 0;
-                MercadoLibre user32 = null;
+                MercadoLibre objMercadoLibre = null;
                 do
                 {
                     try
                     {
-                        user32 = new MercadoLibre();
-                        user32.Timeout = 3600000;
-                        Json = user32.GetCategories();
-                        user32.Dispose();
-                        user32 = null;
+                        objMercadoLibre = new MercadoLibre();
+                        objMercadoLibre.Timeout = 3600000;
+                        Json = objMercadoLibre.GetCategories();
+                        objMercadoLibre.Dispose();
+                        objMercadoLibre = null;
                         i = 0;
                     }
                     catch (Exception ex)
                     {
                         i = i + 1;
-                        if (user32 != null)
+                        if (objMercadoLibre != null)
                         {
-                            user32.Abort();
-                            user32.Dispose();
-                            user32 = null;
+                            objMercadoLibre.Abort();
+                            objMercadoLibre.Dispose();
+                            objMercadoLibre = null;
                         }
                         if (i >= MaxRequestCount)
                         {
@@ -1147,28 +1147,28 @@ namespace ConsoleApplication1
                                 if (objSystemFlag != null)
                                 {
                                     j = 0;
-                                    MercadoLibre user32 = null;
+                                    MercadoLibre objMercadoLibre = null;
                                     do
                                     {
                                         try
                                         {
-                                            user32 = new MercadoLibre();
-                                            user32.Timeout = 3600000;
+                                            objMercadoLibre = new MercadoLibre();
+                                            objMercadoLibre.Timeout = 3600000;
                                             string UniqueProductUrls1 = ConvertListToJson(objThreadJSONList);
-                                            user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, UniqueProductUrls1, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                            user32.Dispose();
-                                            user32 = null;
+                                            objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, UniqueProductUrls1, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                            objMercadoLibre.Dispose();
+                                            objMercadoLibre = null;
                                             UniqueProductUrls1 = null;
                                             j = 0;
                                         }
                                         catch (Exception ex)
                                         {
                                             j = j + 1;
-                                            if (user32 != null)
+                                            if (objMercadoLibre != null)
                                             {
-                                                user32.Abort();
-                                                user32.Dispose();
-                                                user32 = null;
+                                                objMercadoLibre.Abort();
+                                                objMercadoLibre.Dispose();
+                                                objMercadoLibre = null;
                                             }
                                             if (j >= MaxRequestCount)
                                             {
@@ -1211,17 +1211,17 @@ namespace ConsoleApplication1
                                 if (objSystemFlag != null)
                                 {
                                     int i = 0;
-                                    MercadoLibre user32 = null;
+                                    MercadoLibre objMercadoLibre = null;
                                     do
                                     {
                                         try
                                         {
-                                            user32 = new MercadoLibre();
-                                            user32.Timeout = 3600000;
+                                            objMercadoLibre = new MercadoLibre();
+                                            objMercadoLibre.Timeout = 3600000;
                                             String Json = ConvertListToJson(objThreadJSONList);
-                                            user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                            user32.Dispose();
-                                            user32 = null;
+                                            objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                            objMercadoLibre.Dispose();
+                                            objMercadoLibre = null;
                                             Json = null;
                                             objSystemFlag = null;
                                             i = 0;
@@ -1229,11 +1229,11 @@ namespace ConsoleApplication1
                                         catch (Exception ex)
                                         {
                                             i = i + 1;
-                                            if (user32 != null)
+                                            if (objMercadoLibre != null)
                                             {
-                                                user32.Abort();
-                                                user32.Dispose();
-                                                user32 = null;
+                                                objMercadoLibre.Abort();
+                                                objMercadoLibre.Dispose();
+                                                objMercadoLibre = null;
                                             }
                                             if (i >= MaxRequestCount)
                                             {
@@ -1327,24 +1327,24 @@ namespace ConsoleApplication1
                         {
                             #region [ Stop Thread ]
                             int i = 0;
-                            MercadoLibre user32 = null;
+                            MercadoLibre objMercadoLibre = null;
                             do
                             {
                                 try
                                 {
-                                    user32 = new MercadoLibre();
-                                    user32.Timeout = 3600000;
+                                    objMercadoLibre = new MercadoLibre();
+                                    objMercadoLibre.Timeout = 3600000;
                                     string UniqueProductUrls1 = ConvertListToJson(objThreadJSONList);
-                                    user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, UniqueProductUrls1, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                    user32.Dispose();
+                                    objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, UniqueProductUrls1, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                    objMercadoLibre.Dispose();
                                     i = 0;
                                 }
                                 catch (Exception ex)
                                 {
                                     i = i + 1;
-                                    user32.Abort();
-                                    user32.Dispose();
-                                    user32 = null;
+                                    objMercadoLibre.Abort();
+                                    objMercadoLibre.Dispose();
+                                    objMercadoLibre = null;
                                     if (i >= MaxRequestCount)
                                     {
                                         AddException("StopThread > UpdateSystemFlag > count = " + i, ex, "Category");
@@ -1432,31 +1432,31 @@ namespace ConsoleApplication1
                                         {
                                             #region [ Stop Thread ]
                                             i = 0;
-                                            MercadoLibre user32 = null;
+                                            MercadoLibre objMercadoLibre = null;
                                             do
                                             {
                                                 try
                                                 {
-                                                    user32 = new MercadoLibre();
-                                                    user32.Timeout = 3600000;
+                                                    objMercadoLibre = new MercadoLibre();
+                                                    objMercadoLibre.Timeout = 3600000;
                                                     string UniqueProductUrls1 = ConvertListToJson(objThreadJSONList);
                                                     if (!String.IsNullOrEmpty(UniqueProductUrls1))
                                                     {
-                                                        user32.UpdateSystemFlag(_objSystemFlag.ID, _objSystemFlag.SystemFlagName, _objSystemFlag.Title, _objSystemFlag.FlagGroupID, UniqueProductUrls1, _objSystemFlag.DefaultValue, _objSystemFlag.DisplayOrder, _objSystemFlag.IsActive, _objSystemFlag.IsDelete);
+                                                        objMercadoLibre.UpdateSystemFlag(_objSystemFlag.ID, _objSystemFlag.SystemFlagName, _objSystemFlag.Title, _objSystemFlag.FlagGroupID, UniqueProductUrls1, _objSystemFlag.DefaultValue, _objSystemFlag.DisplayOrder, _objSystemFlag.IsActive, _objSystemFlag.IsDelete);
                                                     }
-                                                    user32.Dispose();
-                                                    user32 = null;
+                                                    objMercadoLibre.Dispose();
+                                                    objMercadoLibre = null;
                                                     UniqueProductUrls1 = null;
                                                     i = 0;
                                                 }
                                                 catch (Exception ex)
                                                 {
                                                     i = i + 1;
-                                                    if (user32 != null)
+                                                    if (objMercadoLibre != null)
                                                     {
-                                                        user32.Abort();
-                                                        user32.Dispose();
-                                                        user32 = null;
+                                                        objMercadoLibre.Abort();
+                                                        objMercadoLibre.Dispose();
+                                                        objMercadoLibre = null;
                                                     }
                                                     if (i >= MaxRequestCount)
                                                     {
@@ -1617,31 +1617,31 @@ namespace ConsoleApplication1
                             if (objSystemFlag != null)
                             {
                                 i = 0;
-                                MercadoLibre user32 = null;
+                                MercadoLibre objMercadoLibre = null;
                                 do
                                 {
                                     try
                                     {
-                                        user32 = new MercadoLibre();
-                                        user32.Timeout = 3600000;
+                                        objMercadoLibre = new MercadoLibre();
+                                        objMercadoLibre.Timeout = 3600000;
                                         String Json = ConvertListToJson(objThreadJSONList);
                                         if (!String.IsNullOrEmpty(Json))
                                         {
-                                            user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                            objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                         }
-                                        user32.Dispose();
-                                        user32 = null;
+                                        objMercadoLibre.Dispose();
+                                        objMercadoLibre = null;
                                         Json = null;
                                         i = 0;
                                     }
                                     catch (Exception ex)
                                     {
                                         i = i + 1;
-                                        if (user32 != null)
+                                        if (objMercadoLibre != null)
                                         {
-                                            user32.Abort();
-                                            user32.Dispose();
-                                            user32 = null;
+                                            objMercadoLibre.Abort();
+                                            objMercadoLibre.Dispose();
+                                            objMercadoLibre = null;
                                         }
                                         if (i >= MaxRequestCount)
                                         {
@@ -1752,28 +1752,28 @@ namespace ConsoleApplication1
                         try
                         {
                             int i = 0;
-                            MercadoLibre user32 = null;
+                            MercadoLibre objMercadoLibre = null;
                             do
                             {
                                 try
                                 {
-                                    user32 = new MercadoLibre();
-                                    user32.Timeout = 3600000;
+                                    objMercadoLibre = new MercadoLibre();
+                                    objMercadoLibre.Timeout = 3600000;
 
-                                    Nullable<bool> IsUpdate = user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, "False", objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                    user32.Dispose();
-                                    user32 = null;
+                                    Nullable<bool> IsUpdate = objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, "False", objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                    objMercadoLibre.Dispose();
+                                    objMercadoLibre = null;
                                     i = 0;
                                     IsUpdate = null;
                                 }
                                 catch (Exception ex)
                                 {
                                     i = i + 1;
-                                    if (user32 != null)
+                                    if (objMercadoLibre != null)
                                     {
-                                        user32.Abort();
-                                        user32.Dispose();
-                                        user32 = null;
+                                        objMercadoLibre.Abort();
+                                        objMercadoLibre.Dispose();
+                                        objMercadoLibre = null;
                                     }
                                     if (i >= MaxRequestCount)
                                     {
@@ -1815,30 +1815,30 @@ namespace ConsoleApplication1
                         try
                         {
                             i = 0;
-                            MercadoLibre user32 = null;
+                            MercadoLibre objMercadoLibre = null;
                             do
                             {
                                 try
                                 {
-                                    user32 = new MercadoLibre();
-                                    user32.Timeout = 3600000;
+                                    objMercadoLibre = new MercadoLibre();
+                                    objMercadoLibre.Timeout = 3600000;
                                     if (!String.IsNullOrEmpty(Json))
                                     {
-                                        user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                        objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                     }
-                                    user32.Dispose();
-                                    user32 = null;
+                                    objMercadoLibre.Dispose();
+                                    objMercadoLibre = null;
                                     Json = null;
                                     i = 0;
                                 }
                                 catch (Exception ex)
                                 {
                                     i = i + 1;
-                                    if (user32 != null)
+                                    if (objMercadoLibre != null)
                                     {
-                                        user32.Abort();
-                                        user32.Dispose();
-                                        user32 = null;
+                                        objMercadoLibre.Abort();
+                                        objMercadoLibre.Dispose();
+                                        objMercadoLibre = null;
                                     }
                                     if (i >= MaxRequestCount)
                                     {
@@ -2023,34 +2023,34 @@ namespace ConsoleApplication1
                                 if (objSystemFlag != null)
                                 {
                                     j = 0;
-                                    MercadoLibre user32 = null;
+                                    MercadoLibre objMercadoLibre = null;
                                     do
                                     {
                                         try
                                         {
-                                            user32 = new MercadoLibre();
-                                            user32.Timeout = 3600000;
+                                            objMercadoLibre = new MercadoLibre();
+                                            objMercadoLibre.Timeout = 3600000;
                                             String Json = "";
                                             ItemApi objItemApi1 = new ItemApi();
                                             Json = objItemApi1.ConvertListToJson1(objItemThreadJSONList.Select(x=>x).ToList<ThreadJSON>());
                                             objItemApi1 = null;
                                             if (!String.IsNullOrEmpty(Json))
                                             {
-                                                user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                                objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                             }
                                             Json = null;
-                                            user32.Dispose();
-                                            user32 = null;
+                                            objMercadoLibre.Dispose();
+                                            objMercadoLibre = null;
                                             j = 0;
                                         }
                                         catch (Exception ex)
                                         {
                                             j = j + 1;
-                                            if (user32 != null)
+                                            if (objMercadoLibre != null)
                                             {
-                                                user32.Abort();
-                                                user32.Dispose();
-                                                user32 = null;
+                                                objMercadoLibre.Abort();
+                                                objMercadoLibre.Dispose();
+                                                objMercadoLibre = null;
                                             }
                                             if (j >= MaxRequestCount)
                                             {
@@ -2117,13 +2117,13 @@ namespace ConsoleApplication1
                                 if (objSystemFlag != null)
                                 {
                                     int i = 0;
-                                    MercadoLibre user32 = null;
+                                    MercadoLibre objMercadoLibre = null;
                                     do
                                     {
                                         try
                                         {
-                                            user32 = new MercadoLibre();
-                                            user32.Timeout = 3600000;
+                                            objMercadoLibre = new MercadoLibre();
+                                            objMercadoLibre.Timeout = 3600000;
                                             String Json = "";
                                             ItemApi objItemApi = new ItemApi();
                                             Json = objItemApi.ConvertListToJson1(objItemThreadJSONList);
@@ -2132,21 +2132,21 @@ namespace ConsoleApplication1
 
                                             if (!String.IsNullOrEmpty(Json))
                                             {
-                                                user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                                objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                             }
-                                            user32.Dispose();
-                                            user32 = null;
+                                            objMercadoLibre.Dispose();
+                                            objMercadoLibre = null;
                                             Json = null;
                                             i = 0;
                                         }
                                         catch (Exception ex)
                                         {
                                             i = i + 1;
-                                            if (user32 != null)
+                                            if (objMercadoLibre != null)
                                             {
-                                                user32.Abort();
-                                                user32.Dispose();
-                                                user32 = null;
+                                                objMercadoLibre.Abort();
+                                                objMercadoLibre.Dispose();
+                                                objMercadoLibre = null;
                                             }
                                             if (i >= MaxRequestCount)
                                             {
@@ -2405,15 +2405,15 @@ namespace ConsoleApplication1
                             if (objSystemFlag != null)
                             {
                                 i = 0;
-                                MercadoLibre user32 = null;
+                                MercadoLibre objMercadoLibre = null;
                                 do
                                 {
                                     try
                                     {
-                                        if (user32 == null)
+                                        if (objMercadoLibre == null)
                                         {
-                                            user32 = new MercadoLibre();
-                                            user32.Timeout = 3600000;
+                                            objMercadoLibre = new MercadoLibre();
+                                            objMercadoLibre.Timeout = 3600000;
                                         }
                                         string Json = "";
 
@@ -2428,22 +2428,22 @@ namespace ConsoleApplication1
 
                                         if (!String.IsNullOrEmpty(Json))
                                         {
-                                            user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                            objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                             Json = null;
                                         }
-                                        user32.Dispose();
-                                        user32 = null;
+                                        objMercadoLibre.Dispose();
+                                        objMercadoLibre = null;
 
                                         i = 0;
                                     }
                                     catch (Exception ex)
                                     {
                                         i = i + 1;
-                                        if (user32 != null)
+                                        if (objMercadoLibre != null)
                                         {
-                                            user32.Abort();
-                                            user32.Dispose();
-                                            user32 = null;
+                                            objMercadoLibre.Abort();
+                                            objMercadoLibre.Dispose();
+                                            objMercadoLibre = null;
                                         }
                                         if (i >= MaxRequestCount)
                                         {
@@ -2559,27 +2559,27 @@ namespace ConsoleApplication1
                             ObjProductList = null;
 
                             int i = 0;
-                            var user32 = (MercadoLibre)null;
+                            var objMercadoLibre = (MercadoLibre)null;
                             Nullable<bool> isAdded = false;
                             do
                             {
                                 try
                                 {
-                                    user32 = new MercadoLibre();
-                                    user32.Timeout = 3600000;
-                                    isAdded = user32.AddItemDetails(UniqueProductUrls);
+                                    objMercadoLibre = new MercadoLibre();
+                                    objMercadoLibre.Timeout = 3600000;
+                                    isAdded = objMercadoLibre.AddItemDetails(UniqueProductUrls);
                                    
-                                    user32.Dispose();
-                                    user32 = null;
+                                    objMercadoLibre.Dispose();
+                                    objMercadoLibre = null;
                                     UniqueProductUrls = null;
                                     i = 0;
                                 }
                                 catch (Exception ex)
                                 {
                                     i = i + 1;
-                                    user32.Abort();
-                                    user32.Dispose();
-                                    user32 = null;
+                                    objMercadoLibre.Abort();
+                                    objMercadoLibre.Dispose();
+                                    objMercadoLibre = null;
                                     if (i >= MaxRequestCount)
                                     {
                                         AddException("SyncItemThread > AddItemDetails Count = " + i, ex, "Item");
@@ -2655,27 +2655,27 @@ namespace ConsoleApplication1
                         if (!String.IsNullOrEmpty(Json))
                         {
                             int i = 0;
-                            var user32 = (MercadoLibre)null;
+                            var objMercadoLibre = (MercadoLibre)null;
                             do
                             {
                                 try
                                 {
-                                    user32 = new MercadoLibre();
-                                    user32.Timeout = 3600000;
-                                    user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                    user32.Dispose();
-                                    user32 = null;
+                                    objMercadoLibre = new MercadoLibre();
+                                    objMercadoLibre.Timeout = 3600000;
+                                    objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                    objMercadoLibre.Dispose();
+                                    objMercadoLibre = null;
                                     Json = null;
                                     i = 0;
                                 }
                                 catch (Exception ex)
                                 {
                                     i = i + 1;
-                                    if (user32 != null)
+                                    if (objMercadoLibre != null)
                                     {
-                                        user32.Abort();
-                                        user32.Dispose();
-                                        user32 = null;
+                                        objMercadoLibre.Abort();
+                                        objMercadoLibre.Dispose();
+                                        objMercadoLibre = null;
                                     }
                                     if (i >= MaxRequestCount)
                                     {
@@ -2761,25 +2761,25 @@ namespace ConsoleApplication1
                             {
                                 #region [ Stop Thread ]
                                 int i = 0;
-                                var user32 = (MercadoLibre)null;
+                                var objMercadoLibre = (MercadoLibre)null;
                                 do
                                 {
                                     try
                                     {
-                                        user32 = new MercadoLibre();
-                                        user32.Timeout = 3600000;
+                                        objMercadoLibre = new MercadoLibre();
+                                        objMercadoLibre.Timeout = 3600000;
                                        
-                                        user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                        user32.Dispose();
+                                        objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                        objMercadoLibre.Dispose();
 
                                         i = 0;
                                     }
                                     catch (Exception ex)
                                     {
                                         i = i + 1;
-                                        user32.Abort();
-                                        user32.Dispose();
-                                        user32 = null;
+                                        objMercadoLibre.Abort();
+                                        objMercadoLibre.Dispose();
+                                        objMercadoLibre = null;
                                         if (i >= MaxRequestCount)
                                         {
                                             AddException("StopItemThread > UpdateSystemFlag > count = " + i, ex, "Item");
@@ -2809,26 +2809,26 @@ namespace ConsoleApplication1
             {
                 string Json = "";
                 int? i = 0;
-                MercadoLibre user32 = null;
+                MercadoLibre objMercadoLibre = null;
                 do
                 {
                     try
                     {
-                        user32 = new MercadoLibre();
-                        user32.Timeout = 3600000;
-                        Json = user32.GetProductCodes(StartIndex.ToString(), EndIndex.ToString());
-                        user32.Dispose();
-                        user32 = null;
+                        objMercadoLibre = new MercadoLibre();
+                        objMercadoLibre.Timeout = 3600000;
+                        Json = objMercadoLibre.GetProductCodes(StartIndex.ToString(), EndIndex.ToString());
+                        objMercadoLibre.Dispose();
+                        objMercadoLibre = null;
                         i = 0;
                     }
                     catch (Exception ex)
                     {
                         i = i + 1;
-                        if (user32 != null)
+                        if (objMercadoLibre != null)
                         {
-                            user32.Abort();
-                            user32.Dispose();
-                            user32 = null;
+                            objMercadoLibre.Abort();
+                            objMercadoLibre.Dispose();
+                            objMercadoLibre = null;
                         }
 
                         if (i >= MaxRequestCount)
@@ -3058,13 +3058,13 @@ namespace ConsoleApplication1
                                 if (objSystemFlag != null)
                                 {
                                     j = 0;
-                                    MercadoLibre user32 = null;
+                                    MercadoLibre objMercadoLibre = null;
                                     do
                                     {
                                         try
                                         {
-                                            user32 = new MercadoLibre();
-                                            user32.Timeout = 3600000;
+                                            objMercadoLibre = new MercadoLibre();
+                                            objMercadoLibre.Timeout = 3600000;
                                             string UniqueProductUrls1 = "";
 
                                             lock (objSellerThreadJSONList)
@@ -3075,21 +3075,21 @@ namespace ConsoleApplication1
 
                                             if (!String.IsNullOrEmpty(UniqueProductUrls1))
                                             {
-                                                user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, UniqueProductUrls1, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                                objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, UniqueProductUrls1, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                                 UniqueProductUrls1 = null;
                                             }
-                                            user32.Dispose();
-                                            user32 = null;
+                                            objMercadoLibre.Dispose();
+                                            objMercadoLibre = null;
                                             j = 0;
                                         }
                                         catch (Exception ex)
                                         {
                                             j = j + 1;
-                                            if (user32 != null)
+                                            if (objMercadoLibre != null)
                                             {
-                                                user32.Abort();
-                                                user32.Dispose();
-                                                user32 = null;
+                                                objMercadoLibre.Abort();
+                                                objMercadoLibre.Dispose();
+                                                objMercadoLibre = null;
                                             }
                                             if (j >= MaxRequestCount)
                                             {
@@ -3167,27 +3167,27 @@ namespace ConsoleApplication1
                                     if (!String.IsNullOrEmpty(Json))
                                     {
                                         int i = 0;
-                                        MercadoLibre user32 = null;
+                                        MercadoLibre objMercadoLibre = null;
                                         do
                                         {
                                             try
                                             {
-                                                user32 = new MercadoLibre();
-                                                user32.Timeout = 3600000;
-                                                user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                                user32.Dispose();
-                                                user32 = null;
+                                                objMercadoLibre = new MercadoLibre();
+                                                objMercadoLibre.Timeout = 3600000;
+                                                objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                                objMercadoLibre.Dispose();
+                                                objMercadoLibre = null;
                                                 Json = null;
                                                 i = 0;
                                             }
                                             catch (Exception ex)
                                             {
                                                 i = i + 1;
-                                                if (user32 != null)
+                                                if (objMercadoLibre != null)
                                                 {
-                                                    user32.Abort();
-                                                    user32.Dispose();
-                                                    user32 = null;
+                                                    objMercadoLibre.Abort();
+                                                    objMercadoLibre.Dispose();
+                                                    objMercadoLibre = null;
                                                 }
                                                 if (i >= MaxRequestCount)
                                                 {
@@ -3271,27 +3271,27 @@ namespace ConsoleApplication1
                                             if (!String.IsNullOrEmpty(UniqueProductUrls1))
                                             {
                                                 int i1 = 0;
-                                                MercadoLibre user32 = null;
+                                                MercadoLibre objMercadoLibre = null;
                                                 do
                                                 {
                                                     try
                                                     {
-                                                        user32 = new MercadoLibre();
-                                                        user32.Timeout = 3600000;
-                                                        user32.UpdateSystemFlag(_objSystemFlag.ID, _objSystemFlag.SystemFlagName, _objSystemFlag.Title, _objSystemFlag.FlagGroupID, UniqueProductUrls1, _objSystemFlag.DefaultValue, _objSystemFlag.DisplayOrder, _objSystemFlag.IsActive, _objSystemFlag.IsDelete);
-                                                        user32.Dispose();
-                                                        user32 = null;
+                                                        objMercadoLibre = new MercadoLibre();
+                                                        objMercadoLibre.Timeout = 3600000;
+                                                        objMercadoLibre.UpdateSystemFlag(_objSystemFlag.ID, _objSystemFlag.SystemFlagName, _objSystemFlag.Title, _objSystemFlag.FlagGroupID, UniqueProductUrls1, _objSystemFlag.DefaultValue, _objSystemFlag.DisplayOrder, _objSystemFlag.IsActive, _objSystemFlag.IsDelete);
+                                                        objMercadoLibre.Dispose();
+                                                        objMercadoLibre = null;
                                                         UniqueProductUrls1 = null;
                                                         i1 = 0;
                                                     }
                                                     catch (Exception ex)
                                                     {
                                                         i1 = i1 + 1;
-                                                        if (user32 != null)
+                                                        if (objMercadoLibre != null)
                                                         {
-                                                            user32.Abort();
-                                                            user32.Dispose();
-                                                            user32 = null;
+                                                            objMercadoLibre.Abort();
+                                                            objMercadoLibre.Dispose();
+                                                            objMercadoLibre = null;
                                                         }
                                                         if (i1 >= MaxRequestCount)
                                                         {
@@ -3487,27 +3487,27 @@ namespace ConsoleApplication1
                                 if (!String.IsNullOrEmpty(Json))
                                 {
                                     i = 0;
-                                    MercadoLibre user32 = null;
+                                    MercadoLibre objMercadoLibre = null;
                                     do
                                     {
                                         try
                                         {
-                                            user32 = new MercadoLibre();
-                                            user32.Timeout = 3600000;
-                                            user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                            user32.Dispose();
-                                            user32 = null;
+                                            objMercadoLibre = new MercadoLibre();
+                                            objMercadoLibre.Timeout = 3600000;
+                                            objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                            objMercadoLibre.Dispose();
+                                            objMercadoLibre = null;
                                             Json = null;
                                             i = 0;
                                         }
                                         catch (Exception ex)
                                         {
                                             i = i + 1;
-                                            if (user32 != null)
+                                            if (objMercadoLibre != null)
                                             {
-                                                user32.Abort();
-                                                user32.Dispose();
-                                                user32 = null;
+                                                objMercadoLibre.Abort();
+                                                objMercadoLibre.Dispose();
+                                                objMercadoLibre = null;
                                             }
                                             if (i >= MaxRequestCount)
                                             {
@@ -3628,28 +3628,28 @@ namespace ConsoleApplication1
                                 Thread.Sleep(100);
 
                                 int i = 0;
-                                var user32 = (MercadoLibre)null;
+                                var objMercadoLibre = (MercadoLibre)null;
                                 Nullable<bool> isAdded = false;
                                 do
                                 {
                                     try
                                     {
-                                        user32 = new MercadoLibre();
-                                        user32.Timeout = 3600000;
-                                        isAdded = user32.AddSellertDetails(UniqueProductUrls);
-                                        user32.Dispose();
-                                        user32 = null;
+                                        objMercadoLibre = new MercadoLibre();
+                                        objMercadoLibre.Timeout = 3600000;
+                                        isAdded = objMercadoLibre.AddSellertDetails(UniqueProductUrls);
+                                        objMercadoLibre.Dispose();
+                                        objMercadoLibre = null;
                                         UniqueProductUrls = null;
                                         i = 0;
                                     }
                                     catch (Exception ex)
                                     {
                                         i = i + 1;
-                                        if (user32 != null)
+                                        if (objMercadoLibre != null)
                                         {
-                                            user32.Abort();
-                                            user32.Dispose();
-                                            user32 = null;
+                                            objMercadoLibre.Abort();
+                                            objMercadoLibre.Dispose();
+                                            objMercadoLibre = null;
                                         }
 
                                         if (i >= MaxRequestCount)
@@ -3717,27 +3717,27 @@ namespace ConsoleApplication1
                         if (!String.IsNullOrEmpty(Json))
                         {
                             i = 0;
-                            MercadoLibre user32 = null;
+                            MercadoLibre objMercadoLibre = null;
                             do
                             {
                                 try
                                 {
-                                    user32 = new MercadoLibre();
-                                    user32.Timeout = 3600000;
-                                    user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                    user32.Dispose();
-                                    user32 = null;
+                                    objMercadoLibre = new MercadoLibre();
+                                    objMercadoLibre.Timeout = 3600000;
+                                    objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                    objMercadoLibre.Dispose();
+                                    objMercadoLibre = null;
                                     Json = null;
                                     i = 0;
                                 }
                                 catch (Exception ex)
                                 {
                                     i = i + 1;
-                                    if (user32 != null)
+                                    if (objMercadoLibre != null)
                                     {
-                                        user32.Abort();
-                                        user32.Dispose();
-                                        user32 = null;
+                                        objMercadoLibre.Abort();
+                                        objMercadoLibre.Dispose();
+                                        objMercadoLibre = null;
                                     }
                                     if (i >= MaxRequestCount)
                                     {
@@ -3819,23 +3819,23 @@ namespace ConsoleApplication1
                             {
                                 #region [ Stop Thread ]
                                 int i = 0;
-                                MercadoLibre user32 = null;
+                                MercadoLibre objMercadoLibre = null;
                                 do
                                 {
                                     try
                                     {
-                                        user32 = new MercadoLibre();
-                                        user32.Timeout = 3600000;
-                                        user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                        user32.Dispose();
+                                        objMercadoLibre = new MercadoLibre();
+                                        objMercadoLibre.Timeout = 3600000;
+                                        objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                        objMercadoLibre.Dispose();
                                         i = 0;
                                     }
                                     catch (Exception ex)
                                     {
                                         i = i + 1;
-                                        user32.Abort();
-                                        user32.Dispose();
-                                        user32 = null;
+                                        objMercadoLibre.Abort();
+                                        objMercadoLibre.Dispose();
+                                        objMercadoLibre = null;
                                         if (i >= MaxRequestCount)
                                         {
                                             AddException("StopSellerThread > UpdateSystemFlag > count = " + i, ex, "Seller");
@@ -3862,27 +3862,27 @@ namespace ConsoleApplication1
             {
                 string Json = "";
                 int? i = 0;
-                MercadoLibre user32 = null;
+                MercadoLibre objMercadoLibre = null;
                 do
                 {
                     try
                     {
-                        user32 = new MercadoLibre();
-                        user32.Timeout = 3600000;
-                        Json = user32.GetSellerCodes(StartIndex.ToString(), EndIndex.ToString());
-                        user32.Dispose();
-                        user32 = null;
+                        objMercadoLibre = new MercadoLibre();
+                        objMercadoLibre.Timeout = 3600000;
+                        Json = objMercadoLibre.GetSellerCodes(StartIndex.ToString(), EndIndex.ToString());
+                        objMercadoLibre.Dispose();
+                        objMercadoLibre = null;
                         i = 0;
 
                     }
                     catch (Exception ex)
                     {
                         i = i + 1;
-                        if (user32 != null)
+                        if (objMercadoLibre != null)
                         {
-                            user32.Abort();
-                            user32.Dispose();
-                            user32 = null;
+                            objMercadoLibre.Abort();
+                            objMercadoLibre.Dispose();
+                            objMercadoLibre = null;
                         }
 
                         if (i >= MaxRequestCount)
