@@ -2559,7 +2559,7 @@ namespace ConsoleApplication1
                             ObjProductList = null;
 
                             int i = 0;
-                            var objMercadoLibre = (MercadoLibre)null;
+                            MercadoLibre objMercadoLibre = null;
                             Nullable<bool> isAdded = false;
                             do
                             {
@@ -2655,7 +2655,7 @@ namespace ConsoleApplication1
                         if (!String.IsNullOrEmpty(Json))
                         {
                             int i = 0;
-                            var objMercadoLibre = (MercadoLibre)null;
+                            MercadoLibre objMercadoLibre = null;
                             do
                             {
                                 try
@@ -2761,7 +2761,7 @@ namespace ConsoleApplication1
                             {
                                 #region [ Stop Thread ]
                                 int i = 0;
-                                var objMercadoLibre = (MercadoLibre)null;
+                                MercadoLibre objMercadoLibre = null;
                                 do
                                 {
                                     try
@@ -3628,7 +3628,7 @@ namespace ConsoleApplication1
                                 Thread.Sleep(100);
 
                                 int i = 0;
-                                var objMercadoLibre = (MercadoLibre)null;
+                                MercadoLibre objMercadoLibre = null;
                                 Nullable<bool> isAdded = false;
                                 do
                                 {
