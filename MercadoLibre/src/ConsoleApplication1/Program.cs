@@ -282,7 +282,7 @@ namespace ConsoleApplication1
 
         public static string ConvertListToJson(object obj)
         {
-            string UniqueProductUrls = "";
+            string Json = "";
             try
             {
                 lock (IsLockConvertToJson)
@@ -290,10 +290,10 @@ namespace ConsoleApplication1
                     Thread.Sleep(200);
 
                     JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    UniqueProductUrls = serializer.Serialize(((List<ThreadJSON>)(obj)).ToArray());
+                    Json = serializer.Serialize(((List<ThreadJSON>)(obj)).ToArray());
                     serializer = null;
 
-                    return UniqueProductUrls;
+                    return Json;
                 }
             }
             catch (Exception)
@@ -313,7 +313,7 @@ namespace ConsoleApplication1
 
         public static string SellerConvertListToJson(object obj)
         {
-            string UniqueProductUrls = "";
+            string Json = "";
             try
             {
                 lock (SellerIsLockConvertToJson)
@@ -321,10 +321,10 @@ namespace ConsoleApplication1
                     Thread.Sleep(200);
 
                     JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    UniqueProductUrls = serializer.Serialize(((List<ThreadJSON>)(obj)).Select(x => x).ToArray());
+                    Json = serializer.Serialize(((List<ThreadJSON>)(obj)).Select(x => x).ToArray());
                     serializer = null;
 
-                    return UniqueProductUrls;
+                    return Json;
                 }
             }
             catch (Exception)
@@ -337,15 +337,15 @@ namespace ConsoleApplication1
 
         public static string SellerConvertListToJson1(object obj)
         {
-            string UniqueProductUrls = "";
+            string Json = "";
             try
             {
                 lock (SellerIsLockConvertToJson1)
                 {
                     Thread.Sleep(200);
                     JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    UniqueProductUrls = serializer.Serialize(((List<ThreadJSON>)(obj)).Select(x => x).ToArray());
-                    return UniqueProductUrls;
+                    Json = serializer.Serialize(((List<ThreadJSON>)(obj)).Select(x => x).ToArray());
+                    return Json;
                 }
             }
             catch (Exception)
@@ -358,7 +358,7 @@ namespace ConsoleApplication1
 
         public static string SellerConvertListToJson2(object obj)
         {
-            string UniqueProductUrls = "";
+            string Json = "";
             try
             {
                 lock (SellerIsLockConvertToJson2)
@@ -366,10 +366,10 @@ namespace ConsoleApplication1
                     Thread.Sleep(200);
 
                     JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    UniqueProductUrls = serializer.Serialize(((List<ThreadJSON>)(obj)).Select(x => x).ToArray());
+                    Json = serializer.Serialize(((List<ThreadJSON>)(obj)).Select(x => x).ToArray());
                     serializer = null;
 
-                    return UniqueProductUrls;
+                    return Json;
                 }
             }
             catch (Exception)
@@ -380,7 +380,7 @@ namespace ConsoleApplication1
 
         public static string SellerConvertListToJson3(object obj)
         {
-            string UniqueProductUrls = "";
+            string Json = "";
             try
             {
                 lock (SellerIsLockConvertToJson2)
@@ -388,10 +388,10 @@ namespace ConsoleApplication1
                     Thread.Sleep(200);
 
                     JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    UniqueProductUrls = serializer.Serialize(((List<ThreadJSON>)(obj)).Select(x => x).ToArray());
+                    Json = serializer.Serialize(((List<ThreadJSON>)(obj)).Select(x => x).ToArray());
                     serializer = null;
 
-                    return UniqueProductUrls;
+                    return Json;
                 }
             }
             catch (Exception)
@@ -766,7 +766,7 @@ namespace ConsoleApplication1
                                             string Json = "";
 
                                             JavaScriptSerializer serializer = new JavaScriptSerializer();
-                                            String UniqueProductUrls = serializer.Serialize(ObjPGIList);
+                                            String ProductJson = serializer.Serialize(ObjPGIList);
                                             serializer = null;
 
                                             int i = 0;
@@ -777,10 +777,10 @@ namespace ConsoleApplication1
                                                 {
                                                     objMercadoLibre = new MercadoLibre();
                                                     objMercadoLibre.Timeout = 3600000;
-                                                    Json = objMercadoLibre.AddProductDetails(UniqueProductUrls);
+                                                    Json = objMercadoLibre.AddProductDetails(ProductJson);
                                                     objMercadoLibre.Dispose();
                                                     objMercadoLibre = null;
-                                                    UniqueProductUrls = null;
+                                                    ProductJson = null;
                                                     i = 0;
                                                 }
                                                 catch (Exception ex)
@@ -1154,11 +1154,11 @@ namespace ConsoleApplication1
                                         {
                                             objMercadoLibre = new MercadoLibre();
                                             objMercadoLibre.Timeout = 3600000;
-                                            string UniqueProductUrls1 = ConvertListToJson(objThreadJSONList);
-                                            objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, UniqueProductUrls1, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                            string Json = ConvertListToJson(objThreadJSONList);
+                                            objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                             objMercadoLibre.Dispose();
                                             objMercadoLibre = null;
-                                            UniqueProductUrls1 = null;
+                                            Json = null;
                                             j = 0;
                                         }
                                         catch (Exception ex)
@@ -1334,8 +1334,8 @@ namespace ConsoleApplication1
                                 {
                                     objMercadoLibre = new MercadoLibre();
                                     objMercadoLibre.Timeout = 3600000;
-                                    string UniqueProductUrls1 = ConvertListToJson(objThreadJSONList);
-                                    objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, UniqueProductUrls1, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                    string Json = ConvertListToJson(objThreadJSONList);
+                                    objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                     objMercadoLibre.Dispose();
                                     i = 0;
                                 }
@@ -1439,14 +1439,14 @@ namespace ConsoleApplication1
                                                 {
                                                     objMercadoLibre = new MercadoLibre();
                                                     objMercadoLibre.Timeout = 3600000;
-                                                    string UniqueProductUrls1 = ConvertListToJson(objThreadJSONList);
-                                                    if (!String.IsNullOrEmpty(UniqueProductUrls1))
+                                                    string Json = ConvertListToJson(objThreadJSONList);
+                                                    if (!String.IsNullOrEmpty(Json))
                                                     {
-                                                        objMercadoLibre.UpdateSystemFlag(_objSystemFlag.ID, _objSystemFlag.SystemFlagName, _objSystemFlag.Title, _objSystemFlag.FlagGroupID, UniqueProductUrls1, _objSystemFlag.DefaultValue, _objSystemFlag.DisplayOrder, _objSystemFlag.IsActive, _objSystemFlag.IsDelete);
+                                                        objMercadoLibre.UpdateSystemFlag(_objSystemFlag.ID, _objSystemFlag.SystemFlagName, _objSystemFlag.Title, _objSystemFlag.FlagGroupID, Json, _objSystemFlag.DefaultValue, _objSystemFlag.DisplayOrder, _objSystemFlag.IsActive, _objSystemFlag.IsDelete);
                                                     }
                                                     objMercadoLibre.Dispose();
                                                     objMercadoLibre = null;
-                                                    UniqueProductUrls1 = null;
+                                                    Json = null;
                                                     i = 0;
                                                 }
                                                 catch (Exception ex)
@@ -2213,19 +2213,19 @@ namespace ConsoleApplication1
                                         i = null;
                                         if (_objSystemFlag != null)
                                         {
-                                            String UniqueProductUrls1 = "";
+                                            String Json = "";
                                             lock (objItemThreadJSONList)
                                             {
                                                 ItemApi objItemApi = new ItemApi();
-                                                UniqueProductUrls1 = objItemApi.ConvertListToJson2(objItemThreadJSONList.Select(x => x).ToList<ThreadJSON>());
+                                                Json = objItemApi.ConvertListToJson2(objItemThreadJSONList.Select(x => x).ToList<ThreadJSON>());
                                                 objItemApi = null;
                                             }
 
-                                            if (!String.IsNullOrEmpty(UniqueProductUrls1))
+                                            if (!String.IsNullOrEmpty(Json))
                                             {
-                                                _objSystemFlag.Value = UniqueProductUrls1;
+                                                _objSystemFlag.Value = Json;
                                                 UpdateSystemFlagValue(_objSystemFlag);
-                                                UniqueProductUrls1 = null;
+                                                Json = null;
                                             }
                                         }
                                         IsThreadStop = true;
@@ -2554,7 +2554,7 @@ namespace ConsoleApplication1
                         lock (ObjItemQueue)
                         {
                             JavaScriptSerializer serializer = new JavaScriptSerializer();
-                            String UniqueProductUrls = serializer.Serialize(ObjProductList);
+                            String ProductJson = serializer.Serialize(ObjProductList);
                             serializer = null;
                             ObjProductList = null;
 
@@ -2567,11 +2567,11 @@ namespace ConsoleApplication1
                                 {
                                     objMercadoLibre = new MercadoLibre();
                                     objMercadoLibre.Timeout = 3600000;
-                                    isAdded = objMercadoLibre.AddItemDetails(UniqueProductUrls);
+                                    isAdded = objMercadoLibre.AddItemDetails(ProductJson);
                                    
                                     objMercadoLibre.Dispose();
                                     objMercadoLibre = null;
-                                    UniqueProductUrls = null;
+                                    ProductJson = null;
                                     i = 0;
                                 }
                                 catch (Exception ex)
@@ -3065,18 +3065,18 @@ namespace ConsoleApplication1
                                         {
                                             objMercadoLibre = new MercadoLibre();
                                             objMercadoLibre.Timeout = 3600000;
-                                            string UniqueProductUrls1 = "";
+                                            string Json = "";
 
                                             lock (objSellerThreadJSONList)
                                             {
-                                                UniqueProductUrls1 = SellerConvertListToJson(objSellerThreadJSONList);
+                                                Json = SellerConvertListToJson(objSellerThreadJSONList);
                                             }
 
 
-                                            if (!String.IsNullOrEmpty(UniqueProductUrls1))
+                                            if (!String.IsNullOrEmpty(Json))
                                             {
-                                                objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, UniqueProductUrls1, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                                UniqueProductUrls1 = null;
+                                                objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                                Json = null;
                                             }
                                             objMercadoLibre.Dispose();
                                             objMercadoLibre = null;
@@ -3261,14 +3261,14 @@ namespace ConsoleApplication1
                                         if (_objSystemFlag != null)
                                         {
                                             #region [ Stop Thread ]
-                                            string UniqueProductUrls1 = "";
+                                            string Json = "";
 
                                             lock (objSellerThreadJSONList)
                                             {
-                                                UniqueProductUrls1 = SellerConvertListToJson2(objSellerThreadJSONList);
+                                                Json = SellerConvertListToJson2(objSellerThreadJSONList);
                                             }
 
-                                            if (!String.IsNullOrEmpty(UniqueProductUrls1))
+                                            if (!String.IsNullOrEmpty(Json))
                                             {
                                                 int i1 = 0;
                                                 MercadoLibre objMercadoLibre = null;
@@ -3278,10 +3278,10 @@ namespace ConsoleApplication1
                                                     {
                                                         objMercadoLibre = new MercadoLibre();
                                                         objMercadoLibre.Timeout = 3600000;
-                                                        objMercadoLibre.UpdateSystemFlag(_objSystemFlag.ID, _objSystemFlag.SystemFlagName, _objSystemFlag.Title, _objSystemFlag.FlagGroupID, UniqueProductUrls1, _objSystemFlag.DefaultValue, _objSystemFlag.DisplayOrder, _objSystemFlag.IsActive, _objSystemFlag.IsDelete);
+                                                        objMercadoLibre.UpdateSystemFlag(_objSystemFlag.ID, _objSystemFlag.SystemFlagName, _objSystemFlag.Title, _objSystemFlag.FlagGroupID, Json, _objSystemFlag.DefaultValue, _objSystemFlag.DisplayOrder, _objSystemFlag.IsActive, _objSystemFlag.IsDelete);
                                                         objMercadoLibre.Dispose();
                                                         objMercadoLibre = null;
-                                                        UniqueProductUrls1 = null;
+                                                        Json = null;
                                                         i1 = 0;
                                                     }
                                                     catch (Exception ex)
@@ -3618,7 +3618,7 @@ namespace ConsoleApplication1
                         if (objSeller != null)
                         {
                             JavaScriptSerializer serializer = new JavaScriptSerializer();
-                            String UniqueProductUrls = serializer.Serialize(objSeller);
+                            String SellerJson = serializer.Serialize(objSeller);
                             objSeller = null;
                             serializer = null;
 
@@ -3636,10 +3636,10 @@ namespace ConsoleApplication1
                                     {
                                         objMercadoLibre = new MercadoLibre();
                                         objMercadoLibre.Timeout = 3600000;
-                                        isAdded = objMercadoLibre.AddSellertDetails(UniqueProductUrls);
+                                        isAdded = objMercadoLibre.AddSellertDetails(SellerJson);
                                         objMercadoLibre.Dispose();
                                         objMercadoLibre = null;
-                                        UniqueProductUrls = null;
+                                        SellerJson = null;
                                         i = 0;
                                     }
                                     catch (Exception ex)
