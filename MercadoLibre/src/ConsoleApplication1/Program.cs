@@ -3376,7 +3376,7 @@ namespace ConsoleApplication1
         #region [ CreateThread Methods ]
 
         private static bool IsLockSellerThread = false;
-        private static ThreadClass _ThisLock = new ThreadClass();
+        private static ThreadClass _ThisSellerLock = new ThreadClass();
 
         private static void CreateSellerThread(string _ThreadName, string _NumberOfTime, ThreadJSON objThreadJSON, System.Timers.Timer objTimer)
         {
@@ -3384,13 +3384,13 @@ namespace ConsoleApplication1
             {
                 if (!IsLockSellerThread)
                 {
-                    Monitor.TryEnter(_ThisLock);
+                    Monitor.TryEnter(_ThisSellerLock);
                     try
                     {
                         IsLockSellerThread = true;
 
-                        ThreadClass objCategoryThreadClass = objSellerThreadClassList.Where(x => x.ThreadName.ToString().Trim().ToLower() == _ThreadName.ToString().Trim().ToLower()).FirstOrDefault();
-                        if (objCategoryThreadClass.Thread != null || ObjSellerQueue.Count <= 0)
+                        ThreadClass objSellerThreadClass = objSellerThreadClassList.Where(x => x.ThreadName.ToString().Trim().ToLower() == _ThreadName.ToString().Trim().ToLower()).FirstOrDefault();
+                        if (objSellerThreadClass.Thread != null || ObjSellerQueue.Count <= 0)
                         {
                             return;
                         }
@@ -3398,7 +3398,7 @@ namespace ConsoleApplication1
                         Thread thread = new Thread(delegate () { StartSellerSyncing(_ThreadName, _NumberOfTime, objSellerCodeClass, objThreadJSON); CompleteSellerThread(objTimer); });
                         thread.IsBackground = true;
                         thread.Name = _ThreadName;
-                        objCategoryThreadClass.Thread = thread;
+                        objSellerThreadClass.Thread = thread;
                         thread.Start();
                         ErrorLog.WriteToTextFile("Thread Name : " + _ThreadName, "Seller", _ThreadName);
                     }
@@ -3409,7 +3409,7 @@ namespace ConsoleApplication1
                     }
                     finally
                     {
-                        Monitor.Exit(_ThisLock);
+                        Monitor.Exit(_ThisSellerLock);
                         IsLockSellerThread = false;
                     }
                 }
