@@ -3895,29 +3895,29 @@ namespace ConsoleApplication1
                 if (!String.IsNullOrEmpty(Json))
                 {
                     JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    List<SellerCodeClass> ObjProductCodeClass = null;
-                    ObjProductCodeClass = serializer.Deserialize<List<SellerCodeClass>>(Json);
+                    List<SellerCodeClass> ObjSellerCodeClass = null;
+                    ObjSellerCodeClass = serializer.Deserialize<List<SellerCodeClass>>(Json);
                     serializer = null;
 
-                    if (ObjProductCodeClass != null)
+                    if (ObjSellerCodeClass != null)
                     {
-                        if (ObjProductCodeClass.Count > 0)
+                        if (ObjSellerCodeClass.Count > 0)
                         {
 
                             if (ObjSellerQueue == null)
                             {
-                                ObjSellerQueue = new Queue<SellerCodeClass>(ObjProductCodeClass);
+                                ObjSellerQueue = new Queue<SellerCodeClass>(ObjSellerCodeClass);
                             }
                             else
                             {
-                                foreach (SellerCodeClass x in ObjProductCodeClass)
+                                foreach (SellerCodeClass x in ObjSellerCodeClass)
                                 {
                                     ObjSellerQueue.Enqueue(x);
                                 }
                             }
 
                             SellerStartIndex = StartIndex + EndIndex;
-                            if (ObjProductCodeClass.Count < EndIndex)
+                            if (ObjSellerCodeClass.Count < EndIndex)
                             {
                                 IsFetchSellerDetailsCompleted = true;
                             }
@@ -3925,7 +3925,7 @@ namespace ConsoleApplication1
                             {
                                 IsFetchSellerDetailsCompleted = false;
                             }
-                            SellerCodeList = ObjProductCodeClass;
+                            SellerCodeList = ObjSellerCodeClass;
                         }
                         else
                         {
@@ -3936,7 +3936,7 @@ namespace ConsoleApplication1
                     {
                         IsFetchSellerDetailsCompleted = true;
                     }
-                    ObjProductCodeClass = null;
+                    ObjSellerCodeClass = null;
                 }
                 Json = null;
                 IsFetchSellerData = false;
