@@ -450,10 +450,8 @@ namespace ConsoleApplication1
 
                         SystemFlag ObjSystemFlag = _objSystemFlag;
 
-                        List<ThreadJSON> ObjCategory = objThreadJSONList;
-
                         System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-                        String Json = serializer.Serialize(ObjCategory);
+                        String Json = serializer.Serialize(objThreadJSONList);
                         serializer = null;
 
                         objMercadoLibre.UpdateSystemFlag(ObjSystemFlag.ID, ObjSystemFlag.SystemFlagName, ObjSystemFlag.Title, ObjSystemFlag.FlagGroupID, Json, ObjSystemFlag.DefaultValue, ObjSystemFlag.DisplayOrder, ObjSystemFlag.IsActive, ObjSystemFlag.IsDelete);
@@ -462,7 +460,6 @@ namespace ConsoleApplication1
                         objMercadoLibre = null;
 
                         i = 0;
-                        ObjCategory = null;
                         ObjSystemFlag = null;
                         serializer = null;
                         Json = null;
@@ -500,10 +497,8 @@ namespace ConsoleApplication1
 
                         SystemFlag ObjSystemFlag = _objSystemFlag;
 
-                        List<ThreadJSON> ObjCategory = objItemThreadJSONList;
-
                         System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-                        String Json = serializer.Serialize(ObjCategory);
+                        String Json = serializer.Serialize(objItemThreadJSONList);
                         serializer = null;
 
                         objMercadoLibre.UpdateSystemFlag(ObjSystemFlag.ID, ObjSystemFlag.SystemFlagName, ObjSystemFlag.Title, ObjSystemFlag.FlagGroupID, Json, ObjSystemFlag.DefaultValue, ObjSystemFlag.DisplayOrder, ObjSystemFlag.IsActive, ObjSystemFlag.IsDelete);
@@ -512,7 +507,6 @@ namespace ConsoleApplication1
                         objMercadoLibre = null;
 
                         i = 0;
-                        ObjCategory = null;
                         ObjSystemFlag = null;
                         serializer = null;
                         Json = null;
@@ -549,10 +543,8 @@ namespace ConsoleApplication1
 
                         SystemFlag ObjSystemFlag = _objSystemFlag;
 
-                        List<ThreadJSON> ObjCategory = objSellerThreadJSONList;
-
                         System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-                        String Json = serializer.Serialize(ObjCategory);
+                        String Json = serializer.Serialize(objSellerThreadJSONList);
                         serializer = null;
 
                         objMercadoLibre.UpdateSystemFlag(ObjSystemFlag.ID, ObjSystemFlag.SystemFlagName, ObjSystemFlag.Title, ObjSystemFlag.FlagGroupID, Json, ObjSystemFlag.DefaultValue, ObjSystemFlag.DisplayOrder, ObjSystemFlag.IsActive, ObjSystemFlag.IsDelete);
@@ -561,7 +553,6 @@ namespace ConsoleApplication1
                         objMercadoLibre = null;
 
                         i = 0;
-                        ObjCategory = null;
                         ObjSystemFlag = null;
                         serializer = null;
                         Json = null;
