@@ -525,7 +525,7 @@ namespace ConsoleApplication1
             }
         }
 
-        public static void UpdateSystemFlag(SystemFlag _objSystemFlag)
+        public static void UpdateSystemFlagSeller(SystemFlag _objSystemFlag)
         {
             if (_objSystemFlag != null)
             {
@@ -3031,7 +3031,7 @@ namespace ConsoleApplication1
                                 objSellerThreadClassList.Add(objSellerThreadClass);
                                 if (objSystemFlag != null)
                                 {
-                                    UpdateSystemFlag(objSystemFlag);
+                                    UpdateSystemFlagSeller(objSystemFlag);
                                 }
 
                                 Thread.Sleep(new Random().Next(1, 500));
