@@ -26,19 +26,18 @@ namespace MercadoLibre.Classes
                     response = (HttpWebResponse)request.GetResponse();
                     Encoding encode = System.Text.Encoding.GetEncoding("utf-8");
                     readStream = new StreamReader(response.GetResponseStream(), encode);
-                    string dccResults = string.Empty;
-                    dccResults = readStream.ReadToEnd();
-                    JavaScriptSerializer objTest = new JavaScriptSerializer();
-                    item = objTest.Deserialize<Item>(dccResults);
+                    string json = readStream.ReadToEnd();
+                    JavaScriptSerializer serializer = new JavaScriptSerializer();
+                    item = serializer.Deserialize<Item>(json);
                     response.Close();
                     readStream.Close();
-                    dccResults = null;
+                    json = null;
                     encode = null;
                     readStream.Dispose();
                     readStream = null;
                     response = null;
                     request = null;
-                    objTest = null;
+                    serializer = null;
                     count = 0;
                 }
                 catch (Exception ex)

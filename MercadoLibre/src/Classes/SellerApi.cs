@@ -28,17 +28,16 @@ namespace MercadoLibre.Classes
                     response = (HttpWebResponse)request.GetResponse();
                     Encoding encode = System.Text.Encoding.GetEncoding("utf-8");
                     readStream = new StreamReader(response.GetResponseStream(), encode);
-                    string dccResults = string.Empty;
-                    dccResults = readStream.ReadToEnd();
-                    JavaScriptSerializer objTest = new JavaScriptSerializer();
-                    seller = objTest.Deserialize<Json_Seller>(dccResults);
+                    string json = readStream.ReadToEnd();
+                    JavaScriptSerializer serializer = new JavaScriptSerializer();
+                    seller = serializer.Deserialize<Json_Seller>(json);
                     response.Close();
-                    dccResults = null;
+                    json = null;
                     encode = null;
                     readStream.Close();
                     readStream.Dispose();
                     request = null;
-                    objTest = null;
+                    serializer = null;
                     count = 0;
                 }
                 catch (Exception ex)
