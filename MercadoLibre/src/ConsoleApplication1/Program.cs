@@ -155,7 +155,6 @@ namespace ConsoleApplication1
 
                     ErrorLog.ItemErrorLogFileName = "Item-" + DateTime.Now.Day + "-" + DateTime.Now.Month + "-" + DateTime.Now.Year + "-" + DateTime.Now.Hour + "-" + DateTime.Now.Minute + "-" + DateTime.Now.Second + "-" + DateTime.Now.Millisecond + ".txt";
 
-                    _objSystemFlag = null;
                     _objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysGetItemLimitFromOurDatabese".ToLower()).FirstOrDefault();
                     if (_objSystemFlag != null)
                     {
@@ -196,7 +195,6 @@ namespace ConsoleApplication1
 
                     ErrorLog.SellerErrorLogFileName = "Seller-" + DateTime.Now.Day + "-" + DateTime.Now.Month + "-" + DateTime.Now.Year + "-" + DateTime.Now.Hour + "-" + DateTime.Now.Minute + "-" + DateTime.Now.Second + "-" + DateTime.Now.Millisecond + ".txt";
 
-                    _objSystemFlag = null;
                     _objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysGetSellerLimitFromOurDatabese".ToLower()).FirstOrDefault();
                     if (_objSystemFlag != null)
                     {
@@ -423,8 +421,7 @@ namespace ConsoleApplication1
         {
             try
             {
-                SystemFlag ObjSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == SystemFlagName.ToString().Trim().ToLower()).FirstOrDefault();
-                return ObjSystemFlag;
+                return SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == SystemFlagName.ToString().Trim().ToLower()).FirstOrDefault();
             }
             catch (Exception)
             {
@@ -795,8 +792,7 @@ namespace ConsoleApplication1
                                             if (!String.IsNullOrEmpty(Json))
                                             {
                                                 JavaScriptSerializer serializer1 = new JavaScriptSerializer();
-                                                List<ErrorLogResult> ObjErrorLogList = null;
-                                                ObjErrorLogList = serializer1.Deserialize<List<ErrorLogResult>>(Json);
+                                                List<ErrorLogResult> ObjErrorLogList = serializer1.Deserialize<List<ErrorLogResult>>(Json);
                                                 if (ObjErrorLogList != null && ObjErrorLogList.Count > 0)
                                                 {
                                                     ObjErrorLogResultList.AddRange(ObjErrorLogList);
@@ -1062,8 +1058,7 @@ namespace ConsoleApplication1
                 if (!String.IsNullOrEmpty(Json))
                 {
                     JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    List<Category> ObjNewCategoryList = null;
-                    ObjNewCategoryList = serializer.Deserialize<List<Category>>(Json);
+                    List<Category> ObjNewCategoryList = serializer.Deserialize<List<Category>>(Json);
                     serializer = null;
 
                     if (ObjNewCategoryList != null && ObjNewCategoryList.Count > 0)
@@ -1675,9 +1670,7 @@ namespace ConsoleApplication1
                     {
                         if (SystemFlagList.Count > 0)
                         {
-                            SystemFlag objSystemFlag = null;
-
-                            objSystemFlag = GetSystemFlagByName("SysIsFirstTime".ToLower());
+                            SystemFlag objSystemFlag = GetSystemFlagByName("SysIsFirstTime".ToLower());
                             if (objSystemFlag != null)
                             {
                                 if (!String.IsNullOrEmpty(objSystemFlag.Value.Trim()))
@@ -1689,7 +1682,6 @@ namespace ConsoleApplication1
                                     IsFirstTime = Convert.ToBoolean(objSystemFlag.DefaultValue.Trim());
                                 }
                             }
-                            objSystemFlag = null;
 
                             objSystemFlag = GetSystemFlagByName("SysCategoryProductLimit");
                             if (objSystemFlag != null)
@@ -1735,9 +1727,7 @@ namespace ConsoleApplication1
 
                 if (IsFirstTime)
                 {
-                    SystemFlag objSystemFlag = null;
-
-                    objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysIsFirstTime".ToLower()).FirstOrDefault();
+                    SystemFlag objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysIsFirstTime".ToLower()).FirstOrDefault();
                     if (objSystemFlag != null)
                     {
                         try
@@ -2833,8 +2823,7 @@ namespace ConsoleApplication1
                 if (!String.IsNullOrEmpty(Json))
                 {
                     JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    List<ProductCodeClass> ObjProductCodeClass = null;
-                    ObjProductCodeClass = serializer.Deserialize<List<ProductCodeClass>>(Json);
+                    List<ProductCodeClass> ObjProductCodeClass = serializer.Deserialize<List<ProductCodeClass>>(Json);
                     serializer = null;
                     if (ObjProductCodeClass != null)
                     {
@@ -3886,8 +3875,7 @@ namespace ConsoleApplication1
                 if (!String.IsNullOrEmpty(Json))
                 {
                     JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    List<SellerCodeClass> ObjSellerCodeClass = null;
-                    ObjSellerCodeClass = serializer.Deserialize<List<SellerCodeClass>>(Json);
+                    List<SellerCodeClass> ObjSellerCodeClass = serializer.Deserialize<List<SellerCodeClass>>(Json);
                     serializer = null;
 
                     if (ObjSellerCodeClass != null)
