@@ -101,7 +101,7 @@ namespace ConsoleApplication1
                 {
                     if (SystemFlagList.Count > 0)
                     {
-                        _objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
+                        _objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
                         if (_objSystemFlag != null)
                         {
                             if (!String.IsNullOrEmpty(_objSystemFlag.Value.ToString().Trim()))
@@ -421,7 +421,7 @@ namespace ConsoleApplication1
         {
             try
             {
-                return SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == SystemFlagName.ToString().Trim().ToLower()).FirstOrDefault();
+                return SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == SystemFlagName.Trim().ToLower()).FirstOrDefault();
             }
             catch (Exception)
             {
@@ -1388,7 +1388,7 @@ namespace ConsoleApplication1
                     {
                         if (SystemFlagList.Count > 0)
                         {
-                            _objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfCategoryThreadJson".ToString().Trim().ToLower()).FirstOrDefault();
+                            _objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysNumberOfCategoryThreadJson".ToLower()).FirstOrDefault();
                         }
                     }
 
@@ -1580,7 +1580,7 @@ namespace ConsoleApplication1
                 {
                     if (SystemFlagList.Count > 0)
                     {
-                        objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfCategoryThreadJson".ToString().Trim().ToLower()).FirstOrDefault();
+                        objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysNumberOfCategoryThreadJson".ToLower()).FirstOrDefault();
                     }
                 }
 
@@ -1727,7 +1727,7 @@ namespace ConsoleApplication1
 
                 if (IsFirstTime)
                 {
-                    SystemFlag objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysIsFirstTime".ToLower()).FirstOrDefault();
+                    SystemFlag objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysIsFirstTime".ToLower()).FirstOrDefault();
                     if (objSystemFlag != null)
                     {
                         try
@@ -1786,7 +1786,7 @@ namespace ConsoleApplication1
                     {
                         if (SystemFlagList.Count > 0)
                         {
-                            objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfCategoryThreadJson".ToString().Trim().ToLower()).FirstOrDefault();
+                            objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysNumberOfCategoryThreadJson".ToLower()).FirstOrDefault();
                         }
                     }
 
@@ -2166,7 +2166,7 @@ namespace ConsoleApplication1
                     {
                         if (SystemFlagList.Count > 0)
                         {
-                            _objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfItemThreadJson".ToString().Trim().ToLower()).FirstOrDefault();
+                            _objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysNumberOfItemThreadJson".ToLower()).FirstOrDefault();
                         }
                     }
 
@@ -2363,7 +2363,7 @@ namespace ConsoleApplication1
                 {
                     if (SystemFlagList.Count > 0)
                     {
-                        objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfItemThreadJson".ToString().Trim().ToLower()).FirstOrDefault();
+                        objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysNumberOfItemThreadJson".ToLower()).FirstOrDefault();
                     }
                 }
 
@@ -2618,7 +2618,7 @@ namespace ConsoleApplication1
                     {
                         if (SystemFlagList.Count > 0)
                         {
-                            objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfItemThreadJson".ToString().Trim().ToLower()).FirstOrDefault();
+                            objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysNumberOfItemThreadJson".ToLower()).FirstOrDefault();
                         }
                     }
 
@@ -3209,7 +3209,7 @@ namespace ConsoleApplication1
                     {
                         if (SystemFlagList.Count > 0)
                         {
-                            _objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfSellerThreadJson".ToString().Trim().ToLower()).FirstOrDefault();
+                            _objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysNumberOfSellerThreadJson".ToLower()).FirstOrDefault();
                         }
                     }
 
@@ -3432,7 +3432,7 @@ namespace ConsoleApplication1
                 {
                     if (SystemFlagList.Count > 0)
                     {
-                        objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfSellerThreadJson".ToString().Trim().ToLower()).FirstOrDefault();
+                        objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysNumberOfSellerThreadJson".ToLower()).FirstOrDefault();
                     }
                 }
 
@@ -3682,7 +3682,7 @@ namespace ConsoleApplication1
                     {
                         if (SystemFlagList.Count > 0)
                         {
-                            objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfSellerThreadJson".ToString().Trim().ToLower()).FirstOrDefault();
+                            objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysNumberOfSellerThreadJson".ToLower()).FirstOrDefault();
                         }
                     }
 
