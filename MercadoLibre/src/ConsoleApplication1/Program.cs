@@ -2491,23 +2491,23 @@ namespace ConsoleApplication1
                             if (objmercadolibreservice.CheckProductExistsByProductCode(objProduct.ParentProductID))
                             {
                                 ItemApi objItemApi2 = new ItemApi();
-                                Item objItem1 = objItemApi2.GetItemDetailsByItemID(objProduct.ParentProductID, MaxRequestCount);
+                                Item objParentItem = objItemApi2.GetItemDetailsByItemID(objProduct.ParentProductID, MaxRequestCount);
                                 objItemApi2 = null;
 
-                                if (objItem1 != null)
+                                if (objParentItem != null)
                                 {
                                     ItemApi objItemApi3 = new ItemApi();
-                                    Product objProduct1 = objItemApi3.GetProductByItem(objItem1, "Item");
+                                    Product objParentProduct = objItemApi3.GetProductByItem(objParentItem, "Item");
                                     objItemApi3 = null;
-                                    if (objProduct1 != null)
+                                    if (objParentProduct != null)
                                     {
-                                        objProduct1.ParentProductID = "-1";
-                                        ObjProductList.Add(objProduct1);
+                                        objParentProduct.ParentProductID = "-1";
+                                        ObjProductList.Add(objParentProduct);
                                         ObjProductList.Add(objProduct);
                                     }
-                                    objProduct1 = null;
+                                    objParentProduct = null;
                                 }
-                                objItem1 = null;
+                                objParentItem = null;
 
                             }
                             else
