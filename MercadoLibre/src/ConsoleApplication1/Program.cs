@@ -2012,9 +2012,9 @@ namespace ConsoleApplication1
                                             objMercadoLibre = new MercadoLibre();
                                             objMercadoLibre.Timeout = 3600000;
                                             String Json = "";
-                                            ItemApi objItemApi1 = new ItemApi();
-                                            Json = objItemApi1.ConvertListToJson1(objItemThreadJSONList.Select(x=>x).ToList<ThreadJSON>());
-                                            objItemApi1 = null;
+                                            ItemApi objItemApi = new ItemApi();
+                                            Json = objItemApi.ConvertListToJson1(objItemThreadJSONList.Select(x=>x).ToList<ThreadJSON>());
+                                            objItemApi = null;
                                             if (!String.IsNullOrEmpty(Json))
                                             {
                                                 objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
