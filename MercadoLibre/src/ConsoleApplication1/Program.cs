@@ -2486,9 +2486,9 @@ namespace ConsoleApplication1
                         #region [ Check parent item id ]
                         if (!String.IsNullOrEmpty(objProduct.ParentProductID))
                         {
-                            MercadoLibre objmercadolibreservice = new MercadoLibre();
-                            objmercadolibreservice.Timeout = 3600000;
-                            if (objmercadolibreservice.CheckProductExistsByProductCode(objProduct.ParentProductID))
+                            MercadoLibre objMercadoLibre = new MercadoLibre();
+                            objMercadoLibre.Timeout = 3600000;
+                            if (objMercadoLibre.CheckProductExistsByProductCode(objProduct.ParentProductID))
                             {
                                 ItemApi objItemApi2 = new ItemApi();
                                 Item objParentItem = objItemApi2.GetItemDetailsByItemID(objProduct.ParentProductID, MaxRequestCount);
@@ -2517,10 +2517,10 @@ namespace ConsoleApplication1
                             }
                             try
                             {
-                                if (objmercadolibreservice != null)
+                                if (objMercadoLibre != null)
                                 {
-                                    objmercadolibreservice.Dispose();
-                                    objmercadolibreservice = null;
+                                    objMercadoLibre.Dispose();
+                                    objMercadoLibre = null;
                                 }
                             }
                             catch (Exception) { }
