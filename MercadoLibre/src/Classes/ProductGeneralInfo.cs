@@ -26,7 +26,7 @@ namespace MercadoLibre.Classes {
         /// Quantities are also text, and nothing here relates SoldQuantity to AvailableQuantity or
         /// rejects negative or empty values.
         /// </summary>
-        private String _cantidadDisparible;
+        private String _cantidadDisponible;
         private String _cantidadVendida;
         private String _buyingMode;
         private String _condicion;
@@ -65,8 +65,8 @@ namespace MercadoLibre.Classes {
         }
         
         public String AvailableQuantity {
-            get { return this._cantidadDisparible; }
-            set { this._cantidadDisparible = value; }
+            get { return this._cantidadDisponible; }
+            set { this._cantidadDisponible = value; }
         }
         
         public String SoldQuantity {
