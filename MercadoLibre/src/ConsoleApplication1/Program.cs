@@ -81,7 +81,7 @@ namespace ConsoleApplication1
                 {
                     if (args.Length > 0)
                     {
-                        StartMainTimers(args[0].ToString().Trim().ToLower());
+                        StartMainTimers(args[0].Trim().ToLower());
                     }
                 }
             }
@@ -112,7 +112,7 @@ namespace ConsoleApplication1
                     }
                 }
 
-                if (TypeOfThread.ToString().Trim().ToLower() == "category")
+                if (TypeOfThread.Trim().ToLower() == "category")
                 {
                     #region [ Remove old category file ]
                     if (!String.IsNullOrEmpty(ErrorLog.LogFilePath))
@@ -137,7 +137,7 @@ namespace ConsoleApplication1
                     objMainCategoryTimer.Elapsed += new ElapsedEventHandler((sender, e) => objMainCategoryTimer_Elapsed(sender, e));
                     objMainCategoryTimer.Start();
                 }
-                else if (TypeOfThread.ToString().Trim().ToLower() == "item")
+                else if (TypeOfThread.Trim().ToLower() == "item")
                 {
                     #region [ Remove old item file ]
                     if (!String.IsNullOrEmpty(ErrorLog.LogFilePath))
@@ -177,7 +177,7 @@ namespace ConsoleApplication1
                     objMainItemTimer.Elapsed += new ElapsedEventHandler((sender, e) => objMainItemTimer_Elapsed(sender, e));
                     objMainItemTimer.Start();
                 }
-                else if (TypeOfThread.ToString().Trim().ToLower() == "seller")
+                else if (TypeOfThread.Trim().ToLower() == "seller")
                 {
                     #region [ Remove old seller file ]
                     if (!String.IsNullOrEmpty(ErrorLog.LogFilePath))
@@ -2464,7 +2464,7 @@ namespace ConsoleApplication1
                 ErrorLog.WriteToTextFile("Thread Name : " + ThreadName + " Item Code :" + ObjProductCodeClass.ProductCode + "     Fetch Data", "Item", ThreadName);
                 ErrorLog.WriteToTextFile("-------------------------------------------------------------------------------", "Item", ThreadName);
 
-                String Id = ObjProductCodeClass.ProductCode.ToString().Trim();
+                String Id = ObjProductCodeClass.ProductCode.Trim();
                 ItemApi objItemApi = new ItemApi();
                 Item objItem = objItemApi.GetItemDetailsByItemID(Id, MaxRequestCount);
                 objItemApi = null;
@@ -3531,7 +3531,7 @@ namespace ConsoleApplication1
                 ErrorLog.WriteToTextFile("Thread Name : " + ThreadName + " Seller Code :" + ObjSellerCodeClass.ID + "     Fetch Data", "Seller", ThreadName);
                 ErrorLog.WriteToTextFile("-------------------------------------------------------------------------------", "Seller", ThreadName);
 
-                String SellerId = ObjSellerCodeClass.ID.ToString().Trim();
+                String SellerId = ObjSellerCodeClass.ID.Trim();
                 SellerApi ObjSellerApi = new SellerApi();
                 Json_Seller ObjJson_Seller = ObjSellerApi.GetSellerDetailsBySellerID(SellerId, MaxRequestCount);
                 ObjSellerApi = null;
