@@ -81,7 +81,7 @@ namespace ConsoleApplication1
                 {
                     if (args.Length > 0)
                     {
-                        StartMainTimers(args[0].ToString().Trim().ToLower());
+                        StartMainTimers(args[0].Trim().ToLower());
                     }
                 }
             }
@@ -101,7 +101,7 @@ namespace ConsoleApplication1
                 {
                     if (SystemFlagList.Count > 0)
                     {
-                        _objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
+                        _objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
                         if (_objSystemFlag != null)
                         {
                             if (!String.IsNullOrEmpty(_objSystemFlag.Value.ToString().Trim()))
@@ -112,7 +112,7 @@ namespace ConsoleApplication1
                     }
                 }
 
-                if (TypeOfThread.ToString().Trim().ToLower() == "category")
+                if (TypeOfThread.Trim().ToLower() == "category")
                 {
                     #region [ Remove old category file ]
                     if (!String.IsNullOrEmpty(ErrorLog.LogFilePath))
@@ -137,7 +137,7 @@ namespace ConsoleApplication1
                     objMainCategoryTimer.Elapsed += new ElapsedEventHandler((sender, e) => objMainCategoryTimer_Elapsed(sender, e));
                     objMainCategoryTimer.Start();
                 }
-                else if (TypeOfThread.ToString().Trim().ToLower() == "item")
+                else if (TypeOfThread.Trim().ToLower() == "item")
                 {
                     #region [ Remove old item file ]
                     if (!String.IsNullOrEmpty(ErrorLog.LogFilePath))
@@ -155,7 +155,6 @@ namespace ConsoleApplication1
 
                     ErrorLog.ItemErrorLogFileName = "Item-" + DateTime.Now.Day + "-" + DateTime.Now.Month + "-" + DateTime.Now.Year + "-" + DateTime.Now.Hour + "-" + DateTime.Now.Minute + "-" + DateTime.Now.Second + "-" + DateTime.Now.Millisecond + ".txt";
 
-                    _objSystemFlag = null;
                     _objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysGetItemLimitFromOurDatabese".ToLower()).FirstOrDefault();
                     if (_objSystemFlag != null)
                     {
@@ -178,7 +177,7 @@ namespace ConsoleApplication1
                     objMainItemTimer.Elapsed += new ElapsedEventHandler((sender, e) => objMainItemTimer_Elapsed(sender, e));
                     objMainItemTimer.Start();
                 }
-                else if (TypeOfThread.ToString().Trim().ToLower() == "seller")
+                else if (TypeOfThread.Trim().ToLower() == "seller")
                 {
                     #region [ Remove old seller file ]
                     if (!String.IsNullOrEmpty(ErrorLog.LogFilePath))
@@ -196,7 +195,6 @@ namespace ConsoleApplication1
 
                     ErrorLog.SellerErrorLogFileName = "Seller-" + DateTime.Now.Day + "-" + DateTime.Now.Month + "-" + DateTime.Now.Year + "-" + DateTime.Now.Hour + "-" + DateTime.Now.Minute + "-" + DateTime.Now.Second + "-" + DateTime.Now.Millisecond + ".txt";
 
-                    _objSystemFlag = null;
                     _objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysGetSellerLimitFromOurDatabese".ToLower()).FirstOrDefault();
                     if (_objSystemFlag != null)
                     {
@@ -241,31 +239,31 @@ namespace ConsoleApplication1
             int? i = 0;
             lock (SystemFlagList)
             {
-                MercadoLibre user32 = null;
+                MercadoLibre objMercadoLibre = null;
                 do
                 {
                     try
                     {
-                        if (user32 == null)
+                        if (objMercadoLibre == null)
                         {
-                            user32 = new MercadoLibre();
-                            user32.Timeout = 3600000;
+                            objMercadoLibre = new MercadoLibre();
+                            objMercadoLibre.Timeout = 3600000;
                         }
 
                         Common ObjCommon = new Common();
-                        SystemFlagList = (List<SystemFlag>)ObjCommon.JsonToObject<List<SystemFlag>>(user32.GetSystemFlags());
-                        user32.Dispose();
-                        user32 = null;
+                        SystemFlagList = (List<SystemFlag>)ObjCommon.JsonToObject<List<SystemFlag>>(objMercadoLibre.GetSystemFlags());
+                        objMercadoLibre.Dispose();
+                        objMercadoLibre = null;
                         ObjCommon = null;
                         i = 0;
                     }
                     catch (Exception)
                     {
-                        if (user32 != null)
+                        if (objMercadoLibre != null)
                         {
-                            user32.Abort();
-                            user32.Dispose();
-                            user32 = null;
+                            objMercadoLibre.Abort();
+                            objMercadoLibre.Dispose();
+                            objMercadoLibre = null;
                         }
                         i = i + 1;
                     }
@@ -282,7 +280,7 @@ namespace ConsoleApplication1
 
         public static string ConvertListToJson(object obj)
         {
-            string UniqueProductUrls = "";
+            string Json = "";
             try
             {
                 lock (IsLockConvertToJson)
@@ -290,10 +288,10 @@ namespace ConsoleApplication1
                     Thread.Sleep(200);
 
                     JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    UniqueProductUrls = serializer.Serialize(((List<ThreadJSON>)(obj)).ToArray());
+                    Json = serializer.Serialize(((List<ThreadJSON>)(obj)).ToArray());
                     serializer = null;
 
-                    return UniqueProductUrls;
+                    return Json;
                 }
             }
             catch (Exception)
@@ -313,7 +311,7 @@ namespace ConsoleApplication1
 
         public static string SellerConvertListToJson(object obj)
         {
-            string UniqueProductUrls = "";
+            string Json = "";
             try
             {
                 lock (SellerIsLockConvertToJson)
@@ -321,10 +319,10 @@ namespace ConsoleApplication1
                     Thread.Sleep(200);
 
                     JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    UniqueProductUrls = serializer.Serialize(((List<ThreadJSON>)(obj)).Select(x => x).ToArray());
+                    Json = serializer.Serialize(((List<ThreadJSON>)(obj)).Select(x => x).ToArray());
                     serializer = null;
 
-                    return UniqueProductUrls;
+                    return Json;
                 }
             }
             catch (Exception)
@@ -337,15 +335,15 @@ namespace ConsoleApplication1
 
         public static string SellerConvertListToJson1(object obj)
         {
-            string UniqueProductUrls = "";
+            string Json = "";
             try
             {
                 lock (SellerIsLockConvertToJson1)
                 {
                     Thread.Sleep(200);
                     JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    UniqueProductUrls = serializer.Serialize(((List<ThreadJSON>)(obj)).Select(x => x).ToArray());
-                    return UniqueProductUrls;
+                    Json = serializer.Serialize(((List<ThreadJSON>)(obj)).Select(x => x).ToArray());
+                    return Json;
                 }
             }
             catch (Exception)
@@ -358,7 +356,7 @@ namespace ConsoleApplication1
 
         public static string SellerConvertListToJson2(object obj)
         {
-            string UniqueProductUrls = "";
+            string Json = "";
             try
             {
                 lock (SellerIsLockConvertToJson2)
@@ -366,10 +364,10 @@ namespace ConsoleApplication1
                     Thread.Sleep(200);
 
                     JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    UniqueProductUrls = serializer.Serialize(((List<ThreadJSON>)(obj)).Select(x => x).ToArray());
+                    Json = serializer.Serialize(((List<ThreadJSON>)(obj)).Select(x => x).ToArray());
                     serializer = null;
 
-                    return UniqueProductUrls;
+                    return Json;
                 }
             }
             catch (Exception)
@@ -380,7 +378,7 @@ namespace ConsoleApplication1
 
         public static string SellerConvertListToJson3(object obj)
         {
-            string UniqueProductUrls = "";
+            string Json = "";
             try
             {
                 lock (SellerIsLockConvertToJson2)
@@ -388,10 +386,10 @@ namespace ConsoleApplication1
                     Thread.Sleep(200);
 
                     JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    UniqueProductUrls = serializer.Serialize(((List<ThreadJSON>)(obj)).Select(x => x).ToArray());
+                    Json = serializer.Serialize(((List<ThreadJSON>)(obj)).Select(x => x).ToArray());
                     serializer = null;
 
-                    return UniqueProductUrls;
+                    return Json;
                 }
             }
             catch (Exception)
@@ -423,8 +421,7 @@ namespace ConsoleApplication1
         {
             try
             {
-                SystemFlag ObjSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == SystemFlagName.ToString().Trim().ToLower()).FirstOrDefault();
-                return ObjSystemFlag;
+                return SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == SystemFlagName.Trim().ToLower()).FirstOrDefault();
             }
             catch (Exception)
             {
@@ -437,43 +434,40 @@ namespace ConsoleApplication1
             if (_objSystemFlag != null)
             {
                 int i = 0;
-                MercadoLibre user32 = null;
+                MercadoLibre objMercadoLibre = null;
                 do
                 {
                     try
                     {
-                        if (user32 == null)
+                        if (objMercadoLibre == null)
                         {
-                            user32 = new MercadoLibre();
-                            user32.Timeout = 3600000;
+                            objMercadoLibre = new MercadoLibre();
+                            objMercadoLibre.Timeout = 3600000;
                         }
 
                         SystemFlag ObjSystemFlag = _objSystemFlag;
 
-                        List<ThreadJSON> ObjCategory = objThreadJSONList;
-
                         System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-                        String Json = serializer.Serialize(ObjCategory);
+                        String Json = serializer.Serialize(objThreadJSONList);
                         serializer = null;
 
-                        user32.UpdateSystemFlag(ObjSystemFlag.ID, ObjSystemFlag.SystemFlagName, ObjSystemFlag.Title, ObjSystemFlag.FlagGroupID, Json, ObjSystemFlag.DefaultValue, ObjSystemFlag.DisplayOrder, ObjSystemFlag.IsActive, ObjSystemFlag.IsDelete);
+                        objMercadoLibre.UpdateSystemFlag(ObjSystemFlag.ID, ObjSystemFlag.SystemFlagName, ObjSystemFlag.Title, ObjSystemFlag.FlagGroupID, Json, ObjSystemFlag.DefaultValue, ObjSystemFlag.DisplayOrder, ObjSystemFlag.IsActive, ObjSystemFlag.IsDelete);
 
-                        user32.Dispose();
-                        user32 = null;
+                        objMercadoLibre.Dispose();
+                        objMercadoLibre = null;
 
                         i = 0;
-                        ObjCategory = null;
                         ObjSystemFlag = null;
                         serializer = null;
                         Json = null;
                     }
                     catch (Exception)
                     {
-                        if (user32 != null)
+                        if (objMercadoLibre != null)
                         {
-                            user32.Abort();
-                            user32.Dispose();
-                            user32 = null;
+                            objMercadoLibre.Abort();
+                            objMercadoLibre.Dispose();
+                            objMercadoLibre = null;
                         }
                         i = i + 1;
                     }
@@ -487,43 +481,40 @@ namespace ConsoleApplication1
             if (_objSystemFlag != null)
             {
                 int i = 0;
-                MercadoLibre user32 = null;
+                MercadoLibre objMercadoLibre = null;
                 do
                 {
                     try
                     {
-                        if (user32 == null)
+                        if (objMercadoLibre == null)
                         {
-                            user32 = new MercadoLibre();
-                            user32.Timeout = 3600000;
+                            objMercadoLibre = new MercadoLibre();
+                            objMercadoLibre.Timeout = 3600000;
                         }
 
                         SystemFlag ObjSystemFlag = _objSystemFlag;
 
-                        List<ThreadJSON> ObjCategory = objItemThreadJSONList;
-
                         System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-                        String Json = serializer.Serialize(ObjCategory);
+                        String Json = serializer.Serialize(objItemThreadJSONList);
                         serializer = null;
 
-                        user32.UpdateSystemFlag(ObjSystemFlag.ID, ObjSystemFlag.SystemFlagName, ObjSystemFlag.Title, ObjSystemFlag.FlagGroupID, Json, ObjSystemFlag.DefaultValue, ObjSystemFlag.DisplayOrder, ObjSystemFlag.IsActive, ObjSystemFlag.IsDelete);
+                        objMercadoLibre.UpdateSystemFlag(ObjSystemFlag.ID, ObjSystemFlag.SystemFlagName, ObjSystemFlag.Title, ObjSystemFlag.FlagGroupID, Json, ObjSystemFlag.DefaultValue, ObjSystemFlag.DisplayOrder, ObjSystemFlag.IsActive, ObjSystemFlag.IsDelete);
 
-                        user32.Dispose();
-                        user32 = null;
+                        objMercadoLibre.Dispose();
+                        objMercadoLibre = null;
 
                         i = 0;
-                        ObjCategory = null;
                         ObjSystemFlag = null;
                         serializer = null;
                         Json = null;
                     }
                     catch (Exception)
                     {
-                        if (user32 != null)
+                        if (objMercadoLibre != null)
                         {
-                            user32.Abort();
-                            user32.Dispose();
-                            user32 = null;
+                            objMercadoLibre.Abort();
+                            objMercadoLibre.Dispose();
+                            objMercadoLibre = null;
                         }
                         i = i + 1;
                     }
@@ -531,48 +522,45 @@ namespace ConsoleApplication1
             }
         }
 
-        public static void UpdateSystemFlag(SystemFlag _objSystemFlag)
+        public static void UpdateSystemFlagSeller(SystemFlag _objSystemFlag)
         {
             if (_objSystemFlag != null)
             {
                 int i = 0;
-                MercadoLibre user32 = null;
+                MercadoLibre objMercadoLibre = null;
                 do
                 {
                     try
                     {
-                        if (user32 == null)
+                        if (objMercadoLibre == null)
                         {
-                            user32 = new MercadoLibre();
-                            user32.Timeout = 3600000;
+                            objMercadoLibre = new MercadoLibre();
+                            objMercadoLibre.Timeout = 3600000;
                         }
 
                         SystemFlag ObjSystemFlag = _objSystemFlag;
 
-                        List<ThreadJSON> ObjCategory = objSellerThreadJSONList;
-
                         System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-                        String Json = serializer.Serialize(ObjCategory);
+                        String Json = serializer.Serialize(objSellerThreadJSONList);
                         serializer = null;
 
-                        user32.UpdateSystemFlag(ObjSystemFlag.ID, ObjSystemFlag.SystemFlagName, ObjSystemFlag.Title, ObjSystemFlag.FlagGroupID, Json, ObjSystemFlag.DefaultValue, ObjSystemFlag.DisplayOrder, ObjSystemFlag.IsActive, ObjSystemFlag.IsDelete);
+                        objMercadoLibre.UpdateSystemFlag(ObjSystemFlag.ID, ObjSystemFlag.SystemFlagName, ObjSystemFlag.Title, ObjSystemFlag.FlagGroupID, Json, ObjSystemFlag.DefaultValue, ObjSystemFlag.DisplayOrder, ObjSystemFlag.IsActive, ObjSystemFlag.IsDelete);
 
-                        user32.Dispose();
-                        user32 = null;
+                        objMercadoLibre.Dispose();
+                        objMercadoLibre = null;
 
                         i = 0;
-                        ObjCategory = null;
                         ObjSystemFlag = null;
                         serializer = null;
                         Json = null;
                     }
                     catch (Exception)
                     {
-                        if (user32 != null)
+                        if (objMercadoLibre != null)
                         {
-                            user32.Abort();
-                            user32.Dispose();
-                            user32 = null;
+                            objMercadoLibre.Abort();
+                            objMercadoLibre.Dispose();
+                            objMercadoLibre = null;
                         }
                         i = i + 1;
                     }
@@ -585,39 +573,39 @@ namespace ConsoleApplication1
         public static void UpdateSystemFlagValue(SystemFlag objSystemFlag)
         {
             int i;
-            MercadoLibre user32;
+            MercadoLibre objMercadoLibre;
             try
             {
                 lock (IsLockUpdateSystemFlag)
                 {
 
                     i = 0;
-                    user32 = null;
+                    objMercadoLibre = null;
                     do
                     {
                         try
                         {
-                            if (user32 == null)
+                            if (objMercadoLibre == null)
                             {
-                                user32 = new MercadoLibre();
-                                user32.Timeout = 3600000;
+                                objMercadoLibre = new MercadoLibre();
+                                objMercadoLibre.Timeout = 3600000;
                             }
 
-                            user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, objSystemFlag.Value, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                            objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, objSystemFlag.Value, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
 
-                            user32.Dispose();
-                            user32 = null;
+                            objMercadoLibre.Dispose();
+                            objMercadoLibre = null;
 
                             i = 0;
                         }
                         catch (Exception ex)
                         {
                             i = i + 1;
-                            if (user32 != null)
+                            if (objMercadoLibre != null)
                             {
-                                user32.Abort();
-                                user32.Dispose();
-                                user32 = null;
+                                objMercadoLibre.Abort();
+                                objMercadoLibre.Dispose();
+                                objMercadoLibre = null;
                             }
                             if (i >= MaxRequestCount)
                             {
@@ -766,31 +754,31 @@ namespace ConsoleApplication1
                                             string Json = "";
 
                                             JavaScriptSerializer serializer = new JavaScriptSerializer();
-                                            String UniqueProductUrls = serializer.Serialize(ObjPGIList);
+                                            String ProductJson = serializer.Serialize(ObjPGIList);
                                             serializer = null;
 
                                             int i = 0;
-                                            MercadoLibre user32 = null;
+                                            MercadoLibre objMercadoLibre = null;
                                             do
                                             {
                                                 try
                                                 {
-                                                    user32 = new MercadoLibre();
-                                                    user32.Timeout = 3600000;
-                                                    Json = user32.AddProductDetails(UniqueProductUrls);
-                                                    user32.Dispose();
-                                                    user32 = null;
-                                                    UniqueProductUrls = null;
+                                                    objMercadoLibre = new MercadoLibre();
+                                                    objMercadoLibre.Timeout = 3600000;
+                                                    Json = objMercadoLibre.AddProductDetails(ProductJson);
+                                                    objMercadoLibre.Dispose();
+                                                    objMercadoLibre = null;
+                                                    ProductJson = null;
                                                     i = 0;
                                                 }
                                                 catch (Exception ex)
                                                 {
                                                     i = i + 1;
-                                                    if (user32 != null)
+                                                    if (objMercadoLibre != null)
                                                     {
-                                                        user32.Abort();
-                                                        user32.Dispose();
-                                                        user32 = null;
+                                                        objMercadoLibre.Abort();
+                                                        objMercadoLibre.Dispose();
+                                                        objMercadoLibre = null;
                                                     }
                                                     if (i >= MaxRequestCount)
                                                     {
@@ -804,8 +792,7 @@ namespace ConsoleApplication1
                                             if (!String.IsNullOrEmpty(Json))
                                             {
                                                 JavaScriptSerializer serializer1 = new JavaScriptSerializer();
-                                                List<ErrorLogResult> ObjErrorLogList = null;
-                                                ObjErrorLogList = serializer1.Deserialize<List<ErrorLogResult>>(Json);
+                                                List<ErrorLogResult> ObjErrorLogList = serializer1.Deserialize<List<ErrorLogResult>>(Json);
                                                 if (ObjErrorLogList != null && ObjErrorLogList.Count > 0)
                                                 {
                                                     ObjErrorLogResultList.AddRange(ObjErrorLogList);
@@ -1040,26 +1027,26 @@ namespace ConsoleApplication1
             {
                 string Json = "";
                 int i = 0;
-                MercadoLibre user32 = null;
+                MercadoLibre objMercadoLibre = null;
                 do
                 {
                     try
                     {
-                        user32 = new MercadoLibre();
-                        user32.Timeout = 3600000;
-                        Json = user32.GetCategories();
-                        user32.Dispose();
-                        user32 = null;
+                        objMercadoLibre = new MercadoLibre();
+                        objMercadoLibre.Timeout = 3600000;
+                        Json = objMercadoLibre.GetCategories();
+                        objMercadoLibre.Dispose();
+                        objMercadoLibre = null;
                         i = 0;
                     }
                     catch (Exception ex)
                     {
                         i = i + 1;
-                        if (user32 != null)
+                        if (objMercadoLibre != null)
                         {
-                            user32.Abort();
-                            user32.Dispose();
-                            user32 = null;
+                            objMercadoLibre.Abort();
+                            objMercadoLibre.Dispose();
+                            objMercadoLibre = null;
                         }
                         if (i >= MaxRequestCount)
                         {
@@ -1071,8 +1058,7 @@ namespace ConsoleApplication1
                 if (!String.IsNullOrEmpty(Json))
                 {
                     JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    List<Category> ObjNewCategoryList = null;
-                    ObjNewCategoryList = serializer.Deserialize<List<Category>>(Json);
+                    List<Category> ObjNewCategoryList = serializer.Deserialize<List<Category>>(Json);
                     serializer = null;
 
                     if (ObjNewCategoryList != null && ObjNewCategoryList.Count > 0)
@@ -1147,28 +1133,28 @@ namespace ConsoleApplication1
                                 if (objSystemFlag != null)
                                 {
                                     j = 0;
-                                    MercadoLibre user32 = null;
+                                    MercadoLibre objMercadoLibre = null;
                                     do
                                     {
                                         try
                                         {
-                                            user32 = new MercadoLibre();
-                                            user32.Timeout = 3600000;
-                                            string UniqueProductUrls1 = ConvertListToJson(objThreadJSONList);
-                                            user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, UniqueProductUrls1, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                            user32.Dispose();
-                                            user32 = null;
-                                            UniqueProductUrls1 = null;
+                                            objMercadoLibre = new MercadoLibre();
+                                            objMercadoLibre.Timeout = 3600000;
+                                            string Json = ConvertListToJson(objThreadJSONList);
+                                            objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                            objMercadoLibre.Dispose();
+                                            objMercadoLibre = null;
+                                            Json = null;
                                             j = 0;
                                         }
                                         catch (Exception ex)
                                         {
                                             j = j + 1;
-                                            if (user32 != null)
+                                            if (objMercadoLibre != null)
                                             {
-                                                user32.Abort();
-                                                user32.Dispose();
-                                                user32 = null;
+                                                objMercadoLibre.Abort();
+                                                objMercadoLibre.Dispose();
+                                                objMercadoLibre = null;
                                             }
                                             if (j >= MaxRequestCount)
                                             {
@@ -1211,17 +1197,17 @@ namespace ConsoleApplication1
                                 if (objSystemFlag != null)
                                 {
                                     int i = 0;
-                                    MercadoLibre user32 = null;
+                                    MercadoLibre objMercadoLibre = null;
                                     do
                                     {
                                         try
                                         {
-                                            user32 = new MercadoLibre();
-                                            user32.Timeout = 3600000;
+                                            objMercadoLibre = new MercadoLibre();
+                                            objMercadoLibre.Timeout = 3600000;
                                             String Json = ConvertListToJson(objThreadJSONList);
-                                            user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                            user32.Dispose();
-                                            user32 = null;
+                                            objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                            objMercadoLibre.Dispose();
+                                            objMercadoLibre = null;
                                             Json = null;
                                             objSystemFlag = null;
                                             i = 0;
@@ -1229,11 +1215,11 @@ namespace ConsoleApplication1
                                         catch (Exception ex)
                                         {
                                             i = i + 1;
-                                            if (user32 != null)
+                                            if (objMercadoLibre != null)
                                             {
-                                                user32.Abort();
-                                                user32.Dispose();
-                                                user32 = null;
+                                                objMercadoLibre.Abort();
+                                                objMercadoLibre.Dispose();
+                                                objMercadoLibre = null;
                                             }
                                             if (i >= MaxRequestCount)
                                             {
@@ -1327,24 +1313,24 @@ namespace ConsoleApplication1
                         {
                             #region [ Stop Thread ]
                             int i = 0;
-                            MercadoLibre user32 = null;
+                            MercadoLibre objMercadoLibre = null;
                             do
                             {
                                 try
                                 {
-                                    user32 = new MercadoLibre();
-                                    user32.Timeout = 3600000;
-                                    string UniqueProductUrls1 = ConvertListToJson(objThreadJSONList);
-                                    user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, UniqueProductUrls1, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                    user32.Dispose();
+                                    objMercadoLibre = new MercadoLibre();
+                                    objMercadoLibre.Timeout = 3600000;
+                                    string Json = ConvertListToJson(objThreadJSONList);
+                                    objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                    objMercadoLibre.Dispose();
                                     i = 0;
                                 }
                                 catch (Exception ex)
                                 {
                                     i = i + 1;
-                                    user32.Abort();
-                                    user32.Dispose();
-                                    user32 = null;
+                                    objMercadoLibre.Abort();
+                                    objMercadoLibre.Dispose();
+                                    objMercadoLibre = null;
                                     if (i >= MaxRequestCount)
                                     {
                                         AddException("StopThread > UpdateSystemFlag > count = " + i, ex, "Category");
@@ -1402,7 +1388,7 @@ namespace ConsoleApplication1
                     {
                         if (SystemFlagList.Count > 0)
                         {
-                            _objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfCategoryThreadJson".ToString().Trim().ToLower()).FirstOrDefault();
+                            _objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysNumberOfCategoryThreadJson".ToLower()).FirstOrDefault();
                         }
                     }
 
@@ -1432,31 +1418,31 @@ namespace ConsoleApplication1
                                         {
                                             #region [ Stop Thread ]
                                             i = 0;
-                                            MercadoLibre user32 = null;
+                                            MercadoLibre objMercadoLibre = null;
                                             do
                                             {
                                                 try
                                                 {
-                                                    user32 = new MercadoLibre();
-                                                    user32.Timeout = 3600000;
-                                                    string UniqueProductUrls1 = ConvertListToJson(objThreadJSONList);
-                                                    if (!String.IsNullOrEmpty(UniqueProductUrls1))
+                                                    objMercadoLibre = new MercadoLibre();
+                                                    objMercadoLibre.Timeout = 3600000;
+                                                    string Json = ConvertListToJson(objThreadJSONList);
+                                                    if (!String.IsNullOrEmpty(Json))
                                                     {
-                                                        user32.UpdateSystemFlag(_objSystemFlag.ID, _objSystemFlag.SystemFlagName, _objSystemFlag.Title, _objSystemFlag.FlagGroupID, UniqueProductUrls1, _objSystemFlag.DefaultValue, _objSystemFlag.DisplayOrder, _objSystemFlag.IsActive, _objSystemFlag.IsDelete);
+                                                        objMercadoLibre.UpdateSystemFlag(_objSystemFlag.ID, _objSystemFlag.SystemFlagName, _objSystemFlag.Title, _objSystemFlag.FlagGroupID, Json, _objSystemFlag.DefaultValue, _objSystemFlag.DisplayOrder, _objSystemFlag.IsActive, _objSystemFlag.IsDelete);
                                                     }
-                                                    user32.Dispose();
-                                                    user32 = null;
-                                                    UniqueProductUrls1 = null;
+                                                    objMercadoLibre.Dispose();
+                                                    objMercadoLibre = null;
+                                                    Json = null;
                                                     i = 0;
                                                 }
                                                 catch (Exception ex)
                                                 {
                                                     i = i + 1;
-                                                    if (user32 != null)
+                                                    if (objMercadoLibre != null)
                                                     {
-                                                        user32.Abort();
-                                                        user32.Dispose();
-                                                        user32 = null;
+                                                        objMercadoLibre.Abort();
+                                                        objMercadoLibre.Dispose();
+                                                        objMercadoLibre = null;
                                                     }
                                                     if (i >= MaxRequestCount)
                                                     {
@@ -1594,7 +1580,7 @@ namespace ConsoleApplication1
                 {
                     if (SystemFlagList.Count > 0)
                     {
-                        objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfCategoryThreadJson".ToString().Trim().ToLower()).FirstOrDefault();
+                        objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysNumberOfCategoryThreadJson".ToLower()).FirstOrDefault();
                     }
                 }
 
@@ -1617,31 +1603,31 @@ namespace ConsoleApplication1
                             if (objSystemFlag != null)
                             {
                                 i = 0;
-                                MercadoLibre user32 = null;
+                                MercadoLibre objMercadoLibre = null;
                                 do
                                 {
                                     try
                                     {
-                                        user32 = new MercadoLibre();
-                                        user32.Timeout = 3600000;
+                                        objMercadoLibre = new MercadoLibre();
+                                        objMercadoLibre.Timeout = 3600000;
                                         String Json = ConvertListToJson(objThreadJSONList);
                                         if (!String.IsNullOrEmpty(Json))
                                         {
-                                            user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                            objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                         }
-                                        user32.Dispose();
-                                        user32 = null;
+                                        objMercadoLibre.Dispose();
+                                        objMercadoLibre = null;
                                         Json = null;
                                         i = 0;
                                     }
                                     catch (Exception ex)
                                     {
                                         i = i + 1;
-                                        if (user32 != null)
+                                        if (objMercadoLibre != null)
                                         {
-                                            user32.Abort();
-                                            user32.Dispose();
-                                            user32 = null;
+                                            objMercadoLibre.Abort();
+                                            objMercadoLibre.Dispose();
+                                            objMercadoLibre = null;
                                         }
                                         if (i >= MaxRequestCount)
                                         {
@@ -1684,9 +1670,7 @@ namespace ConsoleApplication1
                     {
                         if (SystemFlagList.Count > 0)
                         {
-                            SystemFlag objSystemFlag = null;
-
-                            objSystemFlag = GetSystemFlagByName("SysIsFirstTime".ToLower());
+                            SystemFlag objSystemFlag = GetSystemFlagByName("SysIsFirstTime".ToLower());
                             if (objSystemFlag != null)
                             {
                                 if (!String.IsNullOrEmpty(objSystemFlag.Value.Trim()))
@@ -1698,7 +1682,6 @@ namespace ConsoleApplication1
                                     IsFirstTime = Convert.ToBoolean(objSystemFlag.DefaultValue.Trim());
                                 }
                             }
-                            objSystemFlag = null;
 
                             objSystemFlag = GetSystemFlagByName("SysCategoryProductLimit");
                             if (objSystemFlag != null)
@@ -1744,36 +1727,34 @@ namespace ConsoleApplication1
 
                 if (IsFirstTime)
                 {
-                    SystemFlag objSystemFlag = null;
-
-                    objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysIsFirstTime".ToLower()).FirstOrDefault();
+                    SystemFlag objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysIsFirstTime".ToLower()).FirstOrDefault();
                     if (objSystemFlag != null)
                     {
                         try
                         {
                             int i = 0;
-                            MercadoLibre user32 = null;
+                            MercadoLibre objMercadoLibre = null;
                             do
                             {
                                 try
                                 {
-                                    user32 = new MercadoLibre();
-                                    user32.Timeout = 3600000;
+                                    objMercadoLibre = new MercadoLibre();
+                                    objMercadoLibre.Timeout = 3600000;
 
-                                    Nullable<bool> IsUpdate = user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, "False", objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                    user32.Dispose();
-                                    user32 = null;
+                                    Nullable<bool> IsUpdate = objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, "False", objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                    objMercadoLibre.Dispose();
+                                    objMercadoLibre = null;
                                     i = 0;
                                     IsUpdate = null;
                                 }
                                 catch (Exception ex)
                                 {
                                     i = i + 1;
-                                    if (user32 != null)
+                                    if (objMercadoLibre != null)
                                     {
-                                        user32.Abort();
-                                        user32.Dispose();
-                                        user32 = null;
+                                        objMercadoLibre.Abort();
+                                        objMercadoLibre.Dispose();
+                                        objMercadoLibre = null;
                                     }
                                     if (i >= MaxRequestCount)
                                     {
@@ -1805,7 +1786,7 @@ namespace ConsoleApplication1
                     {
                         if (SystemFlagList.Count > 0)
                         {
-                            objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfCategoryThreadJson".ToString().Trim().ToLower()).FirstOrDefault();
+                            objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysNumberOfCategoryThreadJson".ToLower()).FirstOrDefault();
                         }
                     }
 
@@ -1815,30 +1796,30 @@ namespace ConsoleApplication1
                         try
                         {
                             i = 0;
-                            MercadoLibre user32 = null;
+                            MercadoLibre objMercadoLibre = null;
                             do
                             {
                                 try
                                 {
-                                    user32 = new MercadoLibre();
-                                    user32.Timeout = 3600000;
+                                    objMercadoLibre = new MercadoLibre();
+                                    objMercadoLibre.Timeout = 3600000;
                                     if (!String.IsNullOrEmpty(Json))
                                     {
-                                        user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                        objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                     }
-                                    user32.Dispose();
-                                    user32 = null;
+                                    objMercadoLibre.Dispose();
+                                    objMercadoLibre = null;
                                     Json = null;
                                     i = 0;
                                 }
                                 catch (Exception ex)
                                 {
                                     i = i + 1;
-                                    if (user32 != null)
+                                    if (objMercadoLibre != null)
                                     {
-                                        user32.Abort();
-                                        user32.Dispose();
-                                        user32 = null;
+                                        objMercadoLibre.Abort();
+                                        objMercadoLibre.Dispose();
+                                        objMercadoLibre = null;
                                     }
                                     if (i >= MaxRequestCount)
                                     {
@@ -2023,34 +2004,34 @@ namespace ConsoleApplication1
                                 if (objSystemFlag != null)
                                 {
                                     j = 0;
-                                    MercadoLibre user32 = null;
+                                    MercadoLibre objMercadoLibre = null;
                                     do
                                     {
                                         try
                                         {
-                                            user32 = new MercadoLibre();
-                                            user32.Timeout = 3600000;
+                                            objMercadoLibre = new MercadoLibre();
+                                            objMercadoLibre.Timeout = 3600000;
                                             String Json = "";
-                                            ItemApi objItemApi1 = new ItemApi();
-                                            Json = objItemApi1.ConvertListToJson1(objItemThreadJSONList.Select(x=>x).ToList<ThreadJSON>());
-                                            objItemApi1 = null;
+                                            ItemApi objItemApi = new ItemApi();
+                                            Json = objItemApi.ConvertListToJson1(objItemThreadJSONList.Select(x=>x).ToList<ThreadJSON>());
+                                            objItemApi = null;
                                             if (!String.IsNullOrEmpty(Json))
                                             {
-                                                user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                                objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                             }
                                             Json = null;
-                                            user32.Dispose();
-                                            user32 = null;
+                                            objMercadoLibre.Dispose();
+                                            objMercadoLibre = null;
                                             j = 0;
                                         }
                                         catch (Exception ex)
                                         {
                                             j = j + 1;
-                                            if (user32 != null)
+                                            if (objMercadoLibre != null)
                                             {
-                                                user32.Abort();
-                                                user32.Dispose();
-                                                user32 = null;
+                                                objMercadoLibre.Abort();
+                                                objMercadoLibre.Dispose();
+                                                objMercadoLibre = null;
                                             }
                                             if (j >= MaxRequestCount)
                                             {
@@ -2117,13 +2098,13 @@ namespace ConsoleApplication1
                                 if (objSystemFlag != null)
                                 {
                                     int i = 0;
-                                    MercadoLibre user32 = null;
+                                    MercadoLibre objMercadoLibre = null;
                                     do
                                     {
                                         try
                                         {
-                                            user32 = new MercadoLibre();
-                                            user32.Timeout = 3600000;
+                                            objMercadoLibre = new MercadoLibre();
+                                            objMercadoLibre.Timeout = 3600000;
                                             String Json = "";
                                             ItemApi objItemApi = new ItemApi();
                                             Json = objItemApi.ConvertListToJson1(objItemThreadJSONList);
@@ -2132,21 +2113,21 @@ namespace ConsoleApplication1
 
                                             if (!String.IsNullOrEmpty(Json))
                                             {
-                                                user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                                objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                             }
-                                            user32.Dispose();
-                                            user32 = null;
+                                            objMercadoLibre.Dispose();
+                                            objMercadoLibre = null;
                                             Json = null;
                                             i = 0;
                                         }
                                         catch (Exception ex)
                                         {
                                             i = i + 1;
-                                            if (user32 != null)
+                                            if (objMercadoLibre != null)
                                             {
-                                                user32.Abort();
-                                                user32.Dispose();
-                                                user32 = null;
+                                                objMercadoLibre.Abort();
+                                                objMercadoLibre.Dispose();
+                                                objMercadoLibre = null;
                                             }
                                             if (i >= MaxRequestCount)
                                             {
@@ -2185,7 +2166,7 @@ namespace ConsoleApplication1
                     {
                         if (SystemFlagList.Count > 0)
                         {
-                            _objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfItemThreadJson".ToString().Trim().ToLower()).FirstOrDefault();
+                            _objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysNumberOfItemThreadJson".ToLower()).FirstOrDefault();
                         }
                     }
 
@@ -2213,19 +2194,19 @@ namespace ConsoleApplication1
                                         i = null;
                                         if (_objSystemFlag != null)
                                         {
-                                            String UniqueProductUrls1 = "";
+                                            String Json = "";
                                             lock (objItemThreadJSONList)
                                             {
                                                 ItemApi objItemApi = new ItemApi();
-                                                UniqueProductUrls1 = objItemApi.ConvertListToJson2(objItemThreadJSONList.Select(x => x).ToList<ThreadJSON>());
+                                                Json = objItemApi.ConvertListToJson2(objItemThreadJSONList.Select(x => x).ToList<ThreadJSON>());
                                                 objItemApi = null;
                                             }
 
-                                            if (!String.IsNullOrEmpty(UniqueProductUrls1))
+                                            if (!String.IsNullOrEmpty(Json))
                                             {
-                                                _objSystemFlag.Value = UniqueProductUrls1;
+                                                _objSystemFlag.Value = Json;
                                                 UpdateSystemFlagValue(_objSystemFlag);
-                                                UniqueProductUrls1 = null;
+                                                Json = null;
                                             }
                                         }
                                         IsThreadStop = true;
@@ -2382,7 +2363,7 @@ namespace ConsoleApplication1
                 {
                     if (SystemFlagList.Count > 0)
                     {
-                        objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfItemThreadJson".ToString().Trim().ToLower()).FirstOrDefault();
+                        objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysNumberOfItemThreadJson".ToLower()).FirstOrDefault();
                     }
                 }
 
@@ -2405,15 +2386,15 @@ namespace ConsoleApplication1
                             if (objSystemFlag != null)
                             {
                                 i = 0;
-                                MercadoLibre user32 = null;
+                                MercadoLibre objMercadoLibre = null;
                                 do
                                 {
                                     try
                                     {
-                                        if (user32 == null)
+                                        if (objMercadoLibre == null)
                                         {
-                                            user32 = new MercadoLibre();
-                                            user32.Timeout = 3600000;
+                                            objMercadoLibre = new MercadoLibre();
+                                            objMercadoLibre.Timeout = 3600000;
                                         }
                                         string Json = "";
 
@@ -2428,22 +2409,22 @@ namespace ConsoleApplication1
 
                                         if (!String.IsNullOrEmpty(Json))
                                         {
-                                            user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                            objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                             Json = null;
                                         }
-                                        user32.Dispose();
-                                        user32 = null;
+                                        objMercadoLibre.Dispose();
+                                        objMercadoLibre = null;
 
                                         i = 0;
                                     }
                                     catch (Exception ex)
                                     {
                                         i = i + 1;
-                                        if (user32 != null)
+                                        if (objMercadoLibre != null)
                                         {
-                                            user32.Abort();
-                                            user32.Dispose();
-                                            user32 = null;
+                                            objMercadoLibre.Abort();
+                                            objMercadoLibre.Dispose();
+                                            objMercadoLibre = null;
                                         }
                                         if (i >= MaxRequestCount)
                                         {
@@ -2483,7 +2464,7 @@ namespace ConsoleApplication1
                 ErrorLog.WriteToTextFile("Thread Name : " + ThreadName + " Item Code :" + ObjProductCodeClass.ProductCode + "     Fetch Data", "Item", ThreadName);
                 ErrorLog.WriteToTextFile("-------------------------------------------------------------------------------", "Item", ThreadName);
 
-                String Id = ObjProductCodeClass.ProductCode.ToString().Trim();
+                String Id = ObjProductCodeClass.ProductCode.Trim();
                 ItemApi objItemApi = new ItemApi();
                 Item objItem = objItemApi.GetItemDetailsByItemID(Id, MaxRequestCount);
                 objItemApi = null;
@@ -2505,28 +2486,28 @@ namespace ConsoleApplication1
                         #region [ Check parent item id ]
                         if (!String.IsNullOrEmpty(objProduct.ParentProductID))
                         {
-                            MercadoLibre objmercadolibreservice = new MercadoLibre();
-                            objmercadolibreservice.Timeout = 3600000;
-                            if (objmercadolibreservice.CheckProductExistsByProductCode(objProduct.ParentProductID))
+                            MercadoLibre objMercadoLibre = new MercadoLibre();
+                            objMercadoLibre.Timeout = 3600000;
+                            if (objMercadoLibre.CheckProductExistsByProductCode(objProduct.ParentProductID))
                             {
                                 ItemApi objItemApi2 = new ItemApi();
-                                Item objItem1 = objItemApi2.GetItemDetailsByItemID(objProduct.ParentProductID, MaxRequestCount);
+                                Item objParentItem = objItemApi2.GetItemDetailsByItemID(objProduct.ParentProductID, MaxRequestCount);
                                 objItemApi2 = null;
 
-                                if (objItem1 != null)
+                                if (objParentItem != null)
                                 {
                                     ItemApi objItemApi3 = new ItemApi();
-                                    Product objProduct1 = objItemApi3.GetProductByItem(objItem1, "Item");
+                                    Product objParentProduct = objItemApi3.GetProductByItem(objParentItem, "Item");
                                     objItemApi3 = null;
-                                    if (objProduct1 != null)
+                                    if (objParentProduct != null)
                                     {
-                                        objProduct1.ParentProductID = "-1";
-                                        ObjProductList.Add(objProduct1);
+                                        objParentProduct.ParentProductID = "-1";
+                                        ObjProductList.Add(objParentProduct);
                                         ObjProductList.Add(objProduct);
                                     }
-                                    objProduct1 = null;
+                                    objParentProduct = null;
                                 }
-                                objItem1 = null;
+                                objParentItem = null;
 
                             }
                             else
@@ -2536,10 +2517,10 @@ namespace ConsoleApplication1
                             }
                             try
                             {
-                                if (objmercadolibreservice != null)
+                                if (objMercadoLibre != null)
                                 {
-                                    objmercadolibreservice.Dispose();
-                                    objmercadolibreservice = null;
+                                    objMercadoLibre.Dispose();
+                                    objMercadoLibre = null;
                                 }
                             }
                             catch (Exception) { }
@@ -2554,32 +2535,32 @@ namespace ConsoleApplication1
                         lock (ObjItemQueue)
                         {
                             JavaScriptSerializer serializer = new JavaScriptSerializer();
-                            String UniqueProductUrls = serializer.Serialize(ObjProductList);
+                            String ProductJson = serializer.Serialize(ObjProductList);
                             serializer = null;
                             ObjProductList = null;
 
                             int i = 0;
-                            var user32 = (MercadoLibre)null;
+                            MercadoLibre objMercadoLibre = null;
                             Nullable<bool> isAdded = false;
                             do
                             {
                                 try
                                 {
-                                    user32 = new MercadoLibre();
-                                    user32.Timeout = 3600000;
-                                    isAdded = user32.AddItemDetails(UniqueProductUrls);
+                                    objMercadoLibre = new MercadoLibre();
+                                    objMercadoLibre.Timeout = 3600000;
+                                    isAdded = objMercadoLibre.AddItemDetails(ProductJson);
                                    
-                                    user32.Dispose();
-                                    user32 = null;
-                                    UniqueProductUrls = null;
+                                    objMercadoLibre.Dispose();
+                                    objMercadoLibre = null;
+                                    ProductJson = null;
                                     i = 0;
                                 }
                                 catch (Exception ex)
                                 {
                                     i = i + 1;
-                                    user32.Abort();
-                                    user32.Dispose();
-                                    user32 = null;
+                                    objMercadoLibre.Abort();
+                                    objMercadoLibre.Dispose();
+                                    objMercadoLibre = null;
                                     if (i >= MaxRequestCount)
                                     {
                                         AddException("SyncItemThread > AddItemDetails Count = " + i, ex, "Item");
@@ -2637,7 +2618,7 @@ namespace ConsoleApplication1
                     {
                         if (SystemFlagList.Count > 0)
                         {
-                            objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfItemThreadJson".ToString().Trim().ToLower()).FirstOrDefault();
+                            objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysNumberOfItemThreadJson".ToLower()).FirstOrDefault();
                         }
                     }
 
@@ -2655,27 +2636,27 @@ namespace ConsoleApplication1
                         if (!String.IsNullOrEmpty(Json))
                         {
                             int i = 0;
-                            var user32 = (MercadoLibre)null;
+                            MercadoLibre objMercadoLibre = null;
                             do
                             {
                                 try
                                 {
-                                    user32 = new MercadoLibre();
-                                    user32.Timeout = 3600000;
-                                    user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                    user32.Dispose();
-                                    user32 = null;
+                                    objMercadoLibre = new MercadoLibre();
+                                    objMercadoLibre.Timeout = 3600000;
+                                    objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                    objMercadoLibre.Dispose();
+                                    objMercadoLibre = null;
                                     Json = null;
                                     i = 0;
                                 }
                                 catch (Exception ex)
                                 {
                                     i = i + 1;
-                                    if (user32 != null)
+                                    if (objMercadoLibre != null)
                                     {
-                                        user32.Abort();
-                                        user32.Dispose();
-                                        user32 = null;
+                                        objMercadoLibre.Abort();
+                                        objMercadoLibre.Dispose();
+                                        objMercadoLibre = null;
                                     }
                                     if (i >= MaxRequestCount)
                                     {
@@ -2761,25 +2742,25 @@ namespace ConsoleApplication1
                             {
                                 #region [ Stop Thread ]
                                 int i = 0;
-                                var user32 = (MercadoLibre)null;
+                                MercadoLibre objMercadoLibre = null;
                                 do
                                 {
                                     try
                                     {
-                                        user32 = new MercadoLibre();
-                                        user32.Timeout = 3600000;
+                                        objMercadoLibre = new MercadoLibre();
+                                        objMercadoLibre.Timeout = 3600000;
                                        
-                                        user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                        user32.Dispose();
+                                        objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                        objMercadoLibre.Dispose();
 
                                         i = 0;
                                     }
                                     catch (Exception ex)
                                     {
                                         i = i + 1;
-                                        user32.Abort();
-                                        user32.Dispose();
-                                        user32 = null;
+                                        objMercadoLibre.Abort();
+                                        objMercadoLibre.Dispose();
+                                        objMercadoLibre = null;
                                         if (i >= MaxRequestCount)
                                         {
                                             AddException("StopItemThread > UpdateSystemFlag > count = " + i, ex, "Item");
@@ -2809,26 +2790,26 @@ namespace ConsoleApplication1
             {
                 string Json = "";
                 int? i = 0;
-                MercadoLibre user32 = null;
+                MercadoLibre objMercadoLibre = null;
                 do
                 {
                     try
                     {
-                        user32 = new MercadoLibre();
-                        user32.Timeout = 3600000;
-                        Json = user32.GetProductCodes(StartIndex.ToString(), EndIndex.ToString());
-                        user32.Dispose();
-                        user32 = null;
+                        objMercadoLibre = new MercadoLibre();
+                        objMercadoLibre.Timeout = 3600000;
+                        Json = objMercadoLibre.GetProductCodes(StartIndex.ToString(), EndIndex.ToString());
+                        objMercadoLibre.Dispose();
+                        objMercadoLibre = null;
                         i = 0;
                     }
                     catch (Exception ex)
                     {
                         i = i + 1;
-                        if (user32 != null)
+                        if (objMercadoLibre != null)
                         {
-                            user32.Abort();
-                            user32.Dispose();
-                            user32 = null;
+                            objMercadoLibre.Abort();
+                            objMercadoLibre.Dispose();
+                            objMercadoLibre = null;
                         }
 
                         if (i >= MaxRequestCount)
@@ -2842,8 +2823,7 @@ namespace ConsoleApplication1
                 if (!String.IsNullOrEmpty(Json))
                 {
                     JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    List<ProductCodeClass> ObjProductCodeClass = null;
-                    ObjProductCodeClass = serializer.Deserialize<List<ProductCodeClass>>(Json);
+                    List<ProductCodeClass> ObjProductCodeClass = serializer.Deserialize<List<ProductCodeClass>>(Json);
                     serializer = null;
                     if (ObjProductCodeClass != null)
                     {
@@ -3040,7 +3020,7 @@ namespace ConsoleApplication1
                                 objSellerThreadClassList.Add(objSellerThreadClass);
                                 if (objSystemFlag != null)
                                 {
-                                    UpdateSystemFlag(objSystemFlag);
+                                    UpdateSystemFlagSeller(objSystemFlag);
                                 }
 
                                 Thread.Sleep(new Random().Next(1, 500));
@@ -3058,38 +3038,38 @@ namespace ConsoleApplication1
                                 if (objSystemFlag != null)
                                 {
                                     j = 0;
-                                    MercadoLibre user32 = null;
+                                    MercadoLibre objMercadoLibre = null;
                                     do
                                     {
                                         try
                                         {
-                                            user32 = new MercadoLibre();
-                                            user32.Timeout = 3600000;
-                                            string UniqueProductUrls1 = "";
+                                            objMercadoLibre = new MercadoLibre();
+                                            objMercadoLibre.Timeout = 3600000;
+                                            string Json = "";
 
                                             lock (objSellerThreadJSONList)
                                             {
-                                                UniqueProductUrls1 = SellerConvertListToJson(objSellerThreadJSONList);
+                                                Json = SellerConvertListToJson(objSellerThreadJSONList);
                                             }
 
 
-                                            if (!String.IsNullOrEmpty(UniqueProductUrls1))
+                                            if (!String.IsNullOrEmpty(Json))
                                             {
-                                                user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, UniqueProductUrls1, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                                UniqueProductUrls1 = null;
+                                                objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                                Json = null;
                                             }
-                                            user32.Dispose();
-                                            user32 = null;
+                                            objMercadoLibre.Dispose();
+                                            objMercadoLibre = null;
                                             j = 0;
                                         }
                                         catch (Exception ex)
                                         {
                                             j = j + 1;
-                                            if (user32 != null)
+                                            if (objMercadoLibre != null)
                                             {
-                                                user32.Abort();
-                                                user32.Dispose();
-                                                user32 = null;
+                                                objMercadoLibre.Abort();
+                                                objMercadoLibre.Dispose();
+                                                objMercadoLibre = null;
                                             }
                                             if (j >= MaxRequestCount)
                                             {
@@ -3167,27 +3147,27 @@ namespace ConsoleApplication1
                                     if (!String.IsNullOrEmpty(Json))
                                     {
                                         int i = 0;
-                                        MercadoLibre user32 = null;
+                                        MercadoLibre objMercadoLibre = null;
                                         do
                                         {
                                             try
                                             {
-                                                user32 = new MercadoLibre();
-                                                user32.Timeout = 3600000;
-                                                user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                                user32.Dispose();
-                                                user32 = null;
+                                                objMercadoLibre = new MercadoLibre();
+                                                objMercadoLibre.Timeout = 3600000;
+                                                objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                                objMercadoLibre.Dispose();
+                                                objMercadoLibre = null;
                                                 Json = null;
                                                 i = 0;
                                             }
                                             catch (Exception ex)
                                             {
                                                 i = i + 1;
-                                                if (user32 != null)
+                                                if (objMercadoLibre != null)
                                                 {
-                                                    user32.Abort();
-                                                    user32.Dispose();
-                                                    user32 = null;
+                                                    objMercadoLibre.Abort();
+                                                    objMercadoLibre.Dispose();
+                                                    objMercadoLibre = null;
                                                 }
                                                 if (i >= MaxRequestCount)
                                                 {
@@ -3229,7 +3209,7 @@ namespace ConsoleApplication1
                     {
                         if (SystemFlagList.Count > 0)
                         {
-                            _objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfSellerThreadJson".ToString().Trim().ToLower()).FirstOrDefault();
+                            _objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysNumberOfSellerThreadJson".ToLower()).FirstOrDefault();
                         }
                     }
 
@@ -3261,37 +3241,37 @@ namespace ConsoleApplication1
                                         if (_objSystemFlag != null)
                                         {
                                             #region [ Stop Thread ]
-                                            string UniqueProductUrls1 = "";
+                                            string Json = "";
 
                                             lock (objSellerThreadJSONList)
                                             {
-                                                UniqueProductUrls1 = SellerConvertListToJson2(objSellerThreadJSONList);
+                                                Json = SellerConvertListToJson2(objSellerThreadJSONList);
                                             }
 
-                                            if (!String.IsNullOrEmpty(UniqueProductUrls1))
+                                            if (!String.IsNullOrEmpty(Json))
                                             {
                                                 int i1 = 0;
-                                                MercadoLibre user32 = null;
+                                                MercadoLibre objMercadoLibre = null;
                                                 do
                                                 {
                                                     try
                                                     {
-                                                        user32 = new MercadoLibre();
-                                                        user32.Timeout = 3600000;
-                                                        user32.UpdateSystemFlag(_objSystemFlag.ID, _objSystemFlag.SystemFlagName, _objSystemFlag.Title, _objSystemFlag.FlagGroupID, UniqueProductUrls1, _objSystemFlag.DefaultValue, _objSystemFlag.DisplayOrder, _objSystemFlag.IsActive, _objSystemFlag.IsDelete);
-                                                        user32.Dispose();
-                                                        user32 = null;
-                                                        UniqueProductUrls1 = null;
+                                                        objMercadoLibre = new MercadoLibre();
+                                                        objMercadoLibre.Timeout = 3600000;
+                                                        objMercadoLibre.UpdateSystemFlag(_objSystemFlag.ID, _objSystemFlag.SystemFlagName, _objSystemFlag.Title, _objSystemFlag.FlagGroupID, Json, _objSystemFlag.DefaultValue, _objSystemFlag.DisplayOrder, _objSystemFlag.IsActive, _objSystemFlag.IsDelete);
+                                                        objMercadoLibre.Dispose();
+                                                        objMercadoLibre = null;
+                                                        Json = null;
                                                         i1 = 0;
                                                     }
                                                     catch (Exception ex)
                                                     {
                                                         i1 = i1 + 1;
-                                                        if (user32 != null)
+                                                        if (objMercadoLibre != null)
                                                         {
-                                                            user32.Abort();
-                                                            user32.Dispose();
-                                                            user32 = null;
+                                                            objMercadoLibre.Abort();
+                                                            objMercadoLibre.Dispose();
+                                                            objMercadoLibre = null;
                                                         }
                                                         if (i1 >= MaxRequestCount)
                                                         {
@@ -3376,7 +3356,7 @@ namespace ConsoleApplication1
         #region [ CreateThread Methods ]
 
         private static bool IsLockSellerThread = false;
-        private static ThreadClass _ThisLock = new ThreadClass();
+        private static ThreadClass _ThisSellerLock = new ThreadClass();
 
         private static void CreateSellerThread(string _ThreadName, string _NumberOfTime, ThreadJSON objThreadJSON, System.Timers.Timer objTimer)
         {
@@ -3384,13 +3364,13 @@ namespace ConsoleApplication1
             {
                 if (!IsLockSellerThread)
                 {
-                    Monitor.TryEnter(_ThisLock);
+                    Monitor.TryEnter(_ThisSellerLock);
                     try
                     {
                         IsLockSellerThread = true;
 
-                        ThreadClass objCategoryThreadClass = objSellerThreadClassList.Where(x => x.ThreadName.ToString().Trim().ToLower() == _ThreadName.ToString().Trim().ToLower()).FirstOrDefault();
-                        if (objCategoryThreadClass.Thread != null || ObjSellerQueue.Count <= 0)
+                        ThreadClass objSellerThreadClass = objSellerThreadClassList.Where(x => x.ThreadName.ToString().Trim().ToLower() == _ThreadName.ToString().Trim().ToLower()).FirstOrDefault();
+                        if (objSellerThreadClass.Thread != null || ObjSellerQueue.Count <= 0)
                         {
                             return;
                         }
@@ -3398,7 +3378,7 @@ namespace ConsoleApplication1
                         Thread thread = new Thread(delegate () { StartSellerSyncing(_ThreadName, _NumberOfTime, objSellerCodeClass, objThreadJSON); CompleteSellerThread(objTimer); });
                         thread.IsBackground = true;
                         thread.Name = _ThreadName;
-                        objCategoryThreadClass.Thread = thread;
+                        objSellerThreadClass.Thread = thread;
                         thread.Start();
                         ErrorLog.WriteToTextFile("Thread Name : " + _ThreadName, "Seller", _ThreadName);
                     }
@@ -3409,7 +3389,7 @@ namespace ConsoleApplication1
                     }
                     finally
                     {
-                        Monitor.Exit(_ThisLock);
+                        Monitor.Exit(_ThisSellerLock);
                         IsLockSellerThread = false;
                     }
                 }
@@ -3452,7 +3432,7 @@ namespace ConsoleApplication1
                 {
                     if (SystemFlagList.Count > 0)
                     {
-                        objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfSellerThreadJson".ToString().Trim().ToLower()).FirstOrDefault();
+                        objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysNumberOfSellerThreadJson".ToLower()).FirstOrDefault();
                     }
                 }
 
@@ -3487,27 +3467,27 @@ namespace ConsoleApplication1
                                 if (!String.IsNullOrEmpty(Json))
                                 {
                                     i = 0;
-                                    MercadoLibre user32 = null;
+                                    MercadoLibre objMercadoLibre = null;
                                     do
                                     {
                                         try
                                         {
-                                            user32 = new MercadoLibre();
-                                            user32.Timeout = 3600000;
-                                            user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                            user32.Dispose();
-                                            user32 = null;
+                                            objMercadoLibre = new MercadoLibre();
+                                            objMercadoLibre.Timeout = 3600000;
+                                            objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                            objMercadoLibre.Dispose();
+                                            objMercadoLibre = null;
                                             Json = null;
                                             i = 0;
                                         }
                                         catch (Exception ex)
                                         {
                                             i = i + 1;
-                                            if (user32 != null)
+                                            if (objMercadoLibre != null)
                                             {
-                                                user32.Abort();
-                                                user32.Dispose();
-                                                user32 = null;
+                                                objMercadoLibre.Abort();
+                                                objMercadoLibre.Dispose();
+                                                objMercadoLibre = null;
                                             }
                                             if (i >= MaxRequestCount)
                                             {
@@ -3551,7 +3531,7 @@ namespace ConsoleApplication1
                 ErrorLog.WriteToTextFile("Thread Name : " + ThreadName + " Seller Code :" + ObjSellerCodeClass.ID + "     Fetch Data", "Seller", ThreadName);
                 ErrorLog.WriteToTextFile("-------------------------------------------------------------------------------", "Seller", ThreadName);
 
-                String SellerId = ObjSellerCodeClass.ID.ToString().Trim();
+                String SellerId = ObjSellerCodeClass.ID.Trim();
                 SellerApi ObjSellerApi = new SellerApi();
                 Json_Seller ObjJson_Seller = ObjSellerApi.GetSellerDetailsBySellerID(SellerId, MaxRequestCount);
                 ObjSellerApi = null;
@@ -3618,7 +3598,7 @@ namespace ConsoleApplication1
                         if (objSeller != null)
                         {
                             JavaScriptSerializer serializer = new JavaScriptSerializer();
-                            String UniqueProductUrls = serializer.Serialize(objSeller);
+                            String SellerJson = serializer.Serialize(objSeller);
                             objSeller = null;
                             serializer = null;
 
@@ -3628,28 +3608,28 @@ namespace ConsoleApplication1
                                 Thread.Sleep(100);
 
                                 int i = 0;
-                                var user32 = (MercadoLibre)null;
+                                MercadoLibre objMercadoLibre = null;
                                 Nullable<bool> isAdded = false;
                                 do
                                 {
                                     try
                                     {
-                                        user32 = new MercadoLibre();
-                                        user32.Timeout = 3600000;
-                                        isAdded = user32.AddSellertDetails(UniqueProductUrls);
-                                        user32.Dispose();
-                                        user32 = null;
-                                        UniqueProductUrls = null;
+                                        objMercadoLibre = new MercadoLibre();
+                                        objMercadoLibre.Timeout = 3600000;
+                                        isAdded = objMercadoLibre.AddSellertDetails(SellerJson);
+                                        objMercadoLibre.Dispose();
+                                        objMercadoLibre = null;
+                                        SellerJson = null;
                                         i = 0;
                                     }
                                     catch (Exception ex)
                                     {
                                         i = i + 1;
-                                        if (user32 != null)
+                                        if (objMercadoLibre != null)
                                         {
-                                            user32.Abort();
-                                            user32.Dispose();
-                                            user32 = null;
+                                            objMercadoLibre.Abort();
+                                            objMercadoLibre.Dispose();
+                                            objMercadoLibre = null;
                                         }
 
                                         if (i >= MaxRequestCount)
@@ -3702,7 +3682,7 @@ namespace ConsoleApplication1
                     {
                         if (SystemFlagList.Count > 0)
                         {
-                            objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfSellerThreadJson".ToString().Trim().ToLower()).FirstOrDefault();
+                            objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysNumberOfSellerThreadJson".ToLower()).FirstOrDefault();
                         }
                     }
 
@@ -3717,27 +3697,27 @@ namespace ConsoleApplication1
                         if (!String.IsNullOrEmpty(Json))
                         {
                             i = 0;
-                            MercadoLibre user32 = null;
+                            MercadoLibre objMercadoLibre = null;
                             do
                             {
                                 try
                                 {
-                                    user32 = new MercadoLibre();
-                                    user32.Timeout = 3600000;
-                                    user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                    user32.Dispose();
-                                    user32 = null;
+                                    objMercadoLibre = new MercadoLibre();
+                                    objMercadoLibre.Timeout = 3600000;
+                                    objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                    objMercadoLibre.Dispose();
+                                    objMercadoLibre = null;
                                     Json = null;
                                     i = 0;
                                 }
                                 catch (Exception ex)
                                 {
                                     i = i + 1;
-                                    if (user32 != null)
+                                    if (objMercadoLibre != null)
                                     {
-                                        user32.Abort();
-                                        user32.Dispose();
-                                        user32 = null;
+                                        objMercadoLibre.Abort();
+                                        objMercadoLibre.Dispose();
+                                        objMercadoLibre = null;
                                     }
                                     if (i >= MaxRequestCount)
                                     {
@@ -3819,23 +3799,23 @@ namespace ConsoleApplication1
                             {
                                 #region [ Stop Thread ]
                                 int i = 0;
-                                MercadoLibre user32 = null;
+                                MercadoLibre objMercadoLibre = null;
                                 do
                                 {
                                     try
                                     {
-                                        user32 = new MercadoLibre();
-                                        user32.Timeout = 3600000;
-                                        user32.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
-                                        user32.Dispose();
+                                        objMercadoLibre = new MercadoLibre();
+                                        objMercadoLibre.Timeout = 3600000;
+                                        objMercadoLibre.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, Json, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                        objMercadoLibre.Dispose();
                                         i = 0;
                                     }
                                     catch (Exception ex)
                                     {
                                         i = i + 1;
-                                        user32.Abort();
-                                        user32.Dispose();
-                                        user32 = null;
+                                        objMercadoLibre.Abort();
+                                        objMercadoLibre.Dispose();
+                                        objMercadoLibre = null;
                                         if (i >= MaxRequestCount)
                                         {
                                             AddException("StopSellerThread > UpdateSystemFlag > count = " + i, ex, "Seller");
@@ -3862,27 +3842,27 @@ namespace ConsoleApplication1
             {
                 string Json = "";
                 int? i = 0;
-                MercadoLibre user32 = null;
+                MercadoLibre objMercadoLibre = null;
                 do
                 {
                     try
                     {
-                        user32 = new MercadoLibre();
-                        user32.Timeout = 3600000;
-                        Json = user32.GetSellerCodes(StartIndex.ToString(), EndIndex.ToString());
-                        user32.Dispose();
-                        user32 = null;
+                        objMercadoLibre = new MercadoLibre();
+                        objMercadoLibre.Timeout = 3600000;
+                        Json = objMercadoLibre.GetSellerCodes(StartIndex.ToString(), EndIndex.ToString());
+                        objMercadoLibre.Dispose();
+                        objMercadoLibre = null;
                         i = 0;
 
                     }
                     catch (Exception ex)
                     {
                         i = i + 1;
-                        if (user32 != null)
+                        if (objMercadoLibre != null)
                         {
-                            user32.Abort();
-                            user32.Dispose();
-                            user32 = null;
+                            objMercadoLibre.Abort();
+                            objMercadoLibre.Dispose();
+                            objMercadoLibre = null;
                         }
 
                         if (i >= MaxRequestCount)
@@ -3895,29 +3875,28 @@ namespace ConsoleApplication1
                 if (!String.IsNullOrEmpty(Json))
                 {
                     JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    List<SellerCodeClass> ObjProductCodeClass = null;
-                    ObjProductCodeClass = serializer.Deserialize<List<SellerCodeClass>>(Json);
+                    List<SellerCodeClass> ObjSellerCodeClass = serializer.Deserialize<List<SellerCodeClass>>(Json);
                     serializer = null;
 
-                    if (ObjProductCodeClass != null)
+                    if (ObjSellerCodeClass != null)
                     {
-                        if (ObjProductCodeClass.Count > 0)
+                        if (ObjSellerCodeClass.Count > 0)
                         {
 
                             if (ObjSellerQueue == null)
                             {
-                                ObjSellerQueue = new Queue<SellerCodeClass>(ObjProductCodeClass);
+                                ObjSellerQueue = new Queue<SellerCodeClass>(ObjSellerCodeClass);
                             }
                             else
                             {
-                                foreach (SellerCodeClass x in ObjProductCodeClass)
+                                foreach (SellerCodeClass x in ObjSellerCodeClass)
                                 {
                                     ObjSellerQueue.Enqueue(x);
                                 }
                             }
 
                             SellerStartIndex = StartIndex + EndIndex;
-                            if (ObjProductCodeClass.Count < EndIndex)
+                            if (ObjSellerCodeClass.Count < EndIndex)
                             {
                                 IsFetchSellerDetailsCompleted = true;
                             }
@@ -3925,7 +3904,7 @@ namespace ConsoleApplication1
                             {
                                 IsFetchSellerDetailsCompleted = false;
                             }
-                            SellerCodeList = ObjProductCodeClass;
+                            SellerCodeList = ObjSellerCodeClass;
                         }
                         else
                         {
@@ -3936,7 +3915,7 @@ namespace ConsoleApplication1
                     {
                         IsFetchSellerDetailsCompleted = true;
                     }
-                    ObjProductCodeClass = null;
+                    ObjSellerCodeClass = null;
                 }
                 Json = null;
                 IsFetchSellerData = false;
