@@ -18,7 +18,7 @@ public partial class Admin_Pages_ShowLogFileContent : BaseLogic.AdminBaseClass
             {
                 if (Request.QueryString["FN"] != null && !string.IsNullOrEmpty(Request.QueryString["FN"].ToString().Trim()))
                 {
-                    string _File = System.IO.Path.GetFileName(Request.QueryString["FN"].ToString().Trim());
+                    string _FileName = System.IO.Path.GetFileName(Request.QueryString["FN"].ToString().Trim());
                     if (SystemFlagList != null && SystemFlagList.Count > 0)
                     {
                         SystemFlag item = null;
@@ -29,12 +29,12 @@ public partial class Admin_Pages_ShowLogFileContent : BaseLogic.AdminBaseClass
                             if(!string.IsNullOrEmpty(_LogFilePath))
                             {
                                 _LogFilePath = _LogFilePath + "\\Logs\\";
-                                if (System.IO.File.Exists(_LogFilePath + _File))
+                                if (System.IO.File.Exists(_LogFilePath + _FileName))
                                 {
                                     Response.Clear();
                                     Response.ClearHeaders();
                                     Response.AddHeader("Content-Type", "text/plain");
-                                    Response.WriteFile(_LogFilePath + _File);
+                                    Response.WriteFile(_LogFilePath + _FileName);
                                     Response.Flush();
                                     Response.End();
                                 }
