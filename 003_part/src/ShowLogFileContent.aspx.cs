@@ -21,8 +21,7 @@ public partial class Admin_Pages_ShowLogFileContent : BaseLogic.AdminBaseClass
                     string _FileName = System.IO.Path.GetFileName(Request.QueryString["FN"].ToString().Trim());
                     if (SystemFlagList != null && SystemFlagList.Count > 0)
                     {
-                        SystemFlag item = null;
-                        item = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
+                        SystemFlag item = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
                         if (item != null && !string.IsNullOrEmpty(item.Value.ToString().Trim()))
                         {
                             string _LogFilePath = item.Value.ToString().Trim();
