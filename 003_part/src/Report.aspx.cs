@@ -129,7 +129,7 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
     [WebMethod]
     public static string GetWeeklyReport(string Column1, string Column2, string Column3, string Column4, string _FromDate, string _ToDate, string Seller, string CityName, string Category, int StartIndex, int EndIndex, string SID)
     {
-        string strOuputResult = "";
+        string strOutputResult = "";
         try
         {
             string _columns = "";
@@ -298,23 +298,23 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
                             HttpContext.Current.Session["ReportData"] = _RD;
                         }
 
-                        strOuputResult = GetReportData(StartIndex, EndIndex, null, null, SID);
+                        strOutputResult = GetReportData(StartIndex, EndIndex, null, null, SID);
                     }
                 }
             }
         }
         catch (Exception ex)
         {
-            strOuputResult = "";
+            strOutputResult = "";
             BusinessClass.AddErrorLog("Report > GetWeeklyReport", ex);
         }
-        return strOuputResult;
+        return strOutputResult;
     }
 
     [WebMethod]
     public static string GetReportData(int startindex, int endindex, string sortcolumn = null, string sortdirection = null, string SID = null)
     {
-        string strOuputResult = "";
+        string strOutputResult = "";
         try
         {
             BusinessLogic.BusinessClass _BusinessClass = new BusinessLogic.BusinessClass();
@@ -346,7 +346,7 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
                                     _NewDataTable.DefaultView.Sort = sortcolumn + " " + sortdirection;
                                     _NewDataTable = _NewDataTable.DefaultView.ToTable();
                                 }
-                                strOuputResult = _DataTable.Rows.Count + "~!@#" + _BusinessClass.GetJson(_NewDataTable);
+                                strOutputResult = _DataTable.Rows.Count + "~!@#" + _BusinessClass.GetJson(_NewDataTable);
                             }
                         }
                     }
@@ -354,15 +354,15 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
             }
             else
             {
-                strOuputResult = "-1";
+                strOutputResult = "-1";
             }
         }
         catch (Exception ex)
         {
-            strOuputResult = "";
+            strOutputResult = "";
             BusinessClass.AddErrorLog("Report > GetReportData", ex);
         }
-        return strOuputResult;
+        return strOutputResult;
     }
 
     [WebMethod]
