@@ -46,29 +46,29 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
                 if (drCategory != null && drCategory.Length > 0)
                 {
                     strTreeView += "<ul>";
-                    foreach (DataRow r1 in drCategory)
+                    foreach (DataRow drRoot in drCategory)
                     {
                         strTreeView += "<li>";
-                        strTreeView += "<input id='" + r1["ID"] + "' type='checkbox' class='chkcategory' />";
-                        strTreeView += r1["CategoryName"];
-                        DataRow[] drCategory2 = dtCategory.Select("ParentCategoryID=" + r1["ID"]);
-                        if (drCategory2 != null && drCategory2.Length > 0)
+                        strTreeView += "<input id='" + drRoot["ID"] + "' type='checkbox' class='chkcategory' />";
+                        strTreeView += drRoot["CategoryName"];
+                        DataRow[] drChildCategory = dtCategory.Select("ParentCategoryID=" + drRoot["ID"]);
+                        if (drChildCategory != null && drChildCategory.Length > 0)
                         {
                             strTreeView += "<ul>";
-                            foreach (DataRow r2 in drCategory2)
+                            foreach (DataRow drChild in drChildCategory)
                             {
                                 strTreeView += "<li>";
-                                strTreeView += "<input id='" + r2["ID"] + "' type='checkbox' class='chkcategory' />";
-                                strTreeView += r2["CategoryName"];
-                                DataRow[] drCategory3 = dtCategory.Select("ParentCategoryID=" + r2["ID"]);
-                                if (drCategory3 != null && drCategory3.Length > 0)
+                                strTreeView += "<input id='" + drChild["ID"] + "' type='checkbox' class='chkcategory' />";
+                                strTreeView += drChild["CategoryName"];
+                                DataRow[] drGrandChildCategory = dtCategory.Select("ParentCategoryID=" + drChild["ID"]);
+                                if (drGrandChildCategory != null && drGrandChildCategory.Length > 0)
                                 {
                                     strTreeView += "<ul>";
-                                    foreach (DataRow r3 in drCategory3)
+                                    foreach (DataRow drGrandChild in drGrandChildCategory)
                                     {
                                         strTreeView += "<li>";
-                                        strTreeView += "<input id='" + r3["ID"] + "' type='checkbox' class='chkcategory' />";
-                                        strTreeView += r3["CategoryName"];
+                                        strTreeView += "<input id='" + drGrandChild["ID"] + "' type='checkbox' class='chkcategory' />";
+                                        strTreeView += drGrandChild["CategoryName"];
                                         strTreeView += "</li>";
                                     }
                                     strTreeView += "</ul>";
