@@ -158,8 +158,7 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
                 if (lstcolumn.Contains("0") || lstcolumn.Contains("1") || lstcolumn.Contains("2"))
                 {
                     int i = lstcolumn.FindIndex((x) => (x == "0" || x == "1" || x == "2"));
-                    string _Amount = lstcolumn[i];
-                    _DateColumn = _Amount;
+                    _DateColumn = lstcolumn[i];
                 }
 
                 _columns = string.Join<string>(",", lstcolumn);
