@@ -173,37 +173,37 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
             if (_FromDate.Trim() != "" && _ToDate.Trim() != "")
             #region Code
             {
-                DateTime _d1 = BC.ConvertToDateTime(_FromDate.Trim());
-                DateTime _d2 = BC.ConvertToDateTime(_ToDate.Trim());
+                DateTime _dtFrom = BC.ConvertToDateTime(_FromDate.Trim());
+                DateTime _dtTo = BC.ConvertToDateTime(_ToDate.Trim());
                 CultureInfo ci = new CultureInfo("hi-IN");
                 DateTimeFormatInfo fi = DateTimeFormatInfo.GetInstance(ci);
                 ci.DateTimeFormat.FirstDayOfWeek = DayOfWeek.Monday;
                 Thread.CurrentThread.CurrentCulture = ci;
 
-                if (_d1.Year == _d2.Year)
+                if (_dtFrom.Year == _dtTo.Year)
                 {
-                    int _fStartWeek = ci.Calendar.GetWeekOfYear(_d1, fi.CalendarWeekRule, fi.FirstDayOfWeek);
-                    int _fEndWeek = ci.Calendar.GetWeekOfYear(_d2, fi.CalendarWeekRule, fi.FirstDayOfWeek);
+                    int _fStartWeek = ci.Calendar.GetWeekOfYear(_dtFrom, fi.CalendarWeekRule, fi.FirstDayOfWeek);
+                    int _fEndWeek = ci.Calendar.GetWeekOfYear(_dtTo, fi.CalendarWeekRule, fi.FirstDayOfWeek);
                     for (int m = _fStartWeek; m <= _fEndWeek; m++)
                     {
-                        lstweekofyear.Add(m + "_" + _d1.Year);
+                        lstweekofyear.Add(m + "_" + _dtFrom.Year);
                     }
                 }
                 else
                 {
-                    DateTime _Date = Convert.ToDateTime(_d1);
-                    int _Year = (_d2.Year - _Date.Year);
+                    DateTime _Date = Convert.ToDateTime(_dtFrom);
+                    int _YearSpan = (_dtTo.Year - _Date.Year);
                     int _iendWeek = 53;
-                    for (int k = 0; k <= _Year; k++)
+                    for (int k = 0; k <= _YearSpan; k++)
                     {
-                        DateTime? _d3 = null; int _temp = 0;
-                        if (k == 0) { _d3 = _Date; }
-                        else if (k != 0 && k != _Year) { _d3 = new DateTime(_Date.AddYears(k).Year, 1, 1); }
-                        else if (k == _Year) { _d3 = _d2; }
-                        _temp = ci.Calendar.GetWeekOfYear(Convert.ToDateTime(_d3), fi.CalendarWeekRule, fi.FirstDayOfWeek); if (k == _Year) { _iendWeek = _temp; _temp = 1; }
-                        for (int m = _temp; m <= _iendWeek; m++)
+                        DateTime? _dtPeriod = null; int _iStartWeek = 0;
+                        if (k == 0) { _dtPeriod = _Date; }
+                        else if (k != 0 && k != _YearSpan) { _dtPeriod = new DateTime(_Date.AddYears(k).Year, 1, 1); }
+                        else if (k == _YearSpan) { _dtPeriod = _dtTo; }
+                        _iStartWeek = ci.Calendar.GetWeekOfYear(Convert.ToDateTime(_dtPeriod), fi.CalendarWeekRule, fi.FirstDayOfWeek); if (k == _YearSpan) { _iendWeek = _iStartWeek; _iStartWeek = 1; }
+                        for (int m = _iStartWeek; m <= _iendWeek; m++)
                         {
-                            lstweekofyear.Add(m + "_" + _d3.Value.Year);
+                            lstweekofyear.Add(m + "_" + _dtPeriod.Value.Year);
                         }
                     }
                 }
