@@ -191,7 +191,7 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
                 }
                 else
                 {
-                    DateTime _Date = Convert.ToDateTime(_dtFrom);
+                    DateTime _Date = _dtFrom;
                     int _YearSpan = (_dtTo.Year - _Date.Year);
                     int _iendWeek = 53;
                     for (int k = 0; k <= _YearSpan; k++)
