@@ -458,14 +458,14 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
                 }
                 if (dtoutput != null && dtoutput.Rows.Count > 0)
                 {
-                    DataTable dt1 = new DataTable();
-                    DataColumn d1 = new DataColumn("ID", typeof(int));
-                    d1.AutoIncrement = true;
-                    d1.AutoIncrementSeed = 1;
-                    d1.AutoIncrementStep = 1;
-                    dt1.Columns.Add(d1);
-                    dt1.Merge(dtoutput);
-                    output += _BusinessClass.GetJson(dt1);
+                    DataTable dtWithID = new DataTable();
+                    DataColumn dcID = new DataColumn("ID", typeof(int));
+                    dcID.AutoIncrement = true;
+                    dcID.AutoIncrementSeed = 1;
+                    dcID.AutoIncrementStep = 1;
+                    dtWithID.Columns.Add(dcID);
+                    dtWithID.Merge(dtoutput);
+                    output += _BusinessClass.GetJson(dtWithID);
                 }
             }
             else
