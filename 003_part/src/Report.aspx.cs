@@ -227,21 +227,21 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
                         }
                         if (CityName != "")
                         {
-                            bool flag = false;
+                            bool includeNullCity = false;
                             if (CityName.Contains("'',"))
                             {
                                 CityName = CityName.Replace("'',", "");
-                                flag = true;
+                                includeNullCity = true;
                             }
                             else if (CityName.Contains("''"))
                             {
                                 CityName = CityName.Replace("''", "");
-                                flag = true;
+                                includeNullCity = true;
                             }
 
                             _filter = _filter + " and (CityName  in (" + (CityName != "" ? SqlInList(CityName) : "NULL") + ") ";
 
-                            if(flag)
+                            if(includeNullCity)
                             {
                                 _filter += " or CityName  is null ";
                             }
