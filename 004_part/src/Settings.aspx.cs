@@ -64,9 +64,9 @@ public class Admin_Pages_Settings : global::BaseLogic.AdminBaseClass, System.Web
             BusinessLogic.BusinessClass business = new BusinessLogic.BusinessClass();
             if (business.CheckUserLoginOrNot()) {
                 string currentUserName = HttpContext.Current.Session["UserName"].ToString().Trim();
-                bool updated = business.UpdateUserName(UserName.ToString().Trim(), currentUserName);
+                bool updated = business.UpdateUserName(UserName.Trim(), currentUserName);
                 if (updated) {
-                    HttpContext.Current.Session["UserName"] = UserName.ToString().Trim();
+                    HttpContext.Current.Session["UserName"] = UserName.Trim();
                     result = "1";
                 }
             } else {
@@ -86,7 +86,7 @@ public class Admin_Pages_Settings : global::BaseLogic.AdminBaseClass, System.Web
             BusinessLogic.BusinessClass business = new BusinessLogic.BusinessClass();
             if (business.CheckUserLoginOrNot()) {
                 string currentUserName = HttpContext.Current.Session["UserName"].ToString().Trim();
-                bool updated = business.UpdateUserPassword(Password.ToString().Trim(), currentUserName);
+                bool updated = business.UpdateUserPassword(Password.Trim(), currentUserName);
                 if (updated) {
                     result = "1";
                 }
