@@ -47,9 +47,9 @@ public class Admin_Pages_Settings : global::BaseLogic.AdminBaseClass, System.Web
             }
             txtLogFilePath.Text = "";
             if (SystemFlagList != null && SystemFlagList.Count > 0) {
-                SystemFlag logPathFlag = SystemFlagList.Where(f => f.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
+                SystemFlag logPathFlag = SystemFlagList.Where(f => f.SystemFlagName.Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
                 if (logPathFlag != null && !string.IsNullOrEmpty(logPathFlag.Value)) {
-                    txtLogFilePath.Text = logPathFlag.Value.ToString().Trim();
+                    txtLogFilePath.Text = logPathFlag.Value.Trim();
                 }
             }
         } catch (Exception ex) {
@@ -115,7 +115,7 @@ public class Admin_Pages_Settings : global::BaseLogic.AdminBaseClass, System.Web
                 if (directoryExists) {
                     List<SystemFlag> flags = business.GetSystemFlags();
                     if (flags != null && flags.Count > 0) {
-                        SystemFlag logPathFlag = flags.Where(f => f.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
+                        SystemFlag logPathFlag = flags.Where(f => f.SystemFlagName.Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
                         if (logPathFlag != null) {
                             bool updated = business.UpdateSystemFlag(logPathFlag.ID, logPathFlag.SystemFlagName, logPathFlag.Title, logPathFlag.FlagGroupID, LogFilePath, logPathFlag.DefaultValue, logPathFlag.DisplayOrder, logPathFlag.IsActive, logPathFlag.IsDelete);
                             if (updated) {
