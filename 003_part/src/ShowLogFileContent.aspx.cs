@@ -16,15 +16,15 @@ public partial class Admin_Pages_ShowLogFileContent : BaseLogic.AdminBaseClass
         {
             if (!IsPostBack)
             {
-                if (Request.QueryString["FN"] != null && !string.IsNullOrEmpty(Request.QueryString["FN"].ToString().Trim()))
+                if (Request.QueryString["FN"] != null && !string.IsNullOrEmpty(Request.QueryString["FN"].Trim()))
                 {
-                    string _FileName = System.IO.Path.GetFileName(Request.QueryString["FN"].ToString().Trim());
+                    string _FileName = System.IO.Path.GetFileName(Request.QueryString["FN"].Trim());
                     if (SystemFlagList != null && SystemFlagList.Count > 0)
                     {
-                        SystemFlag item = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
-                        if (item != null && !string.IsNullOrEmpty(item.Value.ToString().Trim()))
+                        SystemFlag item = SystemFlagList.Where(x => x.SystemFlagName.Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
+                        if (item != null && !string.IsNullOrEmpty(item.Value.Trim()))
                         {
-                            string _LogFilePath = item.Value.ToString().Trim();
+                            string _LogFilePath = item.Value.Trim();
                             if(!string.IsNullOrEmpty(_LogFilePath))
                             {
                                 _LogFilePath = _LogFilePath + "\\Logs\\";
