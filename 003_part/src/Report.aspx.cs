@@ -46,29 +46,29 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
                 if (drCategory != null && drCategory.Length > 0)
                 {
                     strTreeView += "<ul>";
-                    foreach (DataRow r1 in drCategory)
+                    foreach (DataRow drRoot in drCategory)
                     {
                         strTreeView += "<li>";
-                        strTreeView += "<input id='" + r1["ID"] + "' type='checkbox' class='chkcategory' />";
-                        strTreeView += r1["CategoryName"];
-                        DataRow[] drCategory2 = dtCategory.Select("ParentCategoryID=" + r1["ID"]);
-                        if (drCategory2 != null && drCategory2.Length > 0)
+                        strTreeView += "<input id='" + drRoot["ID"] + "' type='checkbox' class='chkcategory' />";
+                        strTreeView += drRoot["CategoryName"];
+                        DataRow[] drChildCategory = dtCategory.Select("ParentCategoryID=" + drRoot["ID"]);
+                        if (drChildCategory != null && drChildCategory.Length > 0)
                         {
                             strTreeView += "<ul>";
-                            foreach (DataRow r2 in drCategory2)
+                            foreach (DataRow drChild in drChildCategory)
                             {
                                 strTreeView += "<li>";
-                                strTreeView += "<input id='" + r2["ID"] + "' type='checkbox' class='chkcategory' />";
-                                strTreeView += r2["CategoryName"];
-                                DataRow[] drCategory3 = dtCategory.Select("ParentCategoryID=" + r2["ID"]);
-                                if (drCategory3 != null && drCategory3.Length > 0)
+                                strTreeView += "<input id='" + drChild["ID"] + "' type='checkbox' class='chkcategory' />";
+                                strTreeView += drChild["CategoryName"];
+                                DataRow[] drGrandChildCategory = dtCategory.Select("ParentCategoryID=" + drChild["ID"]);
+                                if (drGrandChildCategory != null && drGrandChildCategory.Length > 0)
                                 {
                                     strTreeView += "<ul>";
-                                    foreach (DataRow r3 in drCategory3)
+                                    foreach (DataRow drGrandChild in drGrandChildCategory)
                                     {
                                         strTreeView += "<li>";
-                                        strTreeView += "<input id='" + r3["ID"] + "' type='checkbox' class='chkcategory' />";
-                                        strTreeView += r3["CategoryName"];
+                                        strTreeView += "<input id='" + drGrandChild["ID"] + "' type='checkbox' class='chkcategory' />";
+                                        strTreeView += drGrandChild["CategoryName"];
                                         strTreeView += "</li>";
                                     }
                                     strTreeView += "</ul>";
@@ -129,7 +129,7 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
     [WebMethod]
     public static string GetWeeklyReport(string Column1, string Column2, string Column3, string Column4, string _FromDate, string _ToDate, string Seller, string CityName, string Category, int StartIndex, int EndIndex, string SID)
     {
-        string strOuputResult = "";
+        string strOutputResult = "";
         try
         {
             string _columns = "";
@@ -158,8 +158,7 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
                 if (lstcolumn.Contains("0") || lstcolumn.Contains("1") || lstcolumn.Contains("2"))
                 {
                     int i = lstcolumn.FindIndex((x) => (x == "0" || x == "1" || x == "2"));
-                    string _Amount = lstcolumn[i];
-                    _DateColumn = _Amount;
+                    _DateColumn = lstcolumn[i];
                 }
 
                 _columns = string.Join<string>(",", lstcolumn);
@@ -174,37 +173,37 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
             if (_FromDate.Trim() != "" && _ToDate.Trim() != "")
             #region Code
             {
-                DateTime _d1 = BC.ConvertToDateTime(_FromDate.Trim());
-                DateTime _d2 = BC.ConvertToDateTime(_ToDate.Trim());
+                DateTime _dtFrom = BC.ConvertToDateTime(_FromDate.Trim());
+                DateTime _dtTo = BC.ConvertToDateTime(_ToDate.Trim());
                 CultureInfo ci = new CultureInfo("hi-IN");
                 DateTimeFormatInfo fi = DateTimeFormatInfo.GetInstance(ci);
                 ci.DateTimeFormat.FirstDayOfWeek = DayOfWeek.Monday;
                 Thread.CurrentThread.CurrentCulture = ci;
 
-                if (_d1.Year == _d2.Year)
+                if (_dtFrom.Year == _dtTo.Year)
                 {
-                    int _fStartWeek = ci.Calendar.GetWeekOfYear(_d1, fi.CalendarWeekRule, fi.FirstDayOfWeek);
-                    int _fEndWeek = ci.Calendar.GetWeekOfYear(_d2, fi.CalendarWeekRule, fi.FirstDayOfWeek);
+                    int _fStartWeek = ci.Calendar.GetWeekOfYear(_dtFrom, fi.CalendarWeekRule, fi.FirstDayOfWeek);
+                    int _fEndWeek = ci.Calendar.GetWeekOfYear(_dtTo, fi.CalendarWeekRule, fi.FirstDayOfWeek);
                     for (int m = _fStartWeek; m <= _fEndWeek; m++)
                     {
-                        lstweekofyear.Add(m + "_" + _d1.Year);
+                        lstweekofyear.Add(m + "_" + _dtFrom.Year);
                     }
                 }
                 else
                 {
-                    DateTime _Date = Convert.ToDateTime(_d1);
-                    int _Year = (_d2.Year - _Date.Year);
+                    DateTime _Date = _dtFrom;
+                    int _YearSpan = (_dtTo.Year - _Date.Year);
                     int _iendWeek = 53;
-                    for (int k = 0; k <= _Year; k++)
+                    for (int k = 0; k <= _YearSpan; k++)
                     {
-                        DateTime? _d3 = null; int _temp = 0;
-                        if (k == 0) { _d3 = _Date; }
-                        else if (k != 0 && k != _Year) { _d3 = new DateTime(_Date.AddYears(k).Year, 1, 1); }
-                        else if (k == _Year) { _d3 = _d2; }
-                        _temp = ci.Calendar.GetWeekOfYear(Convert.ToDateTime(_d3), fi.CalendarWeekRule, fi.FirstDayOfWeek); if (k == _Year) { _iendWeek = _temp; _temp = 1; }
-                        for (int m = _temp; m <= _iendWeek; m++)
+                        DateTime? _dtPeriod = null; int _iStartWeek = 0;
+                        if (k == 0) { _dtPeriod = _Date; }
+                        else if (k != 0 && k != _YearSpan) { _dtPeriod = new DateTime(_Date.AddYears(k).Year, 1, 1); }
+                        else if (k == _YearSpan) { _dtPeriod = _dtTo; }
+                        _iStartWeek = ci.Calendar.GetWeekOfYear(Convert.ToDateTime(_dtPeriod), fi.CalendarWeekRule, fi.FirstDayOfWeek); if (k == _YearSpan) { _iendWeek = _iStartWeek; _iStartWeek = 1; }
+                        for (int m = _iStartWeek; m <= _iendWeek; m++)
                         {
-                            lstweekofyear.Add(m + "_" + _d3.Value.Year);
+                            lstweekofyear.Add(m + "_" + _dtPeriod.Value.Year);
                         }
                     }
                 }
@@ -228,21 +227,21 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
                         }
                         if (CityName != "")
                         {
-                            bool flag = false;
+                            bool includeNullCity = false;
                             if (CityName.Contains("'',"))
                             {
                                 CityName = CityName.Replace("'',", "");
-                                flag = true;
+                                includeNullCity = true;
                             }
                             else if (CityName.Contains("''"))
                             {
                                 CityName = CityName.Replace("''", "");
-                                flag = true;
+                                includeNullCity = true;
                             }
 
                             _filter = _filter + " and (CityName  in (" + (CityName != "" ? SqlInList(CityName) : "NULL") + ") ";
 
-                            if(flag)
+                            if(includeNullCity)
                             {
                                 _filter += " or CityName  is null ";
                             }
@@ -298,23 +297,23 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
                             HttpContext.Current.Session["ReportData"] = _RD;
                         }
 
-                        strOuputResult = GetReportData(StartIndex, EndIndex, null, null, SID);
+                        strOutputResult = GetReportData(StartIndex, EndIndex, null, null, SID);
                     }
                 }
             }
         }
         catch (Exception ex)
         {
-            strOuputResult = "";
+            strOutputResult = "";
             BusinessClass.AddErrorLog("Report > GetWeeklyReport", ex);
         }
-        return strOuputResult;
+        return strOutputResult;
     }
 
     [WebMethod]
     public static string GetReportData(int startindex, int endindex, string sortcolumn = null, string sortdirection = null, string SID = null)
     {
-        string strOuputResult = "";
+        string strOutputResult = "";
         try
         {
             BusinessLogic.BusinessClass _BusinessClass = new BusinessLogic.BusinessClass();
@@ -346,7 +345,7 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
                                     _NewDataTable.DefaultView.Sort = sortcolumn + " " + sortdirection;
                                     _NewDataTable = _NewDataTable.DefaultView.ToTable();
                                 }
-                                strOuputResult = _DataTable.Rows.Count + "~!@#" + _BusinessClass.GetJson(_NewDataTable);
+                                strOutputResult = _DataTable.Rows.Count + "~!@#" + _BusinessClass.GetJson(_NewDataTable);
                             }
                         }
                     }
@@ -354,15 +353,15 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
             }
             else
             {
-                strOuputResult = "-1";
+                strOutputResult = "-1";
             }
         }
         catch (Exception ex)
         {
-            strOuputResult = "";
+            strOutputResult = "";
             BusinessClass.AddErrorLog("Report > GetReportData", ex);
         }
-        return strOuputResult;
+        return strOutputResult;
     }
 
     [WebMethod]
@@ -459,14 +458,14 @@ public partial class Admin_Pages_Report : BaseLogic.AdminBaseClass
                 }
                 if (dtoutput != null && dtoutput.Rows.Count > 0)
                 {
-                    DataTable dt1 = new DataTable();
-                    DataColumn d1 = new DataColumn("ID", typeof(int));
-                    d1.AutoIncrement = true;
-                    d1.AutoIncrementSeed = 1;
-                    d1.AutoIncrementStep = 1;
-                    dt1.Columns.Add(d1);
-                    dt1.Merge(dtoutput);
-                    output += _BusinessClass.GetJson(dt1);
+                    DataTable dtWithID = new DataTable();
+                    DataColumn dcID = new DataColumn("ID", typeof(int));
+                    dcID.AutoIncrement = true;
+                    dcID.AutoIncrementSeed = 1;
+                    dcID.AutoIncrementStep = 1;
+                    dtWithID.Columns.Add(dcID);
+                    dtWithID.Merge(dtoutput);
+                    output += _BusinessClass.GetJson(dtWithID);
                 }
             }
             else
