@@ -2886,8 +2886,8 @@ namespace MercadoLibre
                     {
                         if (IsManuallySellerThreadRunning)
                         {
-                            SystemFlag objSystemFlagItem = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerThreadOperation".ToLower()).FirstOrDefault();
-                            if (objSystemFlagItem != null)
+                            SystemFlag objSystemFlagSeller = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerThreadOperation".ToLower()).FirstOrDefault();
+                            if (objSystemFlagSeller != null)
                             {
                                 int i = 0;
                                 MercadoLibreSevice.MercadoLibre objMercadoLibreService = null;
@@ -2897,7 +2897,7 @@ namespace MercadoLibre
                                     {
                                         objMercadoLibreService = new MercadoLibreSevice.MercadoLibre();
                                         objMercadoLibreService.Timeout = 1000 * 60 * 60;
-                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlagItem.ID, objSystemFlagItem.SystemFlagName, objSystemFlagItem.Title, objSystemFlagItem.FlagGroupID, "", objSystemFlagItem.DefaultValue, objSystemFlagItem.DisplayOrder, objSystemFlagItem.IsActive, objSystemFlagItem.IsDelete);
+                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlagSeller.ID, objSystemFlagSeller.SystemFlagName, objSystemFlagSeller.Title, objSystemFlagSeller.FlagGroupID, "", objSystemFlagSeller.DefaultValue, objSystemFlagSeller.DisplayOrder, objSystemFlagSeller.IsActive, objSystemFlagSeller.IsDelete);
                                         objMercadoLibreService.Dispose();
                                         i = 0;
                                     }
@@ -2916,8 +2916,8 @@ namespace MercadoLibre
                                 } while (i != 0 && i < MaxRequestCount);
                             }
 
-                            SystemFlag objSystemFlagItemLastSyncCompletedDatetime = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
-                            if (objSystemFlagItemLastSyncCompletedDatetime != null)
+                            SystemFlag objSystemFlagSellerLastSyncCompletedDatetime = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
+                            if (objSystemFlagSellerLastSyncCompletedDatetime != null)
                             {
                                 int i = 0;
                                 MercadoLibreSevice.MercadoLibre objMercadoLibreService = null;
@@ -2927,7 +2927,7 @@ namespace MercadoLibre
                                     {
                                         objMercadoLibreService = new MercadoLibreSevice.MercadoLibre();
                                         objMercadoLibreService.Timeout = 1000 * 60 * 60;
-                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlagItemLastSyncCompletedDatetime.ID, objSystemFlagItemLastSyncCompletedDatetime.SystemFlagName, objSystemFlagItemLastSyncCompletedDatetime.Title, objSystemFlagItemLastSyncCompletedDatetime.FlagGroupID, DateTime.Now.ToString(), objSystemFlagItemLastSyncCompletedDatetime.DefaultValue, objSystemFlagItemLastSyncCompletedDatetime.DisplayOrder, objSystemFlagItemLastSyncCompletedDatetime.IsActive, objSystemFlagItemLastSyncCompletedDatetime.IsDelete);
+                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlagSellerLastSyncCompletedDatetime.ID, objSystemFlagSellerLastSyncCompletedDatetime.SystemFlagName, objSystemFlagSellerLastSyncCompletedDatetime.Title, objSystemFlagSellerLastSyncCompletedDatetime.FlagGroupID, DateTime.Now.ToString(), objSystemFlagSellerLastSyncCompletedDatetime.DefaultValue, objSystemFlagSellerLastSyncCompletedDatetime.DisplayOrder, objSystemFlagSellerLastSyncCompletedDatetime.IsActive, objSystemFlagSellerLastSyncCompletedDatetime.IsDelete);
                                         objMercadoLibreService.Dispose();
                                         i = 0;
                                     }
@@ -2953,8 +2953,8 @@ namespace MercadoLibre
                             // refresh reads the new one.
                             if (SysManuallyAllThreadOperation == MercadoLibreService.ThreadStatus.Starting.ToString().Trim().ToLower())
                             {
-                                SystemFlag objSystemFlagItemAllThreadOperation = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallyAllThreadOperation".ToLower()).FirstOrDefault();
-                                if (objSystemFlagItemAllThreadOperation != null)
+                                SystemFlag objSystemFlagAllThreadOperation = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallyAllThreadOperation".ToLower()).FirstOrDefault();
+                                if (objSystemFlagAllThreadOperation != null)
                                 {
                                     int i = 0;
                                     MercadoLibreSevice.MercadoLibre objMercadoLibreService = null;
@@ -2967,7 +2967,7 @@ namespace MercadoLibre
                                             // Stopped is written with its capitalised name. The
                                             // refresh lowercases it to stopped, which is the value
                                             // the scheduled item and seller gates compare against.
-                                            objMercadoLibreService.UpdateSystemFlag(objSystemFlagItemAllThreadOperation.ID, objSystemFlagItemAllThreadOperation.SystemFlagName, objSystemFlagItemAllThreadOperation.Title, objSystemFlagItemAllThreadOperation.FlagGroupID, ThreadStatus.Stopped.ToString().Trim(), objSystemFlagItemAllThreadOperation.DefaultValue, objSystemFlagItemAllThreadOperation.DisplayOrder, objSystemFlagItemAllThreadOperation.IsActive, objSystemFlagItemAllThreadOperation.IsDelete);
+                                            objMercadoLibreService.UpdateSystemFlag(objSystemFlagAllThreadOperation.ID, objSystemFlagAllThreadOperation.SystemFlagName, objSystemFlagAllThreadOperation.Title, objSystemFlagAllThreadOperation.FlagGroupID, ThreadStatus.Stopped.ToString().Trim(), objSystemFlagAllThreadOperation.DefaultValue, objSystemFlagAllThreadOperation.DisplayOrder, objSystemFlagAllThreadOperation.IsActive, objSystemFlagAllThreadOperation.IsDelete);
 
                                             objMercadoLibreService.Dispose();
                                             i = 0;
@@ -3196,8 +3196,8 @@ namespace MercadoLibre
                                 } while (i != 0 && i < MaxRequestCount);
                             }
 
-                            SystemFlag objSystemFlagItem = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerThreadOperation".ToLower()).FirstOrDefault();
-                            if (objSystemFlagItem != null)
+                            SystemFlag objSystemFlagSeller = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerThreadOperation".ToLower()).FirstOrDefault();
+                            if (objSystemFlagSeller != null)
                             {
                                 int i = 0;
                                 MercadoLibreSevice.MercadoLibre objMercadoLibreService = null;
@@ -3209,7 +3209,7 @@ namespace MercadoLibre
                                         objMercadoLibreService.Timeout = 1000 * 60 * 60;
                                         // Clears the manual seller request, so nothing is left
                                         // pending after the stop.
-                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlagItem.ID, objSystemFlagItem.SystemFlagName, objSystemFlagItem.Title, objSystemFlagItem.FlagGroupID, "", objSystemFlagItem.DefaultValue, objSystemFlagItem.DisplayOrder, objSystemFlagItem.IsActive, objSystemFlagItem.IsDelete);
+                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlagSeller.ID, objSystemFlagSeller.SystemFlagName, objSystemFlagSeller.Title, objSystemFlagSeller.FlagGroupID, "", objSystemFlagSeller.DefaultValue, objSystemFlagSeller.DisplayOrder, objSystemFlagSeller.IsActive, objSystemFlagSeller.IsDelete);
                                         objMercadoLibreService.Dispose();
                                         i = 0;
                                     }
@@ -3229,8 +3229,8 @@ namespace MercadoLibre
                             }
 
 
-                            SystemFlag objSystemFlagItemLastSyncCompletedDatetime = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
-                            if (objSystemFlagItemLastSyncCompletedDatetime != null)
+                            SystemFlag objSystemFlagSellerLastSyncCompletedDatetime = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
+                            if (objSystemFlagSellerLastSyncCompletedDatetime != null)
                             {
                                 int i = 0;
                                 MercadoLibreSevice.MercadoLibre objMercadoLibreService = null;
@@ -3240,7 +3240,7 @@ namespace MercadoLibre
                                     {
                                         objMercadoLibreService = new MercadoLibreSevice.MercadoLibre();
                                         objMercadoLibreService.Timeout = 1000 * 60 * 60;
-                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlagItemLastSyncCompletedDatetime.ID, objSystemFlagItemLastSyncCompletedDatetime.SystemFlagName, objSystemFlagItemLastSyncCompletedDatetime.Title, objSystemFlagItemLastSyncCompletedDatetime.FlagGroupID, DateTime.Now.ToString(), objSystemFlagItemLastSyncCompletedDatetime.DefaultValue, objSystemFlagItemLastSyncCompletedDatetime.DisplayOrder, objSystemFlagItemLastSyncCompletedDatetime.IsActive, objSystemFlagItemLastSyncCompletedDatetime.IsDelete);
+                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlagSellerLastSyncCompletedDatetime.ID, objSystemFlagSellerLastSyncCompletedDatetime.SystemFlagName, objSystemFlagSellerLastSyncCompletedDatetime.Title, objSystemFlagSellerLastSyncCompletedDatetime.FlagGroupID, DateTime.Now.ToString(), objSystemFlagSellerLastSyncCompletedDatetime.DefaultValue, objSystemFlagSellerLastSyncCompletedDatetime.DisplayOrder, objSystemFlagSellerLastSyncCompletedDatetime.IsActive, objSystemFlagSellerLastSyncCompletedDatetime.IsDelete);
                                         objMercadoLibreService.Dispose();
                                         i = 0;
                                     }
