@@ -3765,10 +3765,10 @@ namespace MercadoLibre
                                 {
                                     // The item child entries are set to Starting with empty URLs
                                     // before the worker launches.
-                                    List<ThreadJSON> ConceptThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
-                                    if (ConceptThreadDetail != null && ConceptThreadDetail.Count > 0)
+                                    List<ThreadJSON> ItemThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
+                                    if (ItemThreadDetail != null && ItemThreadDetail.Count > 0)
                                     {
-                                        foreach (ThreadJSON objt in ConceptThreadDetail)
+                                        foreach (ThreadJSON objt in ItemThreadDetail)
                                         {
                                             objt.CurrentStatus = ThreadStatus.Starting.ToString();
                                             objt.CurrentThreadOperation = ThreadStatus.Starting.ToString();
@@ -3784,7 +3784,7 @@ namespace MercadoLibre
                                             {
                                                 objMercadoLibreService = new MercadoLibreSevice.MercadoLibre();
                                                 objMercadoLibreService.Timeout = 1000 * 60 * 60;
-                                                string strSysValue = ConvertListToJson(ConceptThreadDetail);
+                                                string strSysValue = ConvertListToJson(ItemThreadDetail);
                                                 objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, strSysValue, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                                 objMercadoLibreService.Dispose();
                                                 i = 0;
@@ -3937,10 +3937,10 @@ namespace MercadoLibre
                                 }
                                 if (objSystemFlag != null)
                                 {
-                                    List<ThreadJSON> ConceptThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
-                                    if (ConceptThreadDetail != null && ConceptThreadDetail.Count > 0)
+                                    List<ThreadJSON> SellerThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
+                                    if (SellerThreadDetail != null && SellerThreadDetail.Count > 0)
                                     {
-                                        foreach (ThreadJSON objt in ConceptThreadDetail)
+                                        foreach (ThreadJSON objt in SellerThreadDetail)
                                         {
                                             objt.CurrentStatus = ThreadStatus.Starting.ToString();
                                             objt.CurrentThreadOperation = ThreadStatus.Starting.ToString();
@@ -3956,7 +3956,7 @@ namespace MercadoLibre
                                             {
                                                 objMercadoLibreService = new MercadoLibreSevice.MercadoLibre();
                                                 objMercadoLibreService.Timeout = 1000 * 60 * 60;
-                                                string strSysValue = ConvertListToJson(ConceptThreadDetail);
+                                                string strSysValue = ConvertListToJson(SellerThreadDetail);
                                                 objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, strSysValue, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                                 objMercadoLibreService.Dispose();
                                                 i = 0;
