@@ -1246,7 +1246,7 @@ namespace MercadoLibre
                 bool IsSyncItemThread = true;
                 // Cleared only when the scheduled item start must wait for a running category
                 // under a stopped all-thread operation.
-                bool IsAllowedItemStopThread = true;
+                bool IsAllowedItemScheduleStart = true;
 
                 if ((SysManuallyCategoryThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
                     || SysManuallyCategoryThreadOperation.ToString().Trim().ToLower() == "")
@@ -1266,10 +1266,10 @@ namespace MercadoLibre
                             // any other value this check does not hold it back.
                             if (IsRunningCategoryThread && SysManuallyAllThreadOperation == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower())
                             {
-                                IsAllowedItemStopThread = false;
+                                IsAllowedItemScheduleStart = false;
                             }
 
-                            if (IsAllowedItemStopThread)
+                            if (IsAllowedItemScheduleStart)
                             {
                                 // Only SyncCategoryThread raises IsScheduleRunning, so scheduled
                                 // items are considered only inside a scheduled cycle.
@@ -1438,7 +1438,7 @@ namespace MercadoLibre
                 #region "ManageThreadOperation > SyncSellerThread"
                 // Seller equivalents of the defaults used by the item gate.
                 bool IsSyncSellerThread = true;
-                bool IsAllowedSellerStop = true;
+                bool IsAllowedSellerScheduleStart = true;
                 if ((SysManuallyCategoryThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
                     || SysManuallyCategoryThreadOperation.ToString().Trim().ToLower() == "")
                     && (SysManuallyItemThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
@@ -1456,14 +1456,14 @@ namespace MercadoLibre
                             // branch checks items only when the category is not running.
                             if (IsRunningCategoryThread && SysManuallyAllThreadOperation == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower())
                             {
-                                IsAllowedSellerStop = false;
+                                IsAllowedSellerScheduleStart = false;
                             }
                             else if (IsRunningItemThread && SysManuallyAllThreadOperation == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower())
                             {
-                                IsAllowedSellerStop = false;
+                                IsAllowedSellerScheduleStart = false;
                             }
 
-                            if (IsAllowedSellerStop)
+                            if (IsAllowedSellerScheduleStart)
                             {
                                 // As in the item case, this is attempted on each tick of a
                                 // scheduled cycle until SyncSellerThread sees starting and raises
