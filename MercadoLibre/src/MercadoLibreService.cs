@@ -4243,7 +4243,7 @@ namespace MercadoLibre
             // refresh takes at least this long.
             System.Threading.Thread.Sleep(10000);
 
-            List<SystemFlag> obj = null;
+            List<SystemFlag> objSystemFlagList = null;
             try
             {
                 // Recreates the long-lived client used for the new-item and new-seller checks if
@@ -4273,7 +4273,7 @@ namespace MercadoLibre
                             System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
                             // The JSON must be an array of SystemFlag objects; any parse error
                             // lands in the catch and counts as a failed attempt.
-                            obj = serializer.Deserialize<List<SystemFlag>>(strJSON);
+                            objSystemFlagList = serializer.Deserialize<List<SystemFlag>>(strJSON);
 
                             i = 0;
                         }
@@ -4305,10 +4305,10 @@ namespace MercadoLibre
             {
                 Library.WriteErrorLog("GetSystemFlagList", ex);
 
-                obj = null;
+                objSystemFlagList = null;
             }
 
-            return obj;
+            return objSystemFlagList;
         }
 
         /// <summary>
