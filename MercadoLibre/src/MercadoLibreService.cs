@@ -1971,13 +1971,13 @@ namespace MercadoLibre
                             List<ThreadJSON> CategoryThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
                             if (CategoryThreadDetail != null && CategoryThreadDetail.Count > 0)
                             {
-                                foreach (ThreadJSON objt in CategoryThreadDetail)
+                                foreach (ThreadJSON objThreadJSON in CategoryThreadDetail)
                                 {
                                     // Only the status, operation and URL are changed; every other
                                     // field of each entry is written back as it was read.
-                                    objt.CurrentStatus = ThreadStatus.Stopped.ToString();
-                                    objt.CurrentThreadOperation = "";
-                                    objt.CurrentUrl = "";
+                                    objThreadJSON.CurrentStatus = ThreadStatus.Stopped.ToString();
+                                    objThreadJSON.CurrentThreadOperation = "";
+                                    objThreadJSON.CurrentUrl = "";
                                 }
 
                                 #region "Update Category Obj Flag"
@@ -2498,11 +2498,11 @@ namespace MercadoLibre
                             List<ThreadJSON> ItemThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
                             if (ItemThreadDetail != null && ItemThreadDetail.Count > 0)
                             {
-                                foreach (ThreadJSON objt in ItemThreadDetail)
+                                foreach (ThreadJSON objThreadJSON in ItemThreadDetail)
                                 {
-                                    objt.CurrentStatus = ThreadStatus.Stopped.ToString();
-                                    objt.CurrentThreadOperation = "";
-                                    objt.CurrentUrl = "";
+                                    objThreadJSON.CurrentStatus = ThreadStatus.Stopped.ToString();
+                                    objThreadJSON.CurrentThreadOperation = "";
+                                    objThreadJSON.CurrentUrl = "";
                                 }
 
                                 #region "Update Item Obj Flag"
@@ -3079,11 +3079,11 @@ namespace MercadoLibre
                             List<ThreadJSON> SellerThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
                             if (SellerThreadDetail != null && SellerThreadDetail.Count > 0)
                             {
-                                foreach (ThreadJSON objt in SellerThreadDetail)
+                                foreach (ThreadJSON objThreadJSON in SellerThreadDetail)
                                 {
-                                    objt.CurrentStatus = ThreadStatus.Stopped.ToString();
-                                    objt.CurrentThreadOperation = "";
-                                    objt.CurrentUrl = "";
+                                    objThreadJSON.CurrentStatus = ThreadStatus.Stopped.ToString();
+                                    objThreadJSON.CurrentThreadOperation = "";
+                                    objThreadJSON.CurrentUrl = "";
                                 }
 
                                 #region "Update Seller Obj Flag"
@@ -3589,11 +3589,11 @@ namespace MercadoLibre
                                     List<ThreadJSON> CategoryThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
                                     if (CategoryThreadDetail != null && CategoryThreadDetail.Count > 0)
                                     {
-                                        foreach (ThreadJSON objt in CategoryThreadDetail)
+                                        foreach (ThreadJSON objThreadJSON in CategoryThreadDetail)
                                         {
-                                            objt.CurrentStatus = ThreadStatus.Starting.ToString();
-                                            objt.CurrentThreadOperation = ThreadStatus.Starting.ToString();
-                                            objt.CurrentUrl = "";
+                                            objThreadJSON.CurrentStatus = ThreadStatus.Starting.ToString();
+                                            objThreadJSON.CurrentThreadOperation = ThreadStatus.Starting.ToString();
+                                            objThreadJSON.CurrentUrl = "";
                                         }
 
                                         #region "Update Category Obj Flag"
@@ -3768,11 +3768,11 @@ namespace MercadoLibre
                                     List<ThreadJSON> ItemThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
                                     if (ItemThreadDetail != null && ItemThreadDetail.Count > 0)
                                     {
-                                        foreach (ThreadJSON objt in ItemThreadDetail)
+                                        foreach (ThreadJSON objThreadJSON in ItemThreadDetail)
                                         {
-                                            objt.CurrentStatus = ThreadStatus.Starting.ToString();
-                                            objt.CurrentThreadOperation = ThreadStatus.Starting.ToString();
-                                            objt.CurrentUrl = "";
+                                            objThreadJSON.CurrentStatus = ThreadStatus.Starting.ToString();
+                                            objThreadJSON.CurrentThreadOperation = ThreadStatus.Starting.ToString();
+                                            objThreadJSON.CurrentUrl = "";
                                         }
 
                                         #region "Update Item Obj Flag"
@@ -3940,11 +3940,11 @@ namespace MercadoLibre
                                     List<ThreadJSON> SellerThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
                                     if (SellerThreadDetail != null && SellerThreadDetail.Count > 0)
                                     {
-                                        foreach (ThreadJSON objt in SellerThreadDetail)
+                                        foreach (ThreadJSON objThreadJSON in SellerThreadDetail)
                                         {
-                                            objt.CurrentStatus = ThreadStatus.Starting.ToString();
-                                            objt.CurrentThreadOperation = ThreadStatus.Starting.ToString();
-                                            objt.CurrentUrl = "";
+                                            objThreadJSON.CurrentStatus = ThreadStatus.Starting.ToString();
+                                            objThreadJSON.CurrentThreadOperation = ThreadStatus.Starting.ToString();
+                                            objThreadJSON.CurrentUrl = "";
                                         }
 
                                         #region "Update Seller Obj Flag"
