@@ -1992,8 +1992,7 @@ namespace MercadoLibre
                                         // Serialized again on each attempt. On failure
                                         // ConvertListToJson returns an empty string, and that is
                                         // what gets written.
-                                        string strSysValue = ConvertListToJson(CategoryThreadDetail);
-                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, strSysValue, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, ConvertListToJson(CategoryThreadDetail), objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                         objMercadoLibreService.Dispose();
                                         i = 0;
                                     }
@@ -2514,8 +2513,7 @@ namespace MercadoLibre
                                     {
                                         objMercadoLibreService = new MercadoLibreSevice.MercadoLibre();
                                         objMercadoLibreService.Timeout = 1000 * 60 * 60;
-                                        string strSysValue = ConvertListToJson(ItemThreadDetail);
-                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, strSysValue, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, ConvertListToJson(ItemThreadDetail), objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                         objMercadoLibreService.Dispose();
                                         i = 0;
                                     }
@@ -3095,8 +3093,7 @@ namespace MercadoLibre
                                     {
                                         objMercadoLibreService = new MercadoLibreSevice.MercadoLibre();
                                         objMercadoLibreService.Timeout = 1000 * 60 * 60;
-                                        string strSysValue = ConvertListToJson(SellerThreadDetail);
-                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, strSysValue, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, ConvertListToJson(SellerThreadDetail), objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                         objMercadoLibreService.Dispose();
                                         i = 0;
                                     }
@@ -3606,8 +3603,7 @@ namespace MercadoLibre
                                                 objMercadoLibreService = new MercadoLibreSevice.MercadoLibre();
                                                 objMercadoLibreService.Timeout = 1000 * 60 * 60;
 
-                                                string strSysValue = ConvertListToJson(CategoryThreadDetail);
-                                                objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, strSysValue, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                                objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, ConvertListToJson(CategoryThreadDetail), objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                                 objMercadoLibreService.Dispose();
                                                 i = 0;
                                             }
@@ -3784,8 +3780,7 @@ namespace MercadoLibre
                                             {
                                                 objMercadoLibreService = new MercadoLibreSevice.MercadoLibre();
                                                 objMercadoLibreService.Timeout = 1000 * 60 * 60;
-                                                string strSysValue = ConvertListToJson(ItemThreadDetail);
-                                                objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, strSysValue, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                                objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, ConvertListToJson(ItemThreadDetail), objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                                 objMercadoLibreService.Dispose();
                                                 i = 0;
                                             }
@@ -3956,8 +3951,7 @@ namespace MercadoLibre
                                             {
                                                 objMercadoLibreService = new MercadoLibreSevice.MercadoLibre();
                                                 objMercadoLibreService.Timeout = 1000 * 60 * 60;
-                                                string strSysValue = ConvertListToJson(SellerThreadDetail);
-                                                objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, strSysValue, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                                objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, ConvertListToJson(SellerThreadDetail), objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                                 objMercadoLibreService.Dispose();
                                                 i = 0;
                                             }
