@@ -449,9 +449,7 @@ namespace MercadoLibre
                     // An empty list skips every assignment, leaving all fields as they were.
                     if (SystemFlagList.Count > 0)
                     {
-                        SystemFlag objSystemFlag = null;
-
-                        objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysWindowServiceSettingThreadCallTime".ToLower()).FirstOrDefault();
+                        SystemFlag objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysWindowServiceSettingThreadCallTime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
                             if (!string.IsNullOrEmpty(objSystemFlag.Value))
@@ -468,7 +466,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // Every flag below follows one pattern. Names are compared after trimming
                         // and lowercasing both sides, and the first match wins if a name repeats.
                         // The value is stored trimmed and lowercased, an empty value stores an
@@ -487,7 +484,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysScheduleRoutineStartTime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -501,7 +497,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysScheduleRoutineDuration".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -515,7 +510,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // SyncCategoryThread, SyncItemThread and SyncSellerThread each overwrite
                         // this with the start time of their scheduled routine.
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysScheduleLastSyncDatetime".ToLower()).FirstOrDefault();
@@ -531,7 +525,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // Stored lowercased like the other fields. SyncCategoryThread parses this
                         // field, while ChangeLastScheduleDateTime reads the raw value from the
                         // cached list instead.
@@ -548,7 +541,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -562,7 +554,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // Lowercasing turns True into true; Convert.ToBoolean in
                         // ManageThreadOperation accepts either form.
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysScheduleIsActive".ToLower()).FirstOrDefault();
@@ -578,7 +569,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysScheduleWeekDay".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -592,7 +582,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysScheduleMonthDay".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -606,7 +595,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // Chaining control for all three routines. BWSeller_RunWorkerCompleted
                         // writes it back to Stopped when a chained manual run finishes.
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallyAllThreadOperation".ToLower()).FirstOrDefault();
@@ -622,7 +610,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // Written back to Stopped together with the all-thread operation at the
                         // end of a chained run.
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysAllThreadCurrentStatus".ToLower()).FirstOrDefault();
@@ -638,7 +625,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // First of the three manual operation fields. Together they decide in
                         // ManageThreadOperation whether any manual request is pending, in which
                         // case scheduled starts must wait.
@@ -655,7 +641,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallyCategoryLastSyncDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -669,7 +654,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallyCategoryLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -683,7 +667,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysCategoryScheduleOriginalDate".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -697,7 +680,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysCategoryScheduleRoutineStartTime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -711,7 +693,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysCategoryScheduleRoutineDuration".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -725,7 +706,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysCategoryScheduleLastSyncDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -739,7 +719,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysCategoryScheduleLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -753,7 +732,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // SyncCategoryThread compares this with stopped. The value comes from the
                         // web side at each refresh, and the handlers here write it to Started,
                         // Running and Stopped in turn.
@@ -770,7 +748,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysCategoryScheduleIsActive".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -784,7 +761,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // Manual item request. It has the same meaning as the category one, and it
                         // is also cleared by the item stop and completion paths.
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallyItemThreadOperation".ToLower()).FirstOrDefault();
@@ -800,7 +776,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallyItemLastSyncDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -814,7 +789,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallyItemLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -828,7 +802,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysItemScheduleOriginalDate".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -842,7 +815,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysItemScheduleRoutineStartTime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -856,7 +828,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysItemScheduleRoutineDuration".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -870,7 +841,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysItemScheduleLastSyncDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -884,7 +854,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysItemScheduleLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -898,7 +867,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // Read by SyncItemThread, which waits for starting before launching a
                         // scheduled item run.
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysItemScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
@@ -914,7 +882,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysItemScheduleIsActive".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -928,7 +895,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // Manual seller request. It is cleared by the seller stop and completion
                         // paths.
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerThreadOperation".ToLower()).FirstOrDefault();
@@ -944,7 +910,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerLastSyncDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -958,7 +923,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -972,7 +936,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysSellerScheduleOriginalDate".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -986,7 +949,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysSellerScheduleRoutineStartTime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -1000,7 +962,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysSellerScheduleRoutineDuration".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -1014,7 +975,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysSellerScheduleLastSyncDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -1028,7 +988,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysSellerScheduleLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -1042,7 +1001,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // Read by SyncSellerThread, which waits for starting before launching a
                         // scheduled seller run.
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysSellerScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
@@ -1058,7 +1016,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysSellerScheduleIsActive".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -4017,7 +3974,6 @@ namespace MercadoLibre
                     {
                         if (SystemFlagList.Count > 0)
                         {
-                            objSystemFlag = null;
                             objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysCategoryScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                             if (objSystemFlag != null)
                             {
@@ -4027,14 +3983,12 @@ namespace MercadoLibre
                                 CategoryRoutineStatus = objSystemFlag.Value;
                             }
 
-                            objSystemFlag = null;
                             objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysItemScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                             if (objSystemFlag != null)
                             {
                                 ItemRoutineStatus = objSystemFlag.Value;
                             }
 
-                            objSystemFlag = null;
                             objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysSellerScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                             if (objSystemFlag != null)
                             {
