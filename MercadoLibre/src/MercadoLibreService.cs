@@ -1051,12 +1051,12 @@ namespace MercadoLibre
                 // Scheduled starts run only while no manual request is pending, which means each
                 // manual operation must be empty or stopped. For example, a manual item operation
                 // that reads starting blocks the scheduled category start on this tick.
-                if ((SysManuallyCategoryThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
-                    || SysManuallyCategoryThreadOperation.ToString().Trim().ToLower() == "")
-                    && (SysManuallyItemThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
-                    || SysManuallyItemThreadOperation.ToString().Trim().ToLower() == "")
-                    && (SysManuallySellerThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
-                    || SysManuallySellerThreadOperation.ToString().Trim().ToLower() == ""))
+                if ((SysManuallyCategoryThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
+                    || SysManuallyCategoryThreadOperation.Trim().ToLower() == "")
+                    && (SysManuallyItemThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
+                    || SysManuallyItemThreadOperation.Trim().ToLower() == "")
+                    && (SysManuallySellerThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
+                    || SysManuallySellerThreadOperation.Trim().ToLower() == ""))
                 {
                     if (SysScheduleIsActive != "")
                     {
@@ -1078,7 +1078,7 @@ namespace MercadoLibre
                 {
                     // The cached value is already lowercased, so trimming and lowercasing it again
                     // leaves it unchanged before it is compared with starting.
-                    if (SysManuallyCategoryThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Starting.ToString().Trim().ToLower())
+                    if (SysManuallyCategoryThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Starting.ToString().Trim().ToLower())
                     {
                         if (!IsRunningCategoryThread)
                         {
@@ -1188,7 +1188,7 @@ namespace MercadoLibre
                             }
                         }
                     }
-                    else if (SysManuallyCategoryThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopping.ToString().Trim().ToLower())
+                    else if (SysManuallyCategoryThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopping.ToString().Trim().ToLower())
                     {
                         // StopCategoryThread handles both cases: it kills the process of a running
                         // category, or it resets the category flags of an idle one.
@@ -1205,12 +1205,12 @@ namespace MercadoLibre
                 // under a stopped all-thread operation.
                 bool IsAllowedItemScheduleStart = true;
 
-                if ((SysManuallyCategoryThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
-                    || SysManuallyCategoryThreadOperation.ToString().Trim().ToLower() == "")
-                    && (SysManuallyItemThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
-                    || SysManuallyItemThreadOperation.ToString().Trim().ToLower() == "")
-                    && (SysManuallySellerThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
-                    || SysManuallySellerThreadOperation.ToString().Trim().ToLower() == "")
+                if ((SysManuallyCategoryThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
+                    || SysManuallyCategoryThreadOperation.Trim().ToLower() == "")
+                    && (SysManuallyItemThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
+                    || SysManuallyItemThreadOperation.Trim().ToLower() == "")
+                    && (SysManuallySellerThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
+                    || SysManuallySellerThreadOperation.Trim().ToLower() == "")
                     )
                 {
                     if (SysScheduleIsActive != "")
@@ -1277,7 +1277,7 @@ namespace MercadoLibre
                 // Manual item request. When no request is pending, the whole block is skipped.
                 if (!string.IsNullOrEmpty(SysManuallyItemThreadOperation))
                 {
-                    if (SysManuallyItemThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Starting.ToString().Trim().ToLower())
+                    if (SysManuallyItemThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Starting.ToString().Trim().ToLower())
                     {
                         if (IsSyncItemThread)
                         {
@@ -1382,7 +1382,7 @@ namespace MercadoLibre
                         }
                     }
                     else
-                        if (SysManuallyItemThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopping.ToString().Trim().ToLower())
+                        if (SysManuallyItemThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopping.ToString().Trim().ToLower())
                     {
                         // A stopping request either kills a running item process or resets the
                         // item flags when no item run is active.
@@ -1396,12 +1396,12 @@ namespace MercadoLibre
                 // Seller equivalents of the defaults used by the item gate.
                 bool IsSyncSellerThread = true;
                 bool IsAllowedSellerScheduleStart = true;
-                if ((SysManuallyCategoryThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
-                    || SysManuallyCategoryThreadOperation.ToString().Trim().ToLower() == "")
-                    && (SysManuallyItemThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
-                    || SysManuallyItemThreadOperation.ToString().Trim().ToLower() == "")
-                    && (SysManuallySellerThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
-                    || SysManuallySellerThreadOperation.ToString().Trim().ToLower() == "")
+                if ((SysManuallyCategoryThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
+                    || SysManuallyCategoryThreadOperation.Trim().ToLower() == "")
+                    && (SysManuallyItemThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
+                    || SysManuallyItemThreadOperation.Trim().ToLower() == "")
+                    && (SysManuallySellerThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
+                    || SysManuallySellerThreadOperation.Trim().ToLower() == "")
                     )
                 {
                     if (SysScheduleIsActive != "")
@@ -1478,7 +1478,7 @@ namespace MercadoLibre
 
                 if (!string.IsNullOrEmpty(SysManuallySellerThreadOperation))
                 {
-                    if (SysManuallySellerThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Starting.ToString().Trim().ToLower())
+                    if (SysManuallySellerThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Starting.ToString().Trim().ToLower())
                     {
                         if (IsSyncSellerThread)
                         {
@@ -1582,7 +1582,7 @@ namespace MercadoLibre
                         }
                     }
                     else
-                        if (SysManuallySellerThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopping.ToString().Trim().ToLower())
+                        if (SysManuallySellerThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopping.ToString().Trim().ToLower())
                     {
                         StopSellerThread();
                     }
@@ -1925,7 +1925,7 @@ namespace MercadoLibre
                         {
                             // On unparsable text JsonToObject logs and returns null, and the check
                             // below then skips the write.
-                            List<ThreadJSON> CategoryThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
+                            List<ThreadJSON> CategoryThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.Trim());
                             if (CategoryThreadDetail != null && CategoryThreadDetail.Count > 0)
                             {
                                 foreach (ThreadJSON objThreadJSON in CategoryThreadDetail)
@@ -2451,7 +2451,7 @@ namespace MercadoLibre
                         SystemFlag objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfItemThreadJson".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
-                            List<ThreadJSON> ItemThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
+                            List<ThreadJSON> ItemThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.Trim());
                             if (ItemThreadDetail != null && ItemThreadDetail.Count > 0)
                             {
                                 foreach (ThreadJSON objThreadJSON in ItemThreadDetail)
@@ -3031,7 +3031,7 @@ namespace MercadoLibre
                         SystemFlag objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfSellerThreadJson".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
-                            List<ThreadJSON> SellerThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
+                            List<ThreadJSON> SellerThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.Trim());
                             if (SellerThreadDetail != null && SellerThreadDetail.Count > 0)
                             {
                                 foreach (ThreadJSON objThreadJSON in SellerThreadDetail)
@@ -3540,7 +3540,7 @@ namespace MercadoLibre
                                 // URL, the mirror of the reset done when the run ends.
                                 if (objSystemFlag != null)
                                 {
-                                    List<ThreadJSON> CategoryThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
+                                    List<ThreadJSON> CategoryThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.Trim());
                                     if (CategoryThreadDetail != null && CategoryThreadDetail.Count > 0)
                                     {
                                         foreach (ThreadJSON objThreadJSON in CategoryThreadDetail)
@@ -3718,7 +3718,7 @@ namespace MercadoLibre
                                 {
                                     // The item child entries are set to Starting with empty URLs
                                     // before the worker launches.
-                                    List<ThreadJSON> ItemThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
+                                    List<ThreadJSON> ItemThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.Trim());
                                     if (ItemThreadDetail != null && ItemThreadDetail.Count > 0)
                                     {
                                         foreach (ThreadJSON objThreadJSON in ItemThreadDetail)
@@ -3889,7 +3889,7 @@ namespace MercadoLibre
                                 }
                                 if (objSystemFlag != null)
                                 {
-                                    List<ThreadJSON> SellerThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
+                                    List<ThreadJSON> SellerThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.Trim());
                                     if (SellerThreadDetail != null && SellerThreadDetail.Count > 0)
                                     {
                                         foreach (ThreadJSON objThreadJSON in SellerThreadDetail)
@@ -3999,9 +3999,9 @@ namespace MercadoLibre
 
                     // A flag missing from the list leaves its status empty, which is not Stopped,
                     // so the cycle stays open.
-                    if (CategoryRoutineStatus.ToString().Trim().ToLower() == ThreadStatus.Stopped.ToString().Trim().ToLower()
-                        && ItemRoutineStatus.ToString().Trim().ToLower() == ThreadStatus.Stopped.ToString().Trim().ToLower()
-                        && SellerRoutineStatus.ToString().Trim().ToLower() == ThreadStatus.Stopped.ToString().Trim().ToLower()
+                    if (CategoryRoutineStatus.Trim().ToLower() == ThreadStatus.Stopped.ToString().Trim().ToLower()
+                        && ItemRoutineStatus.Trim().ToLower() == ThreadStatus.Stopped.ToString().Trim().ToLower()
+                        && SellerRoutineStatus.Trim().ToLower() == ThreadStatus.Stopped.ToString().Trim().ToLower()
                         )
                     {
                         DateTime? LastScheduledTime = null;
@@ -4016,7 +4016,7 @@ namespace MercadoLibre
                                     // The raw cached value is parsed in the current culture. An
                                     // unparsable value throws; the outer catch logs it and the
                                     // cycle stays open.
-                                    LastScheduledTime = Convert.ToDateTime(objSystemFlag.Value.ToString().Trim());
+                                    LastScheduledTime = Convert.ToDateTime(objSystemFlag.Value.Trim());
                                 }
                             }
                         }
