@@ -23,7 +23,7 @@ namespace MercadoLibre
             StreamWriter sw = null;
             try
             {
-                string ErrorLogPath = Convert.ToString(ConfigurationManager.AppSettings["ErrorLogPath"]);
+                string ErrorLogPath = ConfigurationManager.AppSettings["ErrorLogPath"];
                 bool IsPathAvailable = false;
                 if (!string.IsNullOrEmpty(ErrorLogPath))
                 {
@@ -49,7 +49,7 @@ namespace MercadoLibre
                         if (!string.IsNullOrEmpty(ErrorLogFileName.Trim()))
                         {
                             sw = new StreamWriter(ErrorLogPath + @"\" + ErrorLogFileName.Trim(), true);
-                            sw.WriteLine("MethodName : " + MethodName + ", " + "ErrorMessage : " + ex.Message.ToString().Trim() + ", InnerExceptioin : " + (ex.InnerException != null ? ex.InnerException.ToString() : "") + ", Datetime : " + System.DateTime.Now);
+                            sw.WriteLine("MethodName : " + MethodName + ", " + "ErrorMessage : " + ex.Message.Trim() + ", InnerExceptioin : " + (ex.InnerException != null ? ex.InnerException.ToString() : "") + ", Datetime : " + System.DateTime.Now);
                             sw.Flush();
                             sw.Close();
                         }
@@ -71,7 +71,7 @@ namespace MercadoLibre
             StreamWriter sw = null;
             try
             {
-                string ErrorLogPath = Convert.ToString(ConfigurationManager.AppSettings["ErrorLogPath"]);
+                string ErrorLogPath = ConfigurationManager.AppSettings["ErrorLogPath"];
 
                 if (!string.IsNullOrEmpty(ErrorLogPath))
                 {
