@@ -8,7 +8,7 @@ using System.Web.Services.Protocols;
 
 namespace MercadoLibre.MercadoLibreSevice
 {
-    [WebServiceBinding(Name = "MercadoLibreSoap", Namespace = "http://tempuri.org/")]
+    [WebServiceBinding(Name = "MercadoLibreSoap", Namespace = Ns)]
     public class MercadoLibre : SoapHttpClientProtocol
     {
         private const string Ns = "http://tempuri.org/";
