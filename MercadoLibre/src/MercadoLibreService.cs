@@ -449,9 +449,7 @@ namespace MercadoLibre
                     // An empty list skips every assignment, leaving all fields as they were.
                     if (SystemFlagList.Count > 0)
                     {
-                        SystemFlag objSystemFlag = null;
-
-                        objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysWindowServiceSettingThreadCallTime".ToLower()).FirstOrDefault();
+                        SystemFlag objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysWindowServiceSettingThreadCallTime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
                             if (!string.IsNullOrEmpty(objSystemFlag.Value))
@@ -468,7 +466,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // Every flag below follows one pattern. Names are compared after trimming
                         // and lowercasing both sides, and the first match wins if a name repeats.
                         // The value is stored trimmed and lowercased, an empty value stores an
@@ -487,7 +484,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysScheduleRoutineStartTime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -501,7 +497,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysScheduleRoutineDuration".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -515,7 +510,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // SyncCategoryThread, SyncItemThread and SyncSellerThread each overwrite
                         // this with the start time of their scheduled routine.
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysScheduleLastSyncDatetime".ToLower()).FirstOrDefault();
@@ -531,7 +525,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // Stored lowercased like the other fields. SyncCategoryThread parses this
                         // field, while ChangeLastScheduleDateTime reads the raw value from the
                         // cached list instead.
@@ -548,7 +541,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -562,7 +554,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // Lowercasing turns True into true; Convert.ToBoolean in
                         // ManageThreadOperation accepts either form.
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysScheduleIsActive".ToLower()).FirstOrDefault();
@@ -578,7 +569,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysScheduleWeekDay".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -592,7 +582,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysScheduleMonthDay".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -606,7 +595,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // Chaining control for all three routines. BWSeller_RunWorkerCompleted
                         // writes it back to Stopped when a chained manual run finishes.
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallyAllThreadOperation".ToLower()).FirstOrDefault();
@@ -622,7 +610,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // Written back to Stopped together with the all-thread operation at the
                         // end of a chained run.
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysAllThreadCurrentStatus".ToLower()).FirstOrDefault();
@@ -638,7 +625,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // First of the three manual operation fields. Together they decide in
                         // ManageThreadOperation whether any manual request is pending, in which
                         // case scheduled starts must wait.
@@ -655,7 +641,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallyCategoryLastSyncDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -669,7 +654,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallyCategoryLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -683,7 +667,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysCategoryScheduleOriginalDate".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -697,7 +680,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysCategoryScheduleRoutineStartTime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -711,7 +693,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysCategoryScheduleRoutineDuration".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -725,7 +706,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysCategoryScheduleLastSyncDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -739,7 +719,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysCategoryScheduleLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -753,7 +732,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // SyncCategoryThread compares this with stopped. The value comes from the
                         // web side at each refresh, and the handlers here write it to Started,
                         // Running and Stopped in turn.
@@ -770,7 +748,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysCategoryScheduleIsActive".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -784,7 +761,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // Manual item request. It has the same meaning as the category one, and it
                         // is also cleared by the item stop and completion paths.
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallyItemThreadOperation".ToLower()).FirstOrDefault();
@@ -800,7 +776,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallyItemLastSyncDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -814,7 +789,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallyItemLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -828,7 +802,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysItemScheduleOriginalDate".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -842,7 +815,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysItemScheduleRoutineStartTime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -856,7 +828,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysItemScheduleRoutineDuration".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -870,7 +841,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysItemScheduleLastSyncDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -884,7 +854,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysItemScheduleLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -898,7 +867,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // Read by SyncItemThread, which waits for starting before launching a
                         // scheduled item run.
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysItemScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
@@ -914,7 +882,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysItemScheduleIsActive".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -928,7 +895,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // Manual seller request. It is cleared by the seller stop and completion
                         // paths.
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerThreadOperation".ToLower()).FirstOrDefault();
@@ -944,7 +910,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerLastSyncDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -958,7 +923,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -972,7 +936,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysSellerScheduleOriginalDate".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -986,7 +949,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysSellerScheduleRoutineStartTime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -1000,7 +962,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysSellerScheduleRoutineDuration".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -1014,7 +975,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysSellerScheduleLastSyncDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -1028,7 +988,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysSellerScheduleLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -1042,7 +1001,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         // Read by SyncSellerThread, which waits for starting before launching a
                         // scheduled seller run.
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysSellerScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
@@ -1058,7 +1016,6 @@ namespace MercadoLibre
                             }
                         }
 
-                        objSystemFlag = null;
                         objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysSellerScheduleIsActive".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
@@ -1094,12 +1051,12 @@ namespace MercadoLibre
                 // Scheduled starts run only while no manual request is pending, which means each
                 // manual operation must be empty or stopped. For example, a manual item operation
                 // that reads starting blocks the scheduled category start on this tick.
-                if ((SysManuallyCategoryThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
-                    || SysManuallyCategoryThreadOperation.ToString().Trim().ToLower() == "")
-                    && (SysManuallyItemThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
-                    || SysManuallyItemThreadOperation.ToString().Trim().ToLower() == "")
-                    && (SysManuallySellerThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
-                    || SysManuallySellerThreadOperation.ToString().Trim().ToLower() == ""))
+                if ((SysManuallyCategoryThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
+                    || SysManuallyCategoryThreadOperation.Trim().ToLower() == "")
+                    && (SysManuallyItemThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
+                    || SysManuallyItemThreadOperation.Trim().ToLower() == "")
+                    && (SysManuallySellerThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
+                    || SysManuallySellerThreadOperation.Trim().ToLower() == ""))
                 {
                     if (SysScheduleIsActive != "")
                     {
@@ -1121,7 +1078,7 @@ namespace MercadoLibre
                 {
                     // The cached value is already lowercased, so trimming and lowercasing it again
                     // leaves it unchanged before it is compared with starting.
-                    if (SysManuallyCategoryThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Starting.ToString().Trim().ToLower())
+                    if (SysManuallyCategoryThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Starting.ToString().Trim().ToLower())
                     {
                         if (!IsRunningCategoryThread)
                         {
@@ -1231,7 +1188,7 @@ namespace MercadoLibre
                             }
                         }
                     }
-                    else if (SysManuallyCategoryThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopping.ToString().Trim().ToLower())
+                    else if (SysManuallyCategoryThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopping.ToString().Trim().ToLower())
                     {
                         // StopCategoryThread handles both cases: it kills the process of a running
                         // category, or it resets the category flags of an idle one.
@@ -1246,14 +1203,14 @@ namespace MercadoLibre
                 bool IsSyncItemThread = true;
                 // Cleared only when the scheduled item start must wait for a running category
                 // under a stopped all-thread operation.
-                bool IsAllowedItemStopThread = true;
+                bool IsAllowedItemScheduleStart = true;
 
-                if ((SysManuallyCategoryThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
-                    || SysManuallyCategoryThreadOperation.ToString().Trim().ToLower() == "")
-                    && (SysManuallyItemThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
-                    || SysManuallyItemThreadOperation.ToString().Trim().ToLower() == "")
-                    && (SysManuallySellerThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
-                    || SysManuallySellerThreadOperation.ToString().Trim().ToLower() == "")
+                if ((SysManuallyCategoryThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
+                    || SysManuallyCategoryThreadOperation.Trim().ToLower() == "")
+                    && (SysManuallyItemThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
+                    || SysManuallyItemThreadOperation.Trim().ToLower() == "")
+                    && (SysManuallySellerThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
+                    || SysManuallySellerThreadOperation.Trim().ToLower() == "")
                     )
                 {
                     if (SysScheduleIsActive != "")
@@ -1266,10 +1223,10 @@ namespace MercadoLibre
                             // any other value this check does not hold it back.
                             if (IsRunningCategoryThread && SysManuallyAllThreadOperation == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower())
                             {
-                                IsAllowedItemStopThread = false;
+                                IsAllowedItemScheduleStart = false;
                             }
 
-                            if (IsAllowedItemStopThread)
+                            if (IsAllowedItemScheduleStart)
                             {
                                 // Only SyncCategoryThread raises IsScheduleRunning, so scheduled
                                 // items are considered only inside a scheduled cycle.
@@ -1320,7 +1277,7 @@ namespace MercadoLibre
                 // Manual item request. When no request is pending, the whole block is skipped.
                 if (!string.IsNullOrEmpty(SysManuallyItemThreadOperation))
                 {
-                    if (SysManuallyItemThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Starting.ToString().Trim().ToLower())
+                    if (SysManuallyItemThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Starting.ToString().Trim().ToLower())
                     {
                         if (IsSyncItemThread)
                         {
@@ -1425,7 +1382,7 @@ namespace MercadoLibre
                         }
                     }
                     else
-                        if (SysManuallyItemThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopping.ToString().Trim().ToLower())
+                        if (SysManuallyItemThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopping.ToString().Trim().ToLower())
                     {
                         // A stopping request either kills a running item process or resets the
                         // item flags when no item run is active.
@@ -1438,13 +1395,13 @@ namespace MercadoLibre
                 #region "ManageThreadOperation > SyncSellerThread"
                 // Seller equivalents of the defaults used by the item gate.
                 bool IsSyncSellerThread = true;
-                bool IsAllowedSellerStop = true;
-                if ((SysManuallyCategoryThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
-                    || SysManuallyCategoryThreadOperation.ToString().Trim().ToLower() == "")
-                    && (SysManuallyItemThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
-                    || SysManuallyItemThreadOperation.ToString().Trim().ToLower() == "")
-                    && (SysManuallySellerThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
-                    || SysManuallySellerThreadOperation.ToString().Trim().ToLower() == "")
+                bool IsAllowedSellerScheduleStart = true;
+                if ((SysManuallyCategoryThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
+                    || SysManuallyCategoryThreadOperation.Trim().ToLower() == "")
+                    && (SysManuallyItemThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
+                    || SysManuallyItemThreadOperation.Trim().ToLower() == "")
+                    && (SysManuallySellerThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower()
+                    || SysManuallySellerThreadOperation.Trim().ToLower() == "")
                     )
                 {
                     if (SysScheduleIsActive != "")
@@ -1456,14 +1413,14 @@ namespace MercadoLibre
                             // branch checks items only when the category is not running.
                             if (IsRunningCategoryThread && SysManuallyAllThreadOperation == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower())
                             {
-                                IsAllowedSellerStop = false;
+                                IsAllowedSellerScheduleStart = false;
                             }
                             else if (IsRunningItemThread && SysManuallyAllThreadOperation == MercadoLibreService.ThreadStatus.Stopped.ToString().Trim().ToLower())
                             {
-                                IsAllowedSellerStop = false;
+                                IsAllowedSellerScheduleStart = false;
                             }
 
-                            if (IsAllowedSellerStop)
+                            if (IsAllowedSellerScheduleStart)
                             {
                                 // As in the item case, this is attempted on each tick of a
                                 // scheduled cycle until SyncSellerThread sees starting and raises
@@ -1521,7 +1478,7 @@ namespace MercadoLibre
 
                 if (!string.IsNullOrEmpty(SysManuallySellerThreadOperation))
                 {
-                    if (SysManuallySellerThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Starting.ToString().Trim().ToLower())
+                    if (SysManuallySellerThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Starting.ToString().Trim().ToLower())
                     {
                         if (IsSyncSellerThread)
                         {
@@ -1625,7 +1582,7 @@ namespace MercadoLibre
                         }
                     }
                     else
-                        if (SysManuallySellerThreadOperation.ToString().Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopping.ToString().Trim().ToLower())
+                        if (SysManuallySellerThreadOperation.Trim().ToLower() == MercadoLibreService.ThreadStatus.Stopping.ToString().Trim().ToLower())
                     {
                         StopSellerThread();
                     }
@@ -1968,16 +1925,16 @@ namespace MercadoLibre
                         {
                             // On unparsable text JsonToObject logs and returns null, and the check
                             // below then skips the write.
-                            List<ThreadJSON> CategoryThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
+                            List<ThreadJSON> CategoryThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.Trim());
                             if (CategoryThreadDetail != null && CategoryThreadDetail.Count > 0)
                             {
-                                foreach (ThreadJSON objt in CategoryThreadDetail)
+                                foreach (ThreadJSON objThreadJSON in CategoryThreadDetail)
                                 {
                                     // Only the status, operation and URL are changed; every other
                                     // field of each entry is written back as it was read.
-                                    objt.CurrentStatus = ThreadStatus.Stopped.ToString();
-                                    objt.CurrentThreadOperation = "";
-                                    objt.CurrentUrl = "";
+                                    objThreadJSON.CurrentStatus = ThreadStatus.Stopped.ToString();
+                                    objThreadJSON.CurrentThreadOperation = "";
+                                    objThreadJSON.CurrentUrl = "";
                                 }
 
                                 #region "Update Category Obj Flag"
@@ -1992,8 +1949,7 @@ namespace MercadoLibre
                                         // Serialized again on each attempt. On failure
                                         // ConvertListToJson returns an empty string, and that is
                                         // what gets written.
-                                        string strSysValue = ConvertListToJson(CategoryThreadDetail);
-                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, strSysValue, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, ConvertListToJson(CategoryThreadDetail), objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                         objMercadoLibreService.Dispose();
                                         i = 0;
                                     }
@@ -2495,14 +2451,14 @@ namespace MercadoLibre
                         SystemFlag objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfItemThreadJson".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
-                            List<ThreadJSON> ItemThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
+                            List<ThreadJSON> ItemThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.Trim());
                             if (ItemThreadDetail != null && ItemThreadDetail.Count > 0)
                             {
-                                foreach (ThreadJSON objt in ItemThreadDetail)
+                                foreach (ThreadJSON objThreadJSON in ItemThreadDetail)
                                 {
-                                    objt.CurrentStatus = ThreadStatus.Stopped.ToString();
-                                    objt.CurrentThreadOperation = "";
-                                    objt.CurrentUrl = "";
+                                    objThreadJSON.CurrentStatus = ThreadStatus.Stopped.ToString();
+                                    objThreadJSON.CurrentThreadOperation = "";
+                                    objThreadJSON.CurrentUrl = "";
                                 }
 
                                 #region "Update Item Obj Flag"
@@ -2514,8 +2470,7 @@ namespace MercadoLibre
                                     {
                                         objMercadoLibreService = new MercadoLibreSevice.MercadoLibre();
                                         objMercadoLibreService.Timeout = 1000 * 60 * 60;
-                                        string strSysValue = ConvertListToJson(ItemThreadDetail);
-                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, strSysValue, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, ConvertListToJson(ItemThreadDetail), objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                         objMercadoLibreService.Dispose();
                                         i = 0;
                                     }
@@ -2886,8 +2841,8 @@ namespace MercadoLibre
                     {
                         if (IsManuallySellerThreadRunning)
                         {
-                            SystemFlag objSystemFlagItem = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerThreadOperation".ToLower()).FirstOrDefault();
-                            if (objSystemFlagItem != null)
+                            SystemFlag objSystemFlagSeller = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerThreadOperation".ToLower()).FirstOrDefault();
+                            if (objSystemFlagSeller != null)
                             {
                                 int i = 0;
                                 MercadoLibreSevice.MercadoLibre objMercadoLibreService = null;
@@ -2897,7 +2852,7 @@ namespace MercadoLibre
                                     {
                                         objMercadoLibreService = new MercadoLibreSevice.MercadoLibre();
                                         objMercadoLibreService.Timeout = 1000 * 60 * 60;
-                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlagItem.ID, objSystemFlagItem.SystemFlagName, objSystemFlagItem.Title, objSystemFlagItem.FlagGroupID, "", objSystemFlagItem.DefaultValue, objSystemFlagItem.DisplayOrder, objSystemFlagItem.IsActive, objSystemFlagItem.IsDelete);
+                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlagSeller.ID, objSystemFlagSeller.SystemFlagName, objSystemFlagSeller.Title, objSystemFlagSeller.FlagGroupID, "", objSystemFlagSeller.DefaultValue, objSystemFlagSeller.DisplayOrder, objSystemFlagSeller.IsActive, objSystemFlagSeller.IsDelete);
                                         objMercadoLibreService.Dispose();
                                         i = 0;
                                     }
@@ -2916,8 +2871,8 @@ namespace MercadoLibre
                                 } while (i != 0 && i < MaxRequestCount);
                             }
 
-                            SystemFlag objSystemFlagItemLastSyncCompletedDatetime = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
-                            if (objSystemFlagItemLastSyncCompletedDatetime != null)
+                            SystemFlag objSystemFlagSellerLastSyncCompletedDatetime = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
+                            if (objSystemFlagSellerLastSyncCompletedDatetime != null)
                             {
                                 int i = 0;
                                 MercadoLibreSevice.MercadoLibre objMercadoLibreService = null;
@@ -2927,7 +2882,7 @@ namespace MercadoLibre
                                     {
                                         objMercadoLibreService = new MercadoLibreSevice.MercadoLibre();
                                         objMercadoLibreService.Timeout = 1000 * 60 * 60;
-                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlagItemLastSyncCompletedDatetime.ID, objSystemFlagItemLastSyncCompletedDatetime.SystemFlagName, objSystemFlagItemLastSyncCompletedDatetime.Title, objSystemFlagItemLastSyncCompletedDatetime.FlagGroupID, DateTime.Now.ToString(), objSystemFlagItemLastSyncCompletedDatetime.DefaultValue, objSystemFlagItemLastSyncCompletedDatetime.DisplayOrder, objSystemFlagItemLastSyncCompletedDatetime.IsActive, objSystemFlagItemLastSyncCompletedDatetime.IsDelete);
+                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlagSellerLastSyncCompletedDatetime.ID, objSystemFlagSellerLastSyncCompletedDatetime.SystemFlagName, objSystemFlagSellerLastSyncCompletedDatetime.Title, objSystemFlagSellerLastSyncCompletedDatetime.FlagGroupID, DateTime.Now.ToString(), objSystemFlagSellerLastSyncCompletedDatetime.DefaultValue, objSystemFlagSellerLastSyncCompletedDatetime.DisplayOrder, objSystemFlagSellerLastSyncCompletedDatetime.IsActive, objSystemFlagSellerLastSyncCompletedDatetime.IsDelete);
                                         objMercadoLibreService.Dispose();
                                         i = 0;
                                     }
@@ -2953,8 +2908,8 @@ namespace MercadoLibre
                             // refresh reads the new one.
                             if (SysManuallyAllThreadOperation == MercadoLibreService.ThreadStatus.Starting.ToString().Trim().ToLower())
                             {
-                                SystemFlag objSystemFlagItemAllThreadOperation = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallyAllThreadOperation".ToLower()).FirstOrDefault();
-                                if (objSystemFlagItemAllThreadOperation != null)
+                                SystemFlag objSystemFlagAllThreadOperation = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallyAllThreadOperation".ToLower()).FirstOrDefault();
+                                if (objSystemFlagAllThreadOperation != null)
                                 {
                                     int i = 0;
                                     MercadoLibreSevice.MercadoLibre objMercadoLibreService = null;
@@ -2967,7 +2922,7 @@ namespace MercadoLibre
                                             // Stopped is written with its capitalised name. The
                                             // refresh lowercases it to stopped, which is the value
                                             // the scheduled item and seller gates compare against.
-                                            objMercadoLibreService.UpdateSystemFlag(objSystemFlagItemAllThreadOperation.ID, objSystemFlagItemAllThreadOperation.SystemFlagName, objSystemFlagItemAllThreadOperation.Title, objSystemFlagItemAllThreadOperation.FlagGroupID, ThreadStatus.Stopped.ToString().Trim(), objSystemFlagItemAllThreadOperation.DefaultValue, objSystemFlagItemAllThreadOperation.DisplayOrder, objSystemFlagItemAllThreadOperation.IsActive, objSystemFlagItemAllThreadOperation.IsDelete);
+                                            objMercadoLibreService.UpdateSystemFlag(objSystemFlagAllThreadOperation.ID, objSystemFlagAllThreadOperation.SystemFlagName, objSystemFlagAllThreadOperation.Title, objSystemFlagAllThreadOperation.FlagGroupID, ThreadStatus.Stopped.ToString().Trim(), objSystemFlagAllThreadOperation.DefaultValue, objSystemFlagAllThreadOperation.DisplayOrder, objSystemFlagAllThreadOperation.IsActive, objSystemFlagAllThreadOperation.IsDelete);
 
                                             objMercadoLibreService.Dispose();
                                             i = 0;
@@ -3076,14 +3031,14 @@ namespace MercadoLibre
                         SystemFlag objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfSellerThreadJson".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
-                            List<ThreadJSON> SellerThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
+                            List<ThreadJSON> SellerThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.Trim());
                             if (SellerThreadDetail != null && SellerThreadDetail.Count > 0)
                             {
-                                foreach (ThreadJSON objt in SellerThreadDetail)
+                                foreach (ThreadJSON objThreadJSON in SellerThreadDetail)
                                 {
-                                    objt.CurrentStatus = ThreadStatus.Stopped.ToString();
-                                    objt.CurrentThreadOperation = "";
-                                    objt.CurrentUrl = "";
+                                    objThreadJSON.CurrentStatus = ThreadStatus.Stopped.ToString();
+                                    objThreadJSON.CurrentThreadOperation = "";
+                                    objThreadJSON.CurrentUrl = "";
                                 }
 
                                 #region "Update Seller Obj Flag"
@@ -3095,8 +3050,7 @@ namespace MercadoLibre
                                     {
                                         objMercadoLibreService = new MercadoLibreSevice.MercadoLibre();
                                         objMercadoLibreService.Timeout = 1000 * 60 * 60;
-                                        string strSysValue = ConvertListToJson(SellerThreadDetail);
-                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, strSysValue, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, ConvertListToJson(SellerThreadDetail), objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                         objMercadoLibreService.Dispose();
                                         i = 0;
                                     }
@@ -3196,8 +3150,8 @@ namespace MercadoLibre
                                 } while (i != 0 && i < MaxRequestCount);
                             }
 
-                            SystemFlag objSystemFlagItem = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerThreadOperation".ToLower()).FirstOrDefault();
-                            if (objSystemFlagItem != null)
+                            SystemFlag objSystemFlagSeller = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerThreadOperation".ToLower()).FirstOrDefault();
+                            if (objSystemFlagSeller != null)
                             {
                                 int i = 0;
                                 MercadoLibreSevice.MercadoLibre objMercadoLibreService = null;
@@ -3209,7 +3163,7 @@ namespace MercadoLibre
                                         objMercadoLibreService.Timeout = 1000 * 60 * 60;
                                         // Clears the manual seller request, so nothing is left
                                         // pending after the stop.
-                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlagItem.ID, objSystemFlagItem.SystemFlagName, objSystemFlagItem.Title, objSystemFlagItem.FlagGroupID, "", objSystemFlagItem.DefaultValue, objSystemFlagItem.DisplayOrder, objSystemFlagItem.IsActive, objSystemFlagItem.IsDelete);
+                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlagSeller.ID, objSystemFlagSeller.SystemFlagName, objSystemFlagSeller.Title, objSystemFlagSeller.FlagGroupID, "", objSystemFlagSeller.DefaultValue, objSystemFlagSeller.DisplayOrder, objSystemFlagSeller.IsActive, objSystemFlagSeller.IsDelete);
                                         objMercadoLibreService.Dispose();
                                         i = 0;
                                     }
@@ -3229,8 +3183,8 @@ namespace MercadoLibre
                             }
 
 
-                            SystemFlag objSystemFlagItemLastSyncCompletedDatetime = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
-                            if (objSystemFlagItemLastSyncCompletedDatetime != null)
+                            SystemFlag objSystemFlagSellerLastSyncCompletedDatetime = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysManuallySellerLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
+                            if (objSystemFlagSellerLastSyncCompletedDatetime != null)
                             {
                                 int i = 0;
                                 MercadoLibreSevice.MercadoLibre objMercadoLibreService = null;
@@ -3240,7 +3194,7 @@ namespace MercadoLibre
                                     {
                                         objMercadoLibreService = new MercadoLibreSevice.MercadoLibre();
                                         objMercadoLibreService.Timeout = 1000 * 60 * 60;
-                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlagItemLastSyncCompletedDatetime.ID, objSystemFlagItemLastSyncCompletedDatetime.SystemFlagName, objSystemFlagItemLastSyncCompletedDatetime.Title, objSystemFlagItemLastSyncCompletedDatetime.FlagGroupID, DateTime.Now.ToString(), objSystemFlagItemLastSyncCompletedDatetime.DefaultValue, objSystemFlagItemLastSyncCompletedDatetime.DisplayOrder, objSystemFlagItemLastSyncCompletedDatetime.IsActive, objSystemFlagItemLastSyncCompletedDatetime.IsDelete);
+                                        objMercadoLibreService.UpdateSystemFlag(objSystemFlagSellerLastSyncCompletedDatetime.ID, objSystemFlagSellerLastSyncCompletedDatetime.SystemFlagName, objSystemFlagSellerLastSyncCompletedDatetime.Title, objSystemFlagSellerLastSyncCompletedDatetime.FlagGroupID, DateTime.Now.ToString(), objSystemFlagSellerLastSyncCompletedDatetime.DefaultValue, objSystemFlagSellerLastSyncCompletedDatetime.DisplayOrder, objSystemFlagSellerLastSyncCompletedDatetime.IsActive, objSystemFlagSellerLastSyncCompletedDatetime.IsDelete);
                                         objMercadoLibreService.Dispose();
                                         i = 0;
                                     }
@@ -3586,14 +3540,14 @@ namespace MercadoLibre
                                 // URL, the mirror of the reset done when the run ends.
                                 if (objSystemFlag != null)
                                 {
-                                    List<ThreadJSON> CategoryThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
+                                    List<ThreadJSON> CategoryThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.Trim());
                                     if (CategoryThreadDetail != null && CategoryThreadDetail.Count > 0)
                                     {
-                                        foreach (ThreadJSON objt in CategoryThreadDetail)
+                                        foreach (ThreadJSON objThreadJSON in CategoryThreadDetail)
                                         {
-                                            objt.CurrentStatus = ThreadStatus.Starting.ToString();
-                                            objt.CurrentThreadOperation = ThreadStatus.Starting.ToString();
-                                            objt.CurrentUrl = "";
+                                            objThreadJSON.CurrentStatus = ThreadStatus.Starting.ToString();
+                                            objThreadJSON.CurrentThreadOperation = ThreadStatus.Starting.ToString();
+                                            objThreadJSON.CurrentUrl = "";
                                         }
 
                                         #region "Update Category Obj Flag"
@@ -3606,8 +3560,7 @@ namespace MercadoLibre
                                                 objMercadoLibreService = new MercadoLibreSevice.MercadoLibre();
                                                 objMercadoLibreService.Timeout = 1000 * 60 * 60;
 
-                                                string strSysValue = ConvertListToJson(CategoryThreadDetail);
-                                                objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, strSysValue, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                                objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, ConvertListToJson(CategoryThreadDetail), objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                                 objMercadoLibreService.Dispose();
                                                 i = 0;
                                             }
@@ -3765,14 +3718,14 @@ namespace MercadoLibre
                                 {
                                     // The item child entries are set to Starting with empty URLs
                                     // before the worker launches.
-                                    List<ThreadJSON> ConceptThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
-                                    if (ConceptThreadDetail != null && ConceptThreadDetail.Count > 0)
+                                    List<ThreadJSON> ItemThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.Trim());
+                                    if (ItemThreadDetail != null && ItemThreadDetail.Count > 0)
                                     {
-                                        foreach (ThreadJSON objt in ConceptThreadDetail)
+                                        foreach (ThreadJSON objThreadJSON in ItemThreadDetail)
                                         {
-                                            objt.CurrentStatus = ThreadStatus.Starting.ToString();
-                                            objt.CurrentThreadOperation = ThreadStatus.Starting.ToString();
-                                            objt.CurrentUrl = "";
+                                            objThreadJSON.CurrentStatus = ThreadStatus.Starting.ToString();
+                                            objThreadJSON.CurrentThreadOperation = ThreadStatus.Starting.ToString();
+                                            objThreadJSON.CurrentUrl = "";
                                         }
 
                                         #region "Update Item Obj Flag"
@@ -3784,8 +3737,7 @@ namespace MercadoLibre
                                             {
                                                 objMercadoLibreService = new MercadoLibreSevice.MercadoLibre();
                                                 objMercadoLibreService.Timeout = 1000 * 60 * 60;
-                                                string strSysValue = ConvertListToJson(ConceptThreadDetail);
-                                                objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, strSysValue, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                                objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, ConvertListToJson(ItemThreadDetail), objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                                 objMercadoLibreService.Dispose();
                                                 i = 0;
                                             }
@@ -3937,14 +3889,14 @@ namespace MercadoLibre
                                 }
                                 if (objSystemFlag != null)
                                 {
-                                    List<ThreadJSON> ConceptThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.ToString().Trim());
-                                    if (ConceptThreadDetail != null && ConceptThreadDetail.Count > 0)
+                                    List<ThreadJSON> SellerThreadDetail = (List<ThreadJSON>)JsonToObject<List<ThreadJSON>>(objSystemFlag.Value.Trim());
+                                    if (SellerThreadDetail != null && SellerThreadDetail.Count > 0)
                                     {
-                                        foreach (ThreadJSON objt in ConceptThreadDetail)
+                                        foreach (ThreadJSON objThreadJSON in SellerThreadDetail)
                                         {
-                                            objt.CurrentStatus = ThreadStatus.Starting.ToString();
-                                            objt.CurrentThreadOperation = ThreadStatus.Starting.ToString();
-                                            objt.CurrentUrl = "";
+                                            objThreadJSON.CurrentStatus = ThreadStatus.Starting.ToString();
+                                            objThreadJSON.CurrentThreadOperation = ThreadStatus.Starting.ToString();
+                                            objThreadJSON.CurrentUrl = "";
                                         }
 
                                         #region "Update Seller Obj Flag"
@@ -3956,8 +3908,7 @@ namespace MercadoLibre
                                             {
                                                 objMercadoLibreService = new MercadoLibreSevice.MercadoLibre();
                                                 objMercadoLibreService.Timeout = 1000 * 60 * 60;
-                                                string strSysValue = ConvertListToJson(ConceptThreadDetail);
-                                                objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, strSysValue, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                                                objMercadoLibreService.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, ConvertListToJson(SellerThreadDetail), objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                                                 objMercadoLibreService.Dispose();
                                                 i = 0;
                                             }
@@ -4023,7 +3974,6 @@ namespace MercadoLibre
                     {
                         if (SystemFlagList.Count > 0)
                         {
-                            objSystemFlag = null;
                             objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysCategoryScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                             if (objSystemFlag != null)
                             {
@@ -4033,14 +3983,12 @@ namespace MercadoLibre
                                 CategoryRoutineStatus = objSystemFlag.Value;
                             }
 
-                            objSystemFlag = null;
                             objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysItemScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                             if (objSystemFlag != null)
                             {
                                 ItemRoutineStatus = objSystemFlag.Value;
                             }
 
-                            objSystemFlag = null;
                             objSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysSellerScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                             if (objSystemFlag != null)
                             {
@@ -4051,9 +3999,9 @@ namespace MercadoLibre
 
                     // A flag missing from the list leaves its status empty, which is not Stopped,
                     // so the cycle stays open.
-                    if (CategoryRoutineStatus.ToString().Trim().ToLower() == ThreadStatus.Stopped.ToString().Trim().ToLower()
-                        && ItemRoutineStatus.ToString().Trim().ToLower() == ThreadStatus.Stopped.ToString().Trim().ToLower()
-                        && SellerRoutineStatus.ToString().Trim().ToLower() == ThreadStatus.Stopped.ToString().Trim().ToLower()
+                    if (CategoryRoutineStatus.Trim().ToLower() == ThreadStatus.Stopped.ToString().Trim().ToLower()
+                        && ItemRoutineStatus.Trim().ToLower() == ThreadStatus.Stopped.ToString().Trim().ToLower()
+                        && SellerRoutineStatus.Trim().ToLower() == ThreadStatus.Stopped.ToString().Trim().ToLower()
                         )
                     {
                         DateTime? LastScheduledTime = null;
@@ -4068,7 +4016,7 @@ namespace MercadoLibre
                                     // The raw cached value is parsed in the current culture. An
                                     // unparsable value throws; the outer catch logs it and the
                                     // cycle stays open.
-                                    LastScheduledTime = Convert.ToDateTime(objSystemFlag.Value.ToString().Trim());
+                                    LastScheduledTime = Convert.ToDateTime(objSystemFlag.Value.Trim());
                                 }
                             }
                         }
@@ -4243,7 +4191,7 @@ namespace MercadoLibre
             // refresh takes at least this long.
             System.Threading.Thread.Sleep(10000);
 
-            List<SystemFlag> obj = null;
+            List<SystemFlag> objSystemFlagList = null;
             try
             {
                 // Recreates the long-lived client used for the new-item and new-seller checks if
@@ -4273,7 +4221,7 @@ namespace MercadoLibre
                             System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
                             // The JSON must be an array of SystemFlag objects; any parse error
                             // lands in the catch and counts as a failed attempt.
-                            obj = serializer.Deserialize<List<SystemFlag>>(strJSON);
+                            objSystemFlagList = serializer.Deserialize<List<SystemFlag>>(strJSON);
 
                             i = 0;
                         }
@@ -4305,10 +4253,10 @@ namespace MercadoLibre
             {
                 Library.WriteErrorLog("GetSystemFlagList", ex);
 
-                obj = null;
+                objSystemFlagList = null;
             }
 
-            return obj;
+            return objSystemFlagList;
         }
 
         /// <summary>
