@@ -498,7 +498,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 }
 
 
-                CatgoryDynemicThread();
+                CategoryDynamicThread();
             }
 
             #endregion
@@ -604,7 +604,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     SysManuallyItemThreadOperation = objCurrentSystemFlag.Value.ToString().Trim();
                 }
 
-                ItemDynemicThread();
+                ItemDynamicThread();
             }
             #endregion
 
@@ -710,7 +710,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 }
 
 
-                SellerDynemicThread();
+                SellerDynamicThread();
             }
             #endregion
         }
@@ -797,7 +797,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
         }
     }
 
-    private void CatgoryDynemicThread()
+    private void CategoryDynamicThread()
     {
         try
         {
@@ -856,11 +856,11 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
         }
         catch (Exception ex)
         {
-            BusinessClass.AddErrorLog("ThreadSetting > CatgoryDynemicThread", ex, null);
+            BusinessClass.AddErrorLog("ThreadSetting > CategoryDynamicThread", ex, null);
         }
     }
 
-    private void ItemDynemicThread()
+    private void ItemDynamicThread()
     {
         try
         {
@@ -921,11 +921,11 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
         }
         catch (Exception ex)
         {
-            BusinessClass.AddErrorLog("ThreadSetting > ItemDynemicThread", ex, null);
+            BusinessClass.AddErrorLog("ThreadSetting > ItemDynamicThread", ex, null);
         }
     }
 
-    private void SellerDynemicThread()
+    private void SellerDynamicThread()
     {
         try
         {
@@ -985,7 +985,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
         }
         catch (Exception ex)
         {
-            BusinessClass.AddErrorLog("ThreadSetting > SellerDynemicThread", ex, null);
+            BusinessClass.AddErrorLog("ThreadSetting > SellerDynamicThread", ex, null);
         }
     }
     [WebMethod]
