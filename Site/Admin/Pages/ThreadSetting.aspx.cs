@@ -249,7 +249,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 #endregion
 
                 #region Throtting Time
-                string Ignore_SysNumberOfThrottlingTime = "";
+                string ThrottlingTime = "";
                 #region Category Throtting Time
                 objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfCategoryThreadJson".ToLower()).FirstOrDefault();
@@ -263,7 +263,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                         {
                             if (!string.IsNullOrEmpty(objThreadJSON.NumberOfTime))
                             {
-                                Ignore_SysNumberOfThrottlingTime = objThreadJSON.NumberOfTime;
+                                ThrottlingTime = objThreadJSON.NumberOfTime;
                                 break;
                             }
                         }
@@ -272,7 +272,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 #endregion
 
                 #region Item Throtting Time
-                if (string.IsNullOrEmpty(Ignore_SysNumberOfThrottlingTime))
+                if (string.IsNullOrEmpty(ThrottlingTime))
                 {
                     objCurrentSystemFlag = null;
                     objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfItemThreadJson".ToLower()).FirstOrDefault();
@@ -286,7 +286,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                             {
                                 if (!string.IsNullOrEmpty(objThreadJSON.NumberOfTime))
                                 {
-                                    Ignore_SysNumberOfThrottlingTime = objThreadJSON.NumberOfTime;
+                                    ThrottlingTime = objThreadJSON.NumberOfTime;
                                     break;
                                 }
                             }
@@ -296,7 +296,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 #endregion
 
                 #region Seller Throtting Time
-                if (string.IsNullOrEmpty(Ignore_SysNumberOfThrottlingTime))
+                if (string.IsNullOrEmpty(ThrottlingTime))
                 {
                     objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfSellerThreadJson".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
@@ -309,7 +309,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                             {
                                 if (!string.IsNullOrEmpty(objThreadJSON.NumberOfTime))
                                 {
-                                    Ignore_SysNumberOfThrottlingTime = objThreadJSON.NumberOfTime;
+                                    ThrottlingTime = objThreadJSON.NumberOfTime;
                                     break;
                                 }
                             }
@@ -318,12 +318,12 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 }
                 #endregion
 
-                txtThrottingTime.Text = Ignore_SysNumberOfThrottlingTime;
+                txtThrottingTime.Text = ThrottlingTime;
                 
                 CurrentThrottingTimeStatusDiv.InnerHtml = "";
-                if (!string.IsNullOrEmpty(Ignore_SysNumberOfThrottlingTime))
+                if (!string.IsNullOrEmpty(ThrottlingTime))
                 {
-                    CurrentThrottingTimeStatusDiv.InnerHtml = Ignore_SysNumberOfThrottlingTime + " (seconds)";
+                    CurrentThrottingTimeStatusDiv.InnerHtml = ThrottlingTime + " (seconds)";
                 }
 
                 #endregion
