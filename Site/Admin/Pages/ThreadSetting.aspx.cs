@@ -1378,8 +1378,8 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleWeekDay".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
-                        bool ScheduleIsActiveUpdated = ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ScheduleWeekDay, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
-                        if (!ScheduleIsActiveUpdated)
+                        bool ScheduleWeekDayUpdated = ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ScheduleWeekDay, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
+                        if (!ScheduleWeekDayUpdated)
                         {
                             DurationCanUpdate = false;
                         }
@@ -1395,8 +1395,8 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleMonthDay".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
-                        bool ScheduleIsActiveUpdated = ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ScheduleMonthDay, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
-                        if (!ScheduleIsActiveUpdated)
+                        bool ScheduleMonthDayUpdated = ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ScheduleMonthDay, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
+                        if (!ScheduleMonthDayUpdated)
                         {
                             DurationCanUpdate = false;
                         }
