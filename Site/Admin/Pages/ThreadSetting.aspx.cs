@@ -1225,11 +1225,11 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     }
                     else if (ScheduleDuration.ToString().Trim().ToLower() == "weekly")
                     {
-                        DayOfWeek db = (DayOfWeek)GetDayOfWeek(ScheduleWeekDay);
+                        DayOfWeek ScheduleDayOfWeek = (DayOfWeek)GetDayOfWeek(ScheduleWeekDay);
                         DateTime currentDT = DateTime.Now;
                         TimeSpan ts = new TimeSpan(Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0);
 
-                        if (currentDT.DayOfWeek == db)
+                        if (currentDT.DayOfWeek == ScheduleDayOfWeek)
                         {
                             if (currentDT.TimeOfDay > ts)
                             {
@@ -1240,16 +1240,16 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                         }
                         else
                         {
-                            if (currentDT.DayOfWeek < db)
+                            if (currentDT.DayOfWeek < ScheduleDayOfWeek)
                             {
-                                int daydif = ((int)db - (int)currentDT.DayOfWeek);
+                                int daydif = ((int)ScheduleDayOfWeek - (int)currentDT.DayOfWeek);
                                 DateTime newdt = currentDT.AddDays(daydif);
                                 ScheduleRoutineLastSyncDateTime = new DateTime(newdt.Year, newdt.Month, newdt.Day, Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0).ToString();
 
                             }
-                            else if (currentDT.DayOfWeek > db)
+                            else if (currentDT.DayOfWeek > ScheduleDayOfWeek)
                             {
-                                int daydif = (((int)7 - (int)currentDT.DayOfWeek) + ((int)db));
+                                int daydif = ((7 - (int)currentDT.DayOfWeek) + ((int)ScheduleDayOfWeek));
                                 DateTime newdt = currentDT.AddDays(daydif);
                                 ScheduleRoutineLastSyncDateTime = new DateTime(newdt.Year, newdt.Month, newdt.Day, Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0).ToString();
 
