@@ -118,7 +118,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
         {
             BusinessClass.AddErrorLog("ThreadSetting > GetDayOfWeek", ex, null);
         }
-        return null as Nullable<DayOfWeek>;
+        return null;
     }
 
     private void GetAllThreadSettings()
@@ -1261,7 +1261,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                         DateTime currentDT = DateTime.Now;
                         TimeSpan ts = new TimeSpan(Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0);
                         DateTime newdt = new DateTime(currentDT.Year, currentDT.Month, Math.Min(Convert.ToInt32(ScheduleMonthDay), DateTime.DaysInMonth(currentDT.Year, currentDT.Month)), Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0);
-                        if (currentDT >= Convert.ToDateTime(newdt))
+                        if (currentDT >= newdt)
                         {
                             if (currentDT.Date == newdt.Date)
                             {
@@ -1491,7 +1491,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 {
                     if (!string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                     {
-                        objCurrentSystemFlag.Value.ToString().Trim();
                         lstChildObj.Add(objCurrentSystemFlag.Value.ToString().Trim());
                     }
                     else
@@ -1558,7 +1557,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     if (!string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                     {
                         lstChildObj.Add(objCurrentSystemFlag.Value.ToString().Trim());
-                        objCurrentSystemFlag.Value.ToString().Trim();
                     }
                     else
                     {
@@ -1625,7 +1623,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     if (!string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                     {
                         lstChildObj.Add(objCurrentSystemFlag.Value.ToString().Trim());
-                        objCurrentSystemFlag.Value.ToString().Trim();
                     }
                     else
                     {
