@@ -131,7 +131,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 SystemFlag objCurrentSystemFlag = null;
 
                 #region Schedule Time
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleRoutineStartTime".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -151,7 +150,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 #endregion
 
                 #region Duration Of Schedule
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleRoutineDuration".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -172,7 +170,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                 string SysScheduleMonthDay = "";
                 #region Monthly Schedule Day
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleMonthDay".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -195,7 +192,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                 string SysScheduleWeekDay = "";
                 #region Weekly Schedule Day
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleWeekDay".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -226,7 +222,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 ScheduleEnableStatus.Text = "Disabled";
                 ScheduleEnableStatus.CssClass = ScheduleEnableStatus.CssClass + " Disable";
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleIsActive".ToLower()).FirstOrDefault();
 
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value.ToString().Trim()))
@@ -251,7 +246,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 #region Throtting Time
                 string ThrottlingTime = "";
                 #region Category Throtting Time
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfCategoryThreadJson".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                 {
@@ -274,7 +268,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 #region Item Throtting Time
                 if (string.IsNullOrEmpty(ThrottlingTime))
                 {
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfItemThreadJson".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                     {
@@ -344,7 +337,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
             {
                 SystemFlag objCurrentSystemFlag = null;
 
-                objCurrentSystemFlag = null;
                 string SysAllThreadCurrentStatus = "";
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysAllThreadCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
@@ -410,9 +402,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
             {
                 SystemFlag objCurrentSystemFlag = null;
 
-                objCurrentSystemFlag = null;
 
-                objCurrentSystemFlag = null;
                 string SysCategoryScheduleRoutineCurrentStatus = "";
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysCategoryScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
@@ -488,7 +478,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 }
 
 
-                objCurrentSystemFlag = null;
                 string SysManuallyCategoryThreadOperation = "";
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallyCategoryThreadOperation".ToLower()).FirstOrDefault();
 
@@ -518,9 +507,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
             {
                 SystemFlag objCurrentSystemFlag = null;
 
-                objCurrentSystemFlag = null;
 
-                objCurrentSystemFlag = null;
                 string SysItemScheduleRoutineCurrentStatus = "";
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysItemScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
@@ -595,7 +582,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 }
 
 
-                objCurrentSystemFlag = null;
                 string SysManuallyItemThreadOperation = "";
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallyItemThreadOperation".ToLower()).FirstOrDefault();
 
@@ -623,9 +609,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
             {
                 SystemFlag objCurrentSystemFlag = null;
 
-                objCurrentSystemFlag = null;
 
-                objCurrentSystemFlag = null;
                 string SysSellerScheduleRoutineCurrentStatus = "";
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysSellerScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
@@ -700,7 +684,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 }
 
 
-                objCurrentSystemFlag = null;
                 string SysManuallySellerThreadOperation = "";
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallySellerThreadOperation".ToLower()).FirstOrDefault();
 
@@ -805,21 +788,18 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
             {
                 SystemFlag objCurrentSystemFlag = null;
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfCategoryThread".ToLower()).FirstOrDefault();
 
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                 {
                     txtCategoryNumberOfThread.Text = objCurrentSystemFlag.Value.ToString().Trim();
                 }
-                objCurrentSystemFlag = null;
                 string SysCategoryScheduleRoutineCurrentStatus = "";
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysCategoryScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                 {
                     SysCategoryScheduleRoutineCurrentStatus = objCurrentSystemFlag.Value.ToString().Trim();
                 }
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfCategoryThreadJson".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                 {
@@ -868,7 +848,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
             {
                 SystemFlag objCurrentSystemFlag = null;
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfItemThread".ToLower()).FirstOrDefault();
 
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
@@ -876,14 +855,12 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     txtItemNumberOfThread.Text = objCurrentSystemFlag.Value.ToString().Trim();
                 }
 
-                objCurrentSystemFlag = null;
                 string SysItemScheduleRoutineCurrentStatus = "";
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysItemScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                 {
                     SysItemScheduleRoutineCurrentStatus = objCurrentSystemFlag.Value.ToString().Trim();
                 }
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfItemThreadJson".ToLower()).FirstOrDefault();
 
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
@@ -933,7 +910,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
             {
                 SystemFlag objCurrentSystemFlag = null;
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfSellerThread".ToLower()).FirstOrDefault();
 
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
@@ -941,14 +917,12 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     txtSellerNumberOfThread.Text = objCurrentSystemFlag.Value.ToString().Trim();
                 }
 
-                objCurrentSystemFlag = null;
                 string SysSellerScheduleRoutineCurrentStatus = "";
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysSellerScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                 {
                     SysSellerScheduleRoutineCurrentStatus = objCurrentSystemFlag.Value.ToString().Trim();
                 }
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfSellerThreadJson".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                 {
@@ -1202,7 +1176,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
             {
                 SystemFlag objCurrentSystemFlag = null;
                 bool DurationCanUpdate = true;
-                objCurrentSystemFlag = null;
 
                 #region Scheduling
 
@@ -1284,7 +1257,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 }
                 #region Update Original Schedule
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleOriginalDate".ToLower()).FirstOrDefault();
                 bool ScheduleDateUpdated;
                 if (objCurrentSystemFlag != null)
@@ -1307,7 +1279,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 #region Update Start Time
                 if (DurationCanUpdate)
                 {
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleRoutineStartTime".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1323,7 +1294,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 #region Update Duration
                 if (DurationCanUpdate)
                 {
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleRoutineDuration".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1340,7 +1310,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 #region Update Last Sync DateTime
                 if (DurationCanUpdate)
                 {
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1357,7 +1326,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                 if (DurationCanUpdate)
                 {
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleIsActive".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1374,7 +1342,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                 if (DurationCanUpdate)
                 {
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleWeekDay".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1391,7 +1358,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                 if (DurationCanUpdate)
                 {
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleMonthDay".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1442,7 +1408,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 bool SellerThreadStatusIsStopped = false;
 
                 List<object> lstChildObj = new List<object>();
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallyCategoryThreadOperation".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -1460,7 +1425,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     lstChildObj.Add("");
                 }
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysCategoryScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -1506,7 +1470,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                 lstChildObj = new List<object>();
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallyItemThreadOperation".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -1524,7 +1487,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     lstChildObj.Add("");
                 }
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysItemScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -1550,7 +1512,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     lstChildObj.Add("");
                 }
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfItemThreadJson".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -1572,7 +1533,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                 lstChildObj = new List<object>();
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallySellerThreadOperation".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -1590,7 +1550,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     lstChildObj.Add("");
                 }
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysSellerScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -1616,7 +1575,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     lstChildObj.Add("");
                 }
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysNumberOfSellerThreadJson".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -1639,7 +1597,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                 lstChildObj = new List<object>();
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallyAllThreadOperation".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -1674,7 +1631,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     lstChildObj.Add("");
                 }
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysAllThreadCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -1718,7 +1674,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     lstChildObj.Add("");
                 }
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -1868,7 +1823,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 if (TypeOfThread.ToString().Trim().ToLower() == "category" || TypeOfThread.ToString().Trim().ToLower() == "all")
                 {
                     lstCategoryChildObj = new List<object>();
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallyCategoryThreadOperation".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1884,7 +1838,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     {
                         lstCategoryChildObj.Add("");
                     }
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysCategoryScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1903,7 +1856,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 if (TypeOfThread.ToString().Trim().ToLower() == "item" || TypeOfThread.ToString().Trim().ToLower() == "all")
                 {
                     lstItemChildObj = new List<object>();
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallyItemThreadOperation".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1918,7 +1870,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     {
                         lstItemChildObj.Add("");
                     }
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysItemScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1937,7 +1888,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 if (TypeOfThread.ToString().Trim().ToLower() == "seller" || TypeOfThread.ToString().Trim().ToLower() == "all")
                 {
                     lstSellerChildObj = new List<object>();
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallySellerThreadOperation".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1952,7 +1902,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     {
                         lstSellerChildObj.Add("");
                     }
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysSellerScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1972,7 +1921,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 if (TypeOfThread.ToString().Trim().ToLower() == "all")
                 {
                     lstAllChildObj = new List<object>();
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallyAllThreadOperation".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1987,7 +1935,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     {
                         lstAllChildObj.Add("");
                     }
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysAllThreadCurrentStatus".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
