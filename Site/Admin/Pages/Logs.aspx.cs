@@ -105,15 +105,14 @@ public partial class Admin_Pages_Logs : global::BaseLogic.AdminBaseClass
         {
             if (this.SystemFlagList != null && this.SystemFlagList.Count > 0)
             {
-                SystemFlag txtFile = null;
-                txtFile = this.SystemFlagList.Where(
+                SystemFlag objSysFlag = this.SystemFlagList.Where(
                     x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
 
                 string strLogFilePath = "";
-                if (txtFile != null && !string.IsNullOrEmpty(txtFile.Value.ToString().Trim()))
+                if (objSysFlag != null && !string.IsNullOrEmpty(objSysFlag.Value.ToString().Trim()))
                 {
                     // Log file path
-                    strLogFilePath = txtFile.Value.ToString().Trim();
+                    strLogFilePath = objSysFlag.Value.ToString().Trim();
                 }
 
                 if (strLogFilePath != "")

@@ -19,12 +19,11 @@ public partial class Admin_Pages_ShowDataExtractionLogs : global::BaseLogic.Admi
 
                 if (SystemFlagList != null && SystemFlagList.Count > 0)
                 {
-                    SystemFlag txtFile = null;
-                    txtFile = SystemFlagList.Where(
+                    SystemFlag objSysFlag = SystemFlagList.Where(
                         x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
-                    if (txtFile != null)
+                    if (objSysFlag != null)
                     {
-                        var subPath = txtFile.Value.ToString().Trim();
+                        var subPath = objSysFlag.Value.ToString().Trim();
                         if (!string.IsNullOrEmpty(subPath))
                         {
                             // Specify the error log file

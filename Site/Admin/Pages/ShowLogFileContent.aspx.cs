@@ -28,13 +28,12 @@ public partial class Admin_Pages_ShowLogFileContent : global::BaseLogic.AdminBas
 
                     if (this.SystemFlagList != null && this.SystemFlagList.Count > 0)
                     {
-                        SystemFlag txtFile = null;
-                        txtFile = this.SystemFlagList.Where(
+                        SystemFlag objSysFlag = this.SystemFlagList.Where(
                             x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
-                        if (txtFile != null && !string.IsNullOrEmpty(txtFile.Value.ToString().Trim()))
+                        if (objSysFlag != null && !string.IsNullOrEmpty(objSysFlag.Value.ToString().Trim()))
                         {
                             // Log file path
-                            string strLogFilePath = txtFile.Value.ToString().Trim();
+                            string strLogFilePath = objSysFlag.Value.ToString().Trim();
 
                             if (!string.IsNullOrEmpty(strLogFilePath))
                             {
