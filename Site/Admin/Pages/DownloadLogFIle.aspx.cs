@@ -23,8 +23,7 @@ public partial class Admin_Pages_DownloadLogFIle : AdminBaseClass
 
                     if (base.SystemFlagList != null && base.SystemFlagList.Count > 0)
                     {
-                        SystemFlag objSysFlag = null;
-                        objSysFlag = base.SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
+                        SystemFlag objSysFlag = base.SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
                         if (objSysFlag != null && !string.IsNullOrEmpty(objSysFlag.Value.ToString().Trim()))
                         {
                             string LogFilePath = objSysFlag.Value.ToString().Trim();

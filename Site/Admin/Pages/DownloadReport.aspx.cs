@@ -53,8 +53,7 @@ public partial class Admin_Pages_DownloadReport : AdminBaseClass
                             dtReport.Columns.Remove("ProductPermaLink");
                         }
 
-                        string filename = "";
-                        filename = System.DateTime.Now.Day + "_" + System.DateTime.Now.Month + "_" + System.DateTime.Now.Year + "_" + System.DateTime.Now.Hour + "_" + System.DateTime.Now.Minute + "_" + System.DateTime.Now.Second + ".xls";
+                        string filename = System.DateTime.Now.Day + "_" + System.DateTime.Now.Month + "_" + System.DateTime.Now.Year + "_" + System.DateTime.Now.Hour + "_" + System.DateTime.Now.Minute + "_" + System.DateTime.Now.Second + ".xls";
                         Response.Clear();
                         Response.ClearHeaders();
                         Response.AppendHeader("content-disposition", "attachment;filename=" + filename);

@@ -43,8 +43,7 @@ public partial class Admin_Pages_Settings : AdminBaseClass
             txtLogFilePath.Text = "";
             if (base.SystemFlagList != null && base.SystemFlagList.Count > 0)
             {
-                SystemFlag objSysFlag = null;
-                objSysFlag = base.SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
+                SystemFlag objSysFlag = base.SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
                 if (objSysFlag != null && !string.IsNullOrEmpty(objSysFlag.Value))
                 {
                     txtLogFilePath.Text = objSysFlag.Value.ToString().Trim();
@@ -146,8 +145,7 @@ public partial class Admin_Pages_Settings : AdminBaseClass
                     List<SystemFlag> FlagList = bc.GetSystemFlags();
                     if (FlagList != null && FlagList.Count > 0)
                     {
-                        SystemFlag objSystemFlag = null;
-                        objSystemFlag = FlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
+                        SystemFlag objSystemFlag = FlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
                             bool isupdated = bc.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, LogFilePath, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);

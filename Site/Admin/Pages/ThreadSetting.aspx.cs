@@ -2060,8 +2060,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
             List<SystemFlag> lstSystemFlag = ObjBC.GetSystemFlags();
             if (lstSystemFlag != null && lstSystemFlag.Count > 0)
             {
-                SystemFlag objCurrentSystemFlag = null;
-                objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
+                SystemFlag objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
 
                 if (objCurrentSystemFlag != null)
                 {
