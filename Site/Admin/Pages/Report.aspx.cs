@@ -229,17 +229,17 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
                 DateTime _objToDate = objBusinessClass.ConvertToDateTime(_ToDate.Trim());
 
 
-                CultureInfo ryRegion = new CultureInfo("hi-IN");
-                ryRegion.DateTimeFormat.FirstDayOfWeek = System.DayOfWeek.Monday;
-                System.Threading.Thread.CurrentThread.CurrentCulture = ryRegion;
+                CultureInfo objCultureInfo = new CultureInfo("hi-IN");
+                objCultureInfo.DateTimeFormat.FirstDayOfWeek = System.DayOfWeek.Monday;
+                System.Threading.Thread.CurrentThread.CurrentCulture = objCultureInfo;
 
 
-                DateTimeFormatInfo dinfo = System.Globalization.DateTimeFormatInfo.GetInstance(ryRegion);
+                DateTimeFormatInfo dinfo = System.Globalization.DateTimeFormatInfo.GetInstance(objCultureInfo);
 
                 if (_objFromDate.Year == _objToDate.Year)
                 {
-                    int FromWeek = ryRegion.Calendar.GetWeekOfYear(_objFromDate, dinfo.CalendarWeekRule, dinfo.FirstDayOfWeek);
-                    int toWeek = ryRegion.Calendar.GetWeekOfYear(_objToDate, dinfo.CalendarWeekRule, dinfo.FirstDayOfWeek);
+                    int FromWeek = objCultureInfo.Calendar.GetWeekOfYear(_objFromDate, dinfo.CalendarWeekRule, dinfo.FirstDayOfWeek);
+                    int toWeek = objCultureInfo.Calendar.GetWeekOfYear(_objToDate, dinfo.CalendarWeekRule, dinfo.FirstDayOfWeek);
                     for (int i = FromWeek; i <= toWeek; i++)
                     {
                         WeekItems.Add(i + "_" + _objFromDate.Year);
@@ -265,7 +265,7 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
                         {
                             checkdate = _objToDate;
                         }
-                        int tempFromWeek = ryRegion.Calendar.GetWeekOfYear(Convert.ToDateTime(checkdate), dinfo.CalendarWeekRule, dinfo.FirstDayOfWeek);
+                        int tempFromWeek = objCultureInfo.Calendar.GetWeekOfYear(Convert.ToDateTime(checkdate), dinfo.CalendarWeekRule, dinfo.FirstDayOfWeek);
                         if (year == Years)
                         {
                             TempToWeek = tempFromWeek;
