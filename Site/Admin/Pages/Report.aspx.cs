@@ -444,7 +444,7 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
     [WebMethod]
     public static string GetSellerDetails(int start, int end, string filter)
     {
-        string Str = "";
+        string Result = "";
         try
         {
             BusinessClass BC = new BusinessClass();
@@ -461,12 +461,12 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
                 }
                 if (dt != null && dt.Rows.Count > 0)
                 {
-                    Str += BC.GetJson(dt);
+                    Result += BC.GetJson(dt);
                 }
             }
             else
             {
-                Str = "-1";
+                Result = "-1";
             }
         }
         catch (Exception ex)
@@ -474,13 +474,13 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
             BusinessClass.AddErrorLog("Report > GetSellerDetails", ex);
             return "";
         }
-        return Str;
+        return Result;
     }
 
     [WebMethod]
     public static string GetLocationDetails(int start, int end, string filter)
     {
-        string Str = "";
+        string Result = "";
         try
         {
             BusinessClass BC = new BusinessClass();
@@ -506,12 +506,12 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
                     tempdt.Columns.Add(autoIDCol);
                     tempdt.Merge(dt);
 
-                    Str += BC.GetJson(tempdt);
+                    Result += BC.GetJson(tempdt);
                 }
             }
             else
             {
-                Str = "-1";
+                Result = "-1";
             }
         }
         catch (Exception ex)
@@ -519,7 +519,7 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
             BusinessClass.AddErrorLog("Report > GetLocationDetails", ex);
             return "";
         }
-        return Str;
+        return Result;
     }
     #endregion
 }
