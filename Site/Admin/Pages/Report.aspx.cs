@@ -201,7 +201,7 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
             {
                 if(ColItems.Contains("ProductName"))
                 {
-                    int ProductNameIndex = (int)ColItems.FindIndex(x => x == "ProductName");
+                    int ProductNameIndex = ColItems.FindIndex(x => x == "ProductName");
 
                     string itemToMove = ColItems[ProductNameIndex];
                     ColItems.Remove(itemToMove);
@@ -210,9 +210,8 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
 
                 if (ColItems.Contains("0") || ColItems.Contains("1") || ColItems.Contains("2"))
                 {
-                    int WeekIndex = (int)ColItems.FindIndex(x => x == "0" || x == "1" || x == "2");
-                    string itemToMove = ColItems[WeekIndex];
-                    ColumnWeek = itemToMove;
+                    int WeekIndex = ColItems.FindIndex(x => x == "0" || x == "1" || x == "2");
+                    ColumnWeek = ColItems[WeekIndex];
                 }
 
                 ColumnNames = String.Join(",", ColItems);
@@ -349,15 +348,13 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
                                 ReportSessionData objReportSessionData = CurrentData.Where(x => x.SID == SID).FirstOrDefault();
                                 if (objReportSessionData != null)
                                 {
-                                    ReportFilterData _ReportFilterData = new ReportFilterData(ColumnNames, WeekNames, ColumnWeek, StringCondition, StartIndex, EndIndex, SortColumn, SortDirection);
-                                    objReportSessionData.ReportFilterData = _ReportFilterData;
+                                    objReportSessionData.ReportFilterData = new ReportFilterData(ColumnNames, WeekNames, ColumnWeek, StringCondition, StartIndex, EndIndex, SortColumn, SortDirection);
                                 }
                                 else
                                 {
                                     ReportSessionData objData = new ReportSessionData();
                                     objData.SID = SID;
-                                    ReportFilterData _ReportFilterData = new ReportFilterData(ColumnNames, WeekNames, ColumnWeek, StringCondition, StartIndex, EndIndex, SortColumn, SortDirection);
-                                    objData.ReportFilterData = _ReportFilterData;
+                                    objData.ReportFilterData = new ReportFilterData(ColumnNames, WeekNames, ColumnWeek, StringCondition, StartIndex, EndIndex, SortColumn, SortDirection);
                                     CurrentData.Add(objData);
                                     System.Web.HttpContext.Current.Session["ReportData"] = CurrentData;
                                 }
@@ -368,8 +365,7 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
                             List<ReportSessionData> CurrentData = new List<ReportSessionData>();
                             ReportSessionData objData = new ReportSessionData();
                             objData.SID = SID;
-                            ReportFilterData _ReportFilterData = new ReportFilterData(ColumnNames, WeekNames, ColumnWeek, StringCondition, StartIndex, EndIndex, SortColumn, SortDirection);
-                            objData.ReportFilterData = _ReportFilterData;
+                            objData.ReportFilterData = new ReportFilterData(ColumnNames, WeekNames, ColumnWeek, StringCondition, StartIndex, EndIndex, SortColumn, SortDirection);
                             CurrentData.Add(objData);
                             System.Web.HttpContext.Current.Session["ReportData"] = CurrentData;
                         }
