@@ -352,20 +352,20 @@ public partial class Admin_Pages_ImportCategory : AdminBaseClass
                 Directory.CreateDirectory(Server.MapPath(CURRENT_DIR));
             }
 
-            StreamWriter srtWriter = new StreamWriter(Server.MapPath(CURRENT_DIR + "//" + strFileName), true);
-            srtWriter.WriteLine("=================================================================================================");
-            srtWriter.WriteLine("Total " + dtErrorLogData.Rows.Count.ToString() + " records not imported.");
-            srtWriter.WriteLine("=================================================================================================");
+            StreamWriter objWriter = new StreamWriter(Server.MapPath(CURRENT_DIR + "//" + strFileName), true);
+            objWriter.WriteLine("=================================================================================================");
+            objWriter.WriteLine("Total " + dtErrorLogData.Rows.Count.ToString() + " records not imported.");
+            objWriter.WriteLine("=================================================================================================");
 
             if (dtErrorLogData != null && dtErrorLogData.Rows.Count > 0)
             {
 
 
-                srtWriter.WriteLine("List of not imported records are given below");
-                srtWriter.WriteLine("=================================================================================================");
+                objWriter.WriteLine("List of not imported records are given below");
+                objWriter.WriteLine("=================================================================================================");
                 foreach (DataRow objDR in dtErrorLogData.Rows)
                 {
-                    string TempSrtLog = string.Empty;
+                    string strLogLine = string.Empty;
                     int colIDX = 0;
                     foreach (DataColumn objDC in dtErrorLogData.Columns)
                     {
@@ -380,15 +380,15 @@ public partial class Admin_Pages_ImportCategory : AdminBaseClass
                         {
                             ColValue = ", " + ColName + "=" + ColValue;
                         }
-                        TempSrtLog = TempSrtLog + ColValue;
+                        strLogLine = strLogLine + ColValue;
                     }
-                    srtWriter.WriteLine(TempSrtLog.ToString().Trim());
-                    srtWriter.WriteLine("=================================================================================================");
+                    objWriter.WriteLine(strLogLine.Trim());
+                    objWriter.WriteLine("=================================================================================================");
                 }
             }
 
-            srtWriter.Flush();
-            srtWriter.Close();
+            objWriter.Flush();
+            objWriter.Close();
             return FilePath = CURRENT_DIR + "//" + strFileName;
 
         }
