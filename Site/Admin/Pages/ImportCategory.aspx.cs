@@ -77,7 +77,7 @@ public partial class Admin_Pages_ImportCategory : AdminBaseClass
 
                             string _fileExt = System.IO.Path.GetExtension(myfile.FileName.ToString());
 
-                            if (Regex.IsMatch(_fileExt.ToString().ToLower(), @"^\.csv$"))
+                            if (Regex.IsMatch(_fileExt.ToLower(), @"^\.csv$"))
                             {
                                 // If Directory is not exists then create directory
                                 if (!Directory.Exists(Server.MapPath(CSV_PATH)))
@@ -328,10 +328,8 @@ public partial class Admin_Pages_ImportCategory : AdminBaseClass
             string strContent = reader.ReadToEnd();
             reader.Close();
 
-            string strJson = strContent;
             JavaScriptSerializer js = new JavaScriptSerializer();
-            CategoryClassAPI ObjCategoryClassAPI = (CategoryClassAPI)js.Deserialize(strJson, typeof(CategoryClassAPI));
-            return ObjCategoryClassAPI;
+            return (CategoryClassAPI)js.Deserialize(strContent, typeof(CategoryClassAPI));
         }
         catch (Exception ex)
         {
