@@ -59,20 +59,20 @@ public partial class Admin_Pages_DownloadReport : AdminBaseClass
                         Response.AppendHeader("content-disposition", "attachment;filename=" + filename);
                         Response.ContentType = "application/vnd.ms-excel";
 
-                        string stroutput = "";
+                        string strSeparator = "";
                         foreach (DataColumn dc in dtReport.Columns)
                         {
-                            Response.Write(stroutput + dc.ColumnName);
-                            stroutput = "\t";
+                            Response.Write(strSeparator + dc.ColumnName);
+                            strSeparator = "\t";
                         }
                         Response.Write("\n");
                         foreach (DataRow dr in dtReport.Rows)
                         {
-                            stroutput = "";
+                            strSeparator = "";
                             for (int i = 0; i < dtReport.Columns.Count; i++)
                             {
-                                Response.Write(stroutput + dr[i].ToString());
-                                stroutput = "\t";
+                                Response.Write(strSeparator + dr[i].ToString());
+                                strSeparator = "\t";
                             }
                             Response.Write("\n");
                         }
