@@ -990,10 +990,10 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                             objSelectedThreadJSON.NumberOfTime = Value;
 
-                            string ConvertJsObj = ObjBC.ConvertListToJson(lstThreadJSON);
+                            string strThreadJson = ObjBC.ConvertListToJson(lstThreadJSON);
 
-                            ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ConvertJsObj, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
-                            objCurrentSystemFlag.Value = ConvertJsObj;
+                            ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, strThreadJson, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
+                            objCurrentSystemFlag.Value = strThreadJson;
                             result = "1";
                         }
                     }
@@ -1013,10 +1013,10 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                             objSelectedThreadJSON.NumberOfTime = Value;
 
-                            string ConvertJsObj = ObjBC.ConvertListToJson(lstThreadJSON);
+                            string strThreadJson = ObjBC.ConvertListToJson(lstThreadJSON);
 
-                            ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ConvertJsObj, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
-                            objCurrentSystemFlag.Value = ConvertJsObj;
+                            ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, strThreadJson, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
+                            objCurrentSystemFlag.Value = strThreadJson;
                             result = "1";
                         }
                     }
@@ -1036,10 +1036,10 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                             objSelectedThreadJSON.NumberOfTime = Value;
 
-                            string ConvertJsObj = ObjBC.ConvertListToJson(lstThreadJSON);
+                            string strThreadJson = ObjBC.ConvertListToJson(lstThreadJSON);
 
-                            ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ConvertJsObj, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
-                            objCurrentSystemFlag.Value = ConvertJsObj;
+                            ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, strThreadJson, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
+                            objCurrentSystemFlag.Value = strThreadJson;
                             result = "1";
                         }
                     }
@@ -1090,10 +1090,10 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                             objThreadJSON.NumberOfTime = ThrottingTime;
                         }
 
-                        string ConvertJsObj = ObjBC.ConvertListToJson(lstThreadJSON);
+                        string strThreadJson = ObjBC.ConvertListToJson(lstThreadJSON);
 
-                        ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ConvertJsObj, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
-                        objCurrentSystemFlag.Value = ConvertJsObj;
+                        ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, strThreadJson, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
+                        objCurrentSystemFlag.Value = strThreadJson;
                         CategoryThrottingTimeUpdated = true;
                     }
                 }
@@ -1112,10 +1112,10 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                             objThreadJSON.NumberOfTime = ThrottingTime;
                         }
 
-                        string ConvertJsObj = ObjBC.ConvertListToJson(lstThreadJSON);
+                        string strThreadJson = ObjBC.ConvertListToJson(lstThreadJSON);
 
-                        ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ConvertJsObj, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
-                        objCurrentSystemFlag.Value = ConvertJsObj;
+                        ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, strThreadJson, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
+                        objCurrentSystemFlag.Value = strThreadJson;
                         ItemThrottingTimeUpdated = true;
                     }
                 }
@@ -1134,10 +1134,10 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                             objThreadJSON.NumberOfTime = ThrottingTime;
                         }
 
-                        string ConvertJsObj = ObjBC.ConvertListToJson(lstThreadJSON);
+                        string strThreadJson = ObjBC.ConvertListToJson(lstThreadJSON);
 
-                        ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ConvertJsObj, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
-                        objCurrentSystemFlag.Value = ConvertJsObj;
+                        ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, strThreadJson, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
+                        objCurrentSystemFlag.Value = strThreadJson;
                         SellerThrottingTimeUpdated = true;
                     }
                 }
@@ -1753,7 +1753,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                         lstThreadJSON.Add(objThreadJSON);
                     }
                 }
-                string ConvertJsObj = ObjBC.ConvertListToJson(lstThreadJSON);
+                string strThreadJson = ObjBC.ConvertListToJson(lstThreadJSON);
                 objCurrentSystemFlag = null;
 
                 if (TypeOfThread.ToString().Trim().ToLower() == "category")
@@ -1771,9 +1771,9 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                 if (objCurrentSystemFlag != null)
                 {
-                    ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ConvertJsObj, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
-                    objCurrentSystemFlag.Value = ConvertJsObj;
-                    result = ConvertJsObj;
+                    ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, strThreadJson, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
+                    objCurrentSystemFlag.Value = strThreadJson;
+                    result = strThreadJson;
                 }
             }
         }
@@ -2032,11 +2032,11 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                         objThreadJSON.CurrentStatus = SelectedValue;
                     }
                     BusinessClass ObjBC = new BusinessClass();
-                    string ConvertJsObj = ObjBC.ConvertListToJson(lstThreadJSON);
-                    IsUpdated = ObjBC.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, ConvertJsObj, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                    string strThreadJson = ObjBC.ConvertListToJson(lstThreadJSON);
+                    IsUpdated = ObjBC.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, strThreadJson, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                     if (IsUpdated)
                     {
-                        objSystemFlag.Value = ConvertJsObj;
+                        objSystemFlag.Value = strThreadJson;
                         result = objSystemFlag.Value;
                     }
                 }
