@@ -1184,23 +1184,23 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                 if (ScheduleActive)
                 {
-                    string[] splitedTime = ScheduleTime.Split(':');
+                    string[] splitTime = ScheduleTime.Split(':');
                     if (ScheduleDuration.ToString().Trim().ToLower() == "daily")
                     {
                         DateTime currentDT = DateTime.Now;
-                        TimeSpan ts = new TimeSpan(Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0);
+                        TimeSpan ts = new TimeSpan(Convert.ToInt32(splitTime[0]), Convert.ToInt32(splitTime[1]), 0);
                         if (currentDT.TimeOfDay > ts)
                         {
                             currentDT = currentDT.AddDays(1);
                         }
-                        ScheduleRoutineLastSyncDateTime = new DateTime(currentDT.Year, currentDT.Month, currentDT.Day, Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0).ToString();
+                        ScheduleRoutineLastSyncDateTime = new DateTime(currentDT.Year, currentDT.Month, currentDT.Day, Convert.ToInt32(splitTime[0]), Convert.ToInt32(splitTime[1]), 0).ToString();
 
                     }
                     else if (ScheduleDuration.ToString().Trim().ToLower() == "weekly")
                     {
                         DayOfWeek ScheduleDayOfWeek = (DayOfWeek)GetDayOfWeek(ScheduleWeekDay);
                         DateTime currentDT = DateTime.Now;
-                        TimeSpan ts = new TimeSpan(Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0);
+                        TimeSpan ts = new TimeSpan(Convert.ToInt32(splitTime[0]), Convert.ToInt32(splitTime[1]), 0);
 
                         if (currentDT.DayOfWeek == ScheduleDayOfWeek)
                         {
@@ -1208,7 +1208,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                             {
                                 currentDT = currentDT.AddDays(7);
                             }
-                            ScheduleRoutineLastSyncDateTime = new DateTime(currentDT.Year, currentDT.Month, currentDT.Day, Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0).ToString();
+                            ScheduleRoutineLastSyncDateTime = new DateTime(currentDT.Year, currentDT.Month, currentDT.Day, Convert.ToInt32(splitTime[0]), Convert.ToInt32(splitTime[1]), 0).ToString();
 
                         }
                         else
@@ -1217,14 +1217,14 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                             {
                                 int daydif = ((int)ScheduleDayOfWeek - (int)currentDT.DayOfWeek);
                                 DateTime newdt = currentDT.AddDays(daydif);
-                                ScheduleRoutineLastSyncDateTime = new DateTime(newdt.Year, newdt.Month, newdt.Day, Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0).ToString();
+                                ScheduleRoutineLastSyncDateTime = new DateTime(newdt.Year, newdt.Month, newdt.Day, Convert.ToInt32(splitTime[0]), Convert.ToInt32(splitTime[1]), 0).ToString();
 
                             }
                             else if (currentDT.DayOfWeek > ScheduleDayOfWeek)
                             {
                                 int daydif = ((7 - (int)currentDT.DayOfWeek) + ((int)ScheduleDayOfWeek));
                                 DateTime newdt = currentDT.AddDays(daydif);
-                                ScheduleRoutineLastSyncDateTime = new DateTime(newdt.Year, newdt.Month, newdt.Day, Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0).ToString();
+                                ScheduleRoutineLastSyncDateTime = new DateTime(newdt.Year, newdt.Month, newdt.Day, Convert.ToInt32(splitTime[0]), Convert.ToInt32(splitTime[1]), 0).ToString();
 
                             }
                         }
@@ -1232,8 +1232,8 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     else if (ScheduleDuration.ToString().Trim().ToLower() == "monthly")
                     {
                         DateTime currentDT = DateTime.Now;
-                        TimeSpan ts = new TimeSpan(Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0);
-                        DateTime newdt = new DateTime(currentDT.Year, currentDT.Month, Math.Min(Convert.ToInt32(ScheduleMonthDay), DateTime.DaysInMonth(currentDT.Year, currentDT.Month)), Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0);
+                        TimeSpan ts = new TimeSpan(Convert.ToInt32(splitTime[0]), Convert.ToInt32(splitTime[1]), 0);
+                        DateTime newdt = new DateTime(currentDT.Year, currentDT.Month, Math.Min(Convert.ToInt32(ScheduleMonthDay), DateTime.DaysInMonth(currentDT.Year, currentDT.Month)), Convert.ToInt32(splitTime[0]), Convert.ToInt32(splitTime[1]), 0);
                         if (currentDT >= newdt)
                         {
                             if (currentDT.Date == newdt.Date)
