@@ -17,9 +17,9 @@ public partial class Admin_Pages_DownloadLogFIle : AdminBaseClass
         {
             if (!IsPostBack)
             {
-                if (Request.QueryString["FN"] != null && !string.IsNullOrEmpty(Request.QueryString["FN"].ToString().Trim()))
+                if (Request.QueryString["FN"] != null && !string.IsNullOrEmpty(Request.QueryString["FN"].Trim()))
                 {
-                    string FileName = Path.GetFileName(Request.QueryString["FN"].ToString().Trim());
+                    string FileName = Path.GetFileName(Request.QueryString["FN"].Trim());
 
                     if (base.SystemFlagList != null && base.SystemFlagList.Count > 0)
                     {

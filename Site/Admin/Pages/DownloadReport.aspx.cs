@@ -16,9 +16,9 @@ public partial class Admin_Pages_DownloadReport : AdminBaseClass
 
         if (!IsPostBack)
         {
-            if (Request.QueryString["SID"] != null && !string.IsNullOrEmpty(Request.QueryString["SID"].ToString().Trim()))
+            if (Request.QueryString["SID"] != null && !string.IsNullOrEmpty(Request.QueryString["SID"].Trim()))
             {
-                string SID = Request.QueryString["SID"].ToString().Trim();
+                string SID = Request.QueryString["SID"].Trim();
 
                 if (!string.IsNullOrEmpty(SID) && System.Web.HttpContext.Current.Session["ReportData"] != null)
                 {

@@ -69,14 +69,14 @@ public partial class Admin_Pages_Login : Page
 
             // Check whether the login is valid
             bool isValidUser = BC.ValidateUser(
-                this.txtUserName.Text.ToString().Trim(),
-                this.txtPassword.Text.ToString().Trim());
+                this.txtUserName.Text.Trim(),
+                this.txtPassword.Text.Trim());
 
             // If user name and password are correct
             if (isValidUser)
             {
                 // Stores the user name to session
-                Session["UserName"] = this.txtUserName.Text.ToString().Trim();
+                Session["UserName"] = this.txtUserName.Text.Trim();
 
                 // Reset the txtUserName textbox
                 this.txtUserName.Text = "";

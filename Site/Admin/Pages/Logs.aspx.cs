@@ -66,7 +66,7 @@ public partial class Admin_Pages_Logs : global::BaseLogic.AdminBaseClass
             pager.SetPageProperties(e.StartRowIndex, e.MaximumRows, false);
             // re-set the page size
             pager.PageSize = 10;
-            this.FillAllLogFiles(this.HdfSelected.Value.ToString().Trim());
+            this.FillAllLogFiles(this.HdfSelected.Value.Trim());
         }
         catch (Exception ex)
         {
@@ -79,7 +79,7 @@ public partial class Admin_Pages_Logs : global::BaseLogic.AdminBaseClass
         try
         {
             this.IsFirstTimeLoad = false;
-            this.FillAllLogFiles(this.HdfSelected.Value.ToString().Trim());
+            this.FillAllLogFiles(this.HdfSelected.Value.Trim());
             //populate the results passing in new values for StartRowIndex & Page Size
             var pager = (this.LVLogFiles.FindControl("DataPager1") as DataPager);
             if (pager != null)

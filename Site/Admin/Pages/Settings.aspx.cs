@@ -67,10 +67,10 @@ public partial class Admin_Pages_Settings : AdminBaseClass
             if (bc.CheckUserLoginOrNot())
             {
                 string UserNameOld = HttpContext.Current.Session["UserName"].ToString().Trim();
-                bool isUpdated = bc.UpdateUserName(UserName.ToString().Trim(), UserNameOld);
+                bool isUpdated = bc.UpdateUserName(UserName.Trim(), UserNameOld);
                 if (isUpdated)
                 {
-                    HttpContext.Current.Session["UserName"] = UserName.ToString().Trim();
+                    HttpContext.Current.Session["UserName"] = UserName.Trim();
                     _Result = "1";
                 }
             }
@@ -99,7 +99,7 @@ public partial class Admin_Pages_Settings : AdminBaseClass
             if (bc.CheckUserLoginOrNot())
             {
                 string UserName = HttpContext.Current.Session["UserName"].ToString().Trim();
-                bool isUpdated = bc.UpdateUserPassword(Password.ToString().Trim(), UserName);
+                bool isUpdated = bc.UpdateUserPassword(Password.Trim(), UserName);
                 if (isUpdated)
                 {
                     _Result = "1";

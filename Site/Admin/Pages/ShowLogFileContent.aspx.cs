@@ -22,9 +22,9 @@ public partial class Admin_Pages_ShowLogFileContent : global::BaseLogic.AdminBas
         {
             if (!IsPostBack)
             {
-                if (Request.QueryString["FN"] != null && !string.IsNullOrEmpty(Request.QueryString["FN"].ToString().Trim()))
+                if (Request.QueryString["FN"] != null && !string.IsNullOrEmpty(Request.QueryString["FN"].Trim()))
                 {
-                    string FileName = Path.GetFileName(Request.QueryString["FN"].ToString().Trim());
+                    string FileName = Path.GetFileName(Request.QueryString["FN"].Trim());
 
                     if (this.SystemFlagList != null && this.SystemFlagList.Count > 0)
                     {
