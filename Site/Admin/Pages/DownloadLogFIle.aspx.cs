@@ -17,14 +17,13 @@ public partial class Admin_Pages_DownloadLogFIle : AdminBaseClass
         {
             if (!IsPostBack)
             {
-                if (Request.QueryString["FN"] != null && !string.IsNullOrEmpty(Request.QueryString["FN"].ToString().Trim()))
+                if (Request.QueryString["FN"] != null && !string.IsNullOrEmpty(Request.QueryString["FN"].Trim()))
                 {
-                    string FileName = Path.GetFileName(Request.QueryString["FN"].ToString().Trim());
+                    string FileName = Path.GetFileName(Request.QueryString["FN"].Trim());
 
                     if (base.SystemFlagList != null && base.SystemFlagList.Count > 0)
                     {
-                        SystemFlag objSysFlag = null;
-                        objSysFlag = base.SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
+                        SystemFlag objSysFlag = base.SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
                         if (objSysFlag != null && !string.IsNullOrEmpty(objSysFlag.Value.ToString().Trim()))
                         {
                             string LogFilePath = objSysFlag.Value.ToString().Trim();

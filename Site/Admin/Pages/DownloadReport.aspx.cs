@@ -16,9 +16,9 @@ public partial class Admin_Pages_DownloadReport : AdminBaseClass
 
         if (!IsPostBack)
         {
-            if (Request.QueryString["SID"] != null && !string.IsNullOrEmpty(Request.QueryString["SID"].ToString().Trim()))
+            if (Request.QueryString["SID"] != null && !string.IsNullOrEmpty(Request.QueryString["SID"].Trim()))
             {
-                string SID = Request.QueryString["SID"].ToString().Trim();
+                string SID = Request.QueryString["SID"].Trim();
 
                 if (!string.IsNullOrEmpty(SID) && System.Web.HttpContext.Current.Session["ReportData"] != null)
                 {
@@ -53,27 +53,26 @@ public partial class Admin_Pages_DownloadReport : AdminBaseClass
                             dtReport.Columns.Remove("ProductPermaLink");
                         }
 
-                        string filename = "";
-                        filename = System.DateTime.Now.Day + "_" + System.DateTime.Now.Month + "_" + System.DateTime.Now.Year + "_" + System.DateTime.Now.Hour + "_" + System.DateTime.Now.Minute + "_" + System.DateTime.Now.Second + ".xls";
+                        string filename = System.DateTime.Now.Day + "_" + System.DateTime.Now.Month + "_" + System.DateTime.Now.Year + "_" + System.DateTime.Now.Hour + "_" + System.DateTime.Now.Minute + "_" + System.DateTime.Now.Second + ".xls";
                         Response.Clear();
                         Response.ClearHeaders();
                         Response.AppendHeader("content-disposition", "attachment;filename=" + filename);
                         Response.ContentType = "application/vnd.ms-excel";
 
-                        string stroutput = "";
+                        string strSeparator = "";
                         foreach (DataColumn dc in dtReport.Columns)
                         {
-                            Response.Write(stroutput + dc.ColumnName);
-                            stroutput = "\t";
+                            Response.Write(strSeparator + dc.ColumnName);
+                            strSeparator = "\t";
                         }
                         Response.Write("\n");
                         foreach (DataRow dr in dtReport.Rows)
                         {
-                            stroutput = "";
+                            strSeparator = "";
                             for (int i = 0; i < dtReport.Columns.Count; i++)
                             {
-                                Response.Write(stroutput + dr[i].ToString());
-                                stroutput = "\t";
+                                Response.Write(strSeparator + dr[i].ToString());
+                                strSeparator = "\t";
                             }
                             Response.Write("\n");
                         }

@@ -201,7 +201,7 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
             {
                 if(ColItems.Contains("ProductName"))
                 {
-                    int ProductNameIndex = (int)ColItems.FindIndex(x => x == "ProductName");
+                    int ProductNameIndex = ColItems.FindIndex(x => x == "ProductName");
 
                     string itemToMove = ColItems[ProductNameIndex];
                     ColItems.Remove(itemToMove);
@@ -210,9 +210,8 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
 
                 if (ColItems.Contains("0") || ColItems.Contains("1") || ColItems.Contains("2"))
                 {
-                    int WeekIndex = (int)ColItems.FindIndex(x => x == "0" || x == "1" || x == "2");
-                    string itemToMove = ColItems[WeekIndex];
-                    ColumnWeek = itemToMove;
+                    int WeekIndex = ColItems.FindIndex(x => x == "0" || x == "1" || x == "2");
+                    ColumnWeek = ColItems[WeekIndex];
                 }
 
                 ColumnNames = String.Join(",", ColItems);
@@ -229,17 +228,17 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
                 DateTime _objToDate = objBusinessClass.ConvertToDateTime(_ToDate.Trim());
 
 
-                CultureInfo ryRegion = new CultureInfo("hi-IN");
-                ryRegion.DateTimeFormat.FirstDayOfWeek = System.DayOfWeek.Monday;
-                System.Threading.Thread.CurrentThread.CurrentCulture = ryRegion;
+                CultureInfo objCultureInfo = new CultureInfo("hi-IN");
+                objCultureInfo.DateTimeFormat.FirstDayOfWeek = System.DayOfWeek.Monday;
+                System.Threading.Thread.CurrentThread.CurrentCulture = objCultureInfo;
 
 
-                DateTimeFormatInfo dinfo = System.Globalization.DateTimeFormatInfo.GetInstance(ryRegion);
+                DateTimeFormatInfo dinfo = System.Globalization.DateTimeFormatInfo.GetInstance(objCultureInfo);
 
                 if (_objFromDate.Year == _objToDate.Year)
                 {
-                    int FromWeek = ryRegion.Calendar.GetWeekOfYear(_objFromDate, dinfo.CalendarWeekRule, dinfo.FirstDayOfWeek);
-                    int toWeek = ryRegion.Calendar.GetWeekOfYear(_objToDate, dinfo.CalendarWeekRule, dinfo.FirstDayOfWeek);
+                    int FromWeek = objCultureInfo.Calendar.GetWeekOfYear(_objFromDate, dinfo.CalendarWeekRule, dinfo.FirstDayOfWeek);
+                    int toWeek = objCultureInfo.Calendar.GetWeekOfYear(_objToDate, dinfo.CalendarWeekRule, dinfo.FirstDayOfWeek);
                     for (int i = FromWeek; i <= toWeek; i++)
                     {
                         WeekItems.Add(i + "_" + _objFromDate.Year);
@@ -265,7 +264,7 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
                         {
                             checkdate = _objToDate;
                         }
-                        int tempFromWeek = ryRegion.Calendar.GetWeekOfYear(Convert.ToDateTime(checkdate), dinfo.CalendarWeekRule, dinfo.FirstDayOfWeek);
+                        int tempFromWeek = objCultureInfo.Calendar.GetWeekOfYear(Convert.ToDateTime(checkdate), dinfo.CalendarWeekRule, dinfo.FirstDayOfWeek);
                         if (year == Years)
                         {
                             TempToWeek = tempFromWeek;
@@ -349,15 +348,13 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
                                 ReportSessionData objReportSessionData = CurrentData.Where(x => x.SID == SID).FirstOrDefault();
                                 if (objReportSessionData != null)
                                 {
-                                    ReportFilterData _ReportFilterData = new ReportFilterData(ColumnNames, WeekNames, ColumnWeek, StringCondition, StartIndex, EndIndex, SortColumn, SortDirection);
-                                    objReportSessionData.ReportFilterData = _ReportFilterData;
+                                    objReportSessionData.ReportFilterData = new ReportFilterData(ColumnNames, WeekNames, ColumnWeek, StringCondition, StartIndex, EndIndex, SortColumn, SortDirection);
                                 }
                                 else
                                 {
                                     ReportSessionData objData = new ReportSessionData();
                                     objData.SID = SID;
-                                    ReportFilterData _ReportFilterData = new ReportFilterData(ColumnNames, WeekNames, ColumnWeek, StringCondition, StartIndex, EndIndex, SortColumn, SortDirection);
-                                    objData.ReportFilterData = _ReportFilterData;
+                                    objData.ReportFilterData = new ReportFilterData(ColumnNames, WeekNames, ColumnWeek, StringCondition, StartIndex, EndIndex, SortColumn, SortDirection);
                                     CurrentData.Add(objData);
                                     System.Web.HttpContext.Current.Session["ReportData"] = CurrentData;
                                 }
@@ -368,8 +365,7 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
                             List<ReportSessionData> CurrentData = new List<ReportSessionData>();
                             ReportSessionData objData = new ReportSessionData();
                             objData.SID = SID;
-                            ReportFilterData _ReportFilterData = new ReportFilterData(ColumnNames, WeekNames, ColumnWeek, StringCondition, StartIndex, EndIndex, SortColumn, SortDirection);
-                            objData.ReportFilterData = _ReportFilterData;
+                            objData.ReportFilterData = new ReportFilterData(ColumnNames, WeekNames, ColumnWeek, StringCondition, StartIndex, EndIndex, SortColumn, SortDirection);
                             CurrentData.Add(objData);
                             System.Web.HttpContext.Current.Session["ReportData"] = CurrentData;
                         }
@@ -444,7 +440,7 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
     [WebMethod]
     public static string GetSellerDetails(int start, int end, string filter)
     {
-        string Str = "";
+        string Result = "";
         try
         {
             BusinessClass BC = new BusinessClass();
@@ -461,12 +457,12 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
                 }
                 if (dt != null && dt.Rows.Count > 0)
                 {
-                    Str += BC.GetJson(dt);
+                    Result += BC.GetJson(dt);
                 }
             }
             else
             {
-                Str = "-1";
+                Result = "-1";
             }
         }
         catch (Exception ex)
@@ -474,13 +470,13 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
             BusinessClass.AddErrorLog("Report > GetSellerDetails", ex);
             return "";
         }
-        return Str;
+        return Result;
     }
 
     [WebMethod]
     public static string GetLocationDetails(int start, int end, string filter)
     {
-        string Str = "";
+        string Result = "";
         try
         {
             BusinessClass BC = new BusinessClass();
@@ -506,12 +502,12 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
                     tempdt.Columns.Add(autoIDCol);
                     tempdt.Merge(dt);
 
-                    Str += BC.GetJson(tempdt);
+                    Result += BC.GetJson(tempdt);
                 }
             }
             else
             {
-                Str = "-1";
+                Result = "-1";
             }
         }
         catch (Exception ex)
@@ -519,7 +515,7 @@ public class Admin_Pages_Report : BaseLogic.AdminBaseClass, System.Web.SessionSt
             BusinessClass.AddErrorLog("Report > GetLocationDetails", ex);
             return "";
         }
-        return Str;
+        return Result;
     }
     #endregion
 }

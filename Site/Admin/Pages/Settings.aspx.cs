@@ -43,8 +43,7 @@ public partial class Admin_Pages_Settings : AdminBaseClass
             txtLogFilePath.Text = "";
             if (base.SystemFlagList != null && base.SystemFlagList.Count > 0)
             {
-                SystemFlag objSysFlag = null;
-                objSysFlag = base.SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
+                SystemFlag objSysFlag = base.SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
                 if (objSysFlag != null && !string.IsNullOrEmpty(objSysFlag.Value))
                 {
                     txtLogFilePath.Text = objSysFlag.Value.ToString().Trim();
@@ -68,10 +67,10 @@ public partial class Admin_Pages_Settings : AdminBaseClass
             if (bc.CheckUserLoginOrNot())
             {
                 string UserNameOld = HttpContext.Current.Session["UserName"].ToString().Trim();
-                bool isUpdated = bc.UpdateUserName(UserName.ToString().Trim(), UserNameOld);
+                bool isUpdated = bc.UpdateUserName(UserName.Trim(), UserNameOld);
                 if (isUpdated)
                 {
-                    HttpContext.Current.Session["UserName"] = UserName.ToString().Trim();
+                    HttpContext.Current.Session["UserName"] = UserName.Trim();
                     _Result = "1";
                 }
             }
@@ -100,7 +99,7 @@ public partial class Admin_Pages_Settings : AdminBaseClass
             if (bc.CheckUserLoginOrNot())
             {
                 string UserName = HttpContext.Current.Session["UserName"].ToString().Trim();
-                bool isUpdated = bc.UpdateUserPassword(Password.ToString().Trim(), UserName);
+                bool isUpdated = bc.UpdateUserPassword(Password.Trim(), UserName);
                 if (isUpdated)
                 {
                     _Result = "1";
@@ -146,8 +145,7 @@ public partial class Admin_Pages_Settings : AdminBaseClass
                     List<SystemFlag> FlagList = bc.GetSystemFlags();
                     if (FlagList != null && FlagList.Count > 0)
                     {
-                        SystemFlag objSystemFlag = null;
-                        objSystemFlag = FlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
+                        SystemFlag objSystemFlag = FlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
                         if (objSystemFlag != null)
                         {
                             bool isupdated = bc.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, LogFilePath, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);

@@ -22,19 +22,18 @@ public partial class Admin_Pages_ShowLogFileContent : global::BaseLogic.AdminBas
         {
             if (!IsPostBack)
             {
-                if (Request.QueryString["FN"] != null && !string.IsNullOrEmpty(Request.QueryString["FN"].ToString().Trim()))
+                if (Request.QueryString["FN"] != null && !string.IsNullOrEmpty(Request.QueryString["FN"].Trim()))
                 {
-                    string FileName = Path.GetFileName(Request.QueryString["FN"].ToString().Trim());
+                    string FileName = Path.GetFileName(Request.QueryString["FN"].Trim());
 
                     if (this.SystemFlagList != null && this.SystemFlagList.Count > 0)
                     {
-                        SystemFlag txtFile = null;
-                        txtFile = this.SystemFlagList.Where(
+                        SystemFlag objSysFlag = this.SystemFlagList.Where(
                             x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
-                        if (txtFile != null && !string.IsNullOrEmpty(txtFile.Value.ToString().Trim()))
+                        if (objSysFlag != null && !string.IsNullOrEmpty(objSysFlag.Value.ToString().Trim()))
                         {
                             // Log file path
-                            string strLogFilePath = txtFile.Value.ToString().Trim();
+                            string strLogFilePath = objSysFlag.Value.ToString().Trim();
 
                             if (!string.IsNullOrEmpty(strLogFilePath))
                             {

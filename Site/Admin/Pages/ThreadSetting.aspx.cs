@@ -118,7 +118,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
         {
             BusinessClass.AddErrorLog("ThreadSetting > GetDayOfWeek", ex, null);
         }
-        return null as Nullable<DayOfWeek>;
+        return null;
     }
 
     private void GetAllThreadSettings()
@@ -131,7 +131,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 SystemFlag objCurrentSystemFlag = null;
 
                 #region Schedule Time
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleRoutineStartTime".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -151,7 +150,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 #endregion
 
                 #region Duration Of Schedule
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleRoutineDuration".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -172,7 +170,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                 string SysScheduleMonthDay = "";
                 #region Monthly Schedule Day
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleMonthDay".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -195,7 +192,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                 string SysScheduleWeekDay = "";
                 #region Weekly Schedule Day
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleWeekDay".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -226,7 +222,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 ScheduleEnableStatus.Text = "Disabled";
                 ScheduleEnableStatus.CssClass = ScheduleEnableStatus.CssClass + " Disable";
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleIsActive".ToLower()).FirstOrDefault();
 
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value.ToString().Trim()))
@@ -249,9 +244,8 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 #endregion
 
                 #region Throtting Time
-                string Ignore_SysNumberOfThrottlingTime = "";
+                string ThrottlingTime = "";
                 #region Category Throtting Time
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfCategoryThreadJson".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                 {
@@ -263,7 +257,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                         {
                             if (!string.IsNullOrEmpty(objThreadJSON.NumberOfTime))
                             {
-                                Ignore_SysNumberOfThrottlingTime = objThreadJSON.NumberOfTime;
+                                ThrottlingTime = objThreadJSON.NumberOfTime;
                                 break;
                             }
                         }
@@ -272,9 +266,8 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 #endregion
 
                 #region Item Throtting Time
-                if (string.IsNullOrEmpty(Ignore_SysNumberOfThrottlingTime))
+                if (string.IsNullOrEmpty(ThrottlingTime))
                 {
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfItemThreadJson".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                     {
@@ -286,7 +279,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                             {
                                 if (!string.IsNullOrEmpty(objThreadJSON.NumberOfTime))
                                 {
-                                    Ignore_SysNumberOfThrottlingTime = objThreadJSON.NumberOfTime;
+                                    ThrottlingTime = objThreadJSON.NumberOfTime;
                                     break;
                                 }
                             }
@@ -296,7 +289,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 #endregion
 
                 #region Seller Throtting Time
-                if (string.IsNullOrEmpty(Ignore_SysNumberOfThrottlingTime))
+                if (string.IsNullOrEmpty(ThrottlingTime))
                 {
                     objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfSellerThreadJson".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
@@ -309,7 +302,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                             {
                                 if (!string.IsNullOrEmpty(objThreadJSON.NumberOfTime))
                                 {
-                                    Ignore_SysNumberOfThrottlingTime = objThreadJSON.NumberOfTime;
+                                    ThrottlingTime = objThreadJSON.NumberOfTime;
                                     break;
                                 }
                             }
@@ -318,12 +311,12 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 }
                 #endregion
 
-                txtThrottingTime.Text = Ignore_SysNumberOfThrottlingTime;
+                txtThrottingTime.Text = ThrottlingTime;
                 
                 CurrentThrottingTimeStatusDiv.InnerHtml = "";
-                if (!string.IsNullOrEmpty(Ignore_SysNumberOfThrottlingTime))
+                if (!string.IsNullOrEmpty(ThrottlingTime))
                 {
-                    CurrentThrottingTimeStatusDiv.InnerHtml = Ignore_SysNumberOfThrottlingTime + " (seconds)";
+                    CurrentThrottingTimeStatusDiv.InnerHtml = ThrottlingTime + " (seconds)";
                 }
 
                 #endregion
@@ -344,7 +337,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
             {
                 SystemFlag objCurrentSystemFlag = null;
 
-                objCurrentSystemFlag = null;
                 string SysAllThreadCurrentStatus = "";
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysAllThreadCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
@@ -410,9 +402,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
             {
                 SystemFlag objCurrentSystemFlag = null;
 
-                objCurrentSystemFlag = null;
 
-                objCurrentSystemFlag = null;
                 string SysCategoryScheduleRoutineCurrentStatus = "";
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysCategoryScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
@@ -488,7 +478,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 }
 
 
-                objCurrentSystemFlag = null;
                 string SysManuallyCategoryThreadOperation = "";
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallyCategoryThreadOperation".ToLower()).FirstOrDefault();
 
@@ -498,7 +487,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 }
 
 
-                CatgoryDynemicThread();
+                CategoryDynamicThread();
             }
 
             #endregion
@@ -518,9 +507,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
             {
                 SystemFlag objCurrentSystemFlag = null;
 
-                objCurrentSystemFlag = null;
 
-                objCurrentSystemFlag = null;
                 string SysItemScheduleRoutineCurrentStatus = "";
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysItemScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
@@ -595,7 +582,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 }
 
 
-                objCurrentSystemFlag = null;
                 string SysManuallyItemThreadOperation = "";
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallyItemThreadOperation".ToLower()).FirstOrDefault();
 
@@ -604,7 +590,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     SysManuallyItemThreadOperation = objCurrentSystemFlag.Value.ToString().Trim();
                 }
 
-                ItemDynemicThread();
+                ItemDynamicThread();
             }
             #endregion
 
@@ -623,9 +609,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
             {
                 SystemFlag objCurrentSystemFlag = null;
 
-                objCurrentSystemFlag = null;
 
-                objCurrentSystemFlag = null;
                 string SysSellerScheduleRoutineCurrentStatus = "";
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysSellerScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
@@ -700,7 +684,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 }
 
 
-                objCurrentSystemFlag = null;
                 string SysManuallySellerThreadOperation = "";
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallySellerThreadOperation".ToLower()).FirstOrDefault();
 
@@ -710,7 +693,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 }
 
 
-                SellerDynemicThread();
+                SellerDynamicThread();
             }
             #endregion
         }
@@ -797,7 +780,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
         }
     }
 
-    private void CatgoryDynemicThread()
+    private void CategoryDynamicThread()
     {
         try
         {
@@ -805,21 +788,18 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
             {
                 SystemFlag objCurrentSystemFlag = null;
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfCategoryThread".ToLower()).FirstOrDefault();
 
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                 {
                     txtCategoryNumberOfThread.Text = objCurrentSystemFlag.Value.ToString().Trim();
                 }
-                objCurrentSystemFlag = null;
                 string SysCategoryScheduleRoutineCurrentStatus = "";
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysCategoryScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                 {
                     SysCategoryScheduleRoutineCurrentStatus = objCurrentSystemFlag.Value.ToString().Trim();
                 }
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfCategoryThreadJson".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                 {
@@ -856,11 +836,11 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
         }
         catch (Exception ex)
         {
-            BusinessClass.AddErrorLog("ThreadSetting > CatgoryDynemicThread", ex, null);
+            BusinessClass.AddErrorLog("ThreadSetting > CategoryDynamicThread", ex, null);
         }
     }
 
-    private void ItemDynemicThread()
+    private void ItemDynamicThread()
     {
         try
         {
@@ -868,7 +848,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
             {
                 SystemFlag objCurrentSystemFlag = null;
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfItemThread".ToLower()).FirstOrDefault();
 
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
@@ -876,14 +855,12 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     txtItemNumberOfThread.Text = objCurrentSystemFlag.Value.ToString().Trim();
                 }
 
-                objCurrentSystemFlag = null;
                 string SysItemScheduleRoutineCurrentStatus = "";
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysItemScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                 {
                     SysItemScheduleRoutineCurrentStatus = objCurrentSystemFlag.Value.ToString().Trim();
                 }
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfItemThreadJson".ToLower()).FirstOrDefault();
 
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
@@ -921,11 +898,11 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
         }
         catch (Exception ex)
         {
-            BusinessClass.AddErrorLog("ThreadSetting > ItemDynemicThread", ex, null);
+            BusinessClass.AddErrorLog("ThreadSetting > ItemDynamicThread", ex, null);
         }
     }
 
-    private void SellerDynemicThread()
+    private void SellerDynamicThread()
     {
         try
         {
@@ -933,7 +910,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
             {
                 SystemFlag objCurrentSystemFlag = null;
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfSellerThread".ToLower()).FirstOrDefault();
 
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
@@ -941,14 +917,12 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     txtSellerNumberOfThread.Text = objCurrentSystemFlag.Value.ToString().Trim();
                 }
 
-                objCurrentSystemFlag = null;
                 string SysSellerScheduleRoutineCurrentStatus = "";
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysSellerScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                 {
                     SysSellerScheduleRoutineCurrentStatus = objCurrentSystemFlag.Value.ToString().Trim();
                 }
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = SystemFlagList.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfSellerThreadJson".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null && !string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                 {
@@ -985,7 +959,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
         }
         catch (Exception ex)
         {
-            BusinessClass.AddErrorLog("ThreadSetting > SellerDynemicThread", ex, null);
+            BusinessClass.AddErrorLog("ThreadSetting > SellerDynamicThread", ex, null);
         }
     }
     [WebMethod]
@@ -1016,10 +990,10 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                             objSelectedThreadJSON.NumberOfTime = Value;
 
-                            string ConvertJsObj = ObjBC.ConvertListToJson(lstThreadJSON);
+                            string strThreadJson = ObjBC.ConvertListToJson(lstThreadJSON);
 
-                            ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ConvertJsObj, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
-                            objCurrentSystemFlag.Value = ConvertJsObj;
+                            ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, strThreadJson, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
+                            objCurrentSystemFlag.Value = strThreadJson;
                             result = "1";
                         }
                     }
@@ -1039,10 +1013,10 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                             objSelectedThreadJSON.NumberOfTime = Value;
 
-                            string ConvertJsObj = ObjBC.ConvertListToJson(lstThreadJSON);
+                            string strThreadJson = ObjBC.ConvertListToJson(lstThreadJSON);
 
-                            ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ConvertJsObj, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
-                            objCurrentSystemFlag.Value = ConvertJsObj;
+                            ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, strThreadJson, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
+                            objCurrentSystemFlag.Value = strThreadJson;
                             result = "1";
                         }
                     }
@@ -1062,10 +1036,10 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                             objSelectedThreadJSON.NumberOfTime = Value;
 
-                            string ConvertJsObj = ObjBC.ConvertListToJson(lstThreadJSON);
+                            string strThreadJson = ObjBC.ConvertListToJson(lstThreadJSON);
 
-                            ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ConvertJsObj, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
-                            objCurrentSystemFlag.Value = ConvertJsObj;
+                            ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, strThreadJson, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
+                            objCurrentSystemFlag.Value = strThreadJson;
                             result = "1";
                         }
                     }
@@ -1116,10 +1090,10 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                             objThreadJSON.NumberOfTime = ThrottingTime;
                         }
 
-                        string ConvertJsObj = ObjBC.ConvertListToJson(lstThreadJSON);
+                        string strThreadJson = ObjBC.ConvertListToJson(lstThreadJSON);
 
-                        ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ConvertJsObj, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
-                        objCurrentSystemFlag.Value = ConvertJsObj;
+                        ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, strThreadJson, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
+                        objCurrentSystemFlag.Value = strThreadJson;
                         CategoryThrottingTimeUpdated = true;
                     }
                 }
@@ -1138,10 +1112,10 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                             objThreadJSON.NumberOfTime = ThrottingTime;
                         }
 
-                        string ConvertJsObj = ObjBC.ConvertListToJson(lstThreadJSON);
+                        string strThreadJson = ObjBC.ConvertListToJson(lstThreadJSON);
 
-                        ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ConvertJsObj, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
-                        objCurrentSystemFlag.Value = ConvertJsObj;
+                        ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, strThreadJson, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
+                        objCurrentSystemFlag.Value = strThreadJson;
                         ItemThrottingTimeUpdated = true;
                     }
                 }
@@ -1160,10 +1134,10 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                             objThreadJSON.NumberOfTime = ThrottingTime;
                         }
 
-                        string ConvertJsObj = ObjBC.ConvertListToJson(lstThreadJSON);
+                        string strThreadJson = ObjBC.ConvertListToJson(lstThreadJSON);
 
-                        ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ConvertJsObj, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
-                        objCurrentSystemFlag.Value = ConvertJsObj;
+                        ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, strThreadJson, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
+                        objCurrentSystemFlag.Value = strThreadJson;
                         SellerThrottingTimeUpdated = true;
                     }
                 }
@@ -1202,7 +1176,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
             {
                 SystemFlag objCurrentSystemFlag = null;
                 bool DurationCanUpdate = true;
-                objCurrentSystemFlag = null;
 
                 #region Scheduling
 
@@ -1211,47 +1184,47 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                 if (ScheduleActive)
                 {
-                    string[] splitedTime = ScheduleTime.Split(':');
+                    string[] splitTime = ScheduleTime.Split(':');
                     if (ScheduleDuration.ToString().Trim().ToLower() == "daily")
                     {
                         DateTime currentDT = DateTime.Now;
-                        TimeSpan ts = new TimeSpan(Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0);
+                        TimeSpan ts = new TimeSpan(Convert.ToInt32(splitTime[0]), Convert.ToInt32(splitTime[1]), 0);
                         if (currentDT.TimeOfDay > ts)
                         {
                             currentDT = currentDT.AddDays(1);
                         }
-                        ScheduleRoutineLastSyncDateTime = new DateTime(currentDT.Year, currentDT.Month, currentDT.Day, Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0).ToString();
+                        ScheduleRoutineLastSyncDateTime = new DateTime(currentDT.Year, currentDT.Month, currentDT.Day, Convert.ToInt32(splitTime[0]), Convert.ToInt32(splitTime[1]), 0).ToString();
 
                     }
                     else if (ScheduleDuration.ToString().Trim().ToLower() == "weekly")
                     {
-                        DayOfWeek db = (DayOfWeek)GetDayOfWeek(ScheduleWeekDay);
+                        DayOfWeek ScheduleDayOfWeek = (DayOfWeek)GetDayOfWeek(ScheduleWeekDay);
                         DateTime currentDT = DateTime.Now;
-                        TimeSpan ts = new TimeSpan(Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0);
+                        TimeSpan ts = new TimeSpan(Convert.ToInt32(splitTime[0]), Convert.ToInt32(splitTime[1]), 0);
 
-                        if (currentDT.DayOfWeek == db)
+                        if (currentDT.DayOfWeek == ScheduleDayOfWeek)
                         {
                             if (currentDT.TimeOfDay > ts)
                             {
                                 currentDT = currentDT.AddDays(7);
                             }
-                            ScheduleRoutineLastSyncDateTime = new DateTime(currentDT.Year, currentDT.Month, currentDT.Day, Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0).ToString();
+                            ScheduleRoutineLastSyncDateTime = new DateTime(currentDT.Year, currentDT.Month, currentDT.Day, Convert.ToInt32(splitTime[0]), Convert.ToInt32(splitTime[1]), 0).ToString();
 
                         }
                         else
                         {
-                            if (currentDT.DayOfWeek < db)
+                            if (currentDT.DayOfWeek < ScheduleDayOfWeek)
                             {
-                                int daydif = ((int)db - (int)currentDT.DayOfWeek);
+                                int daydif = ((int)ScheduleDayOfWeek - (int)currentDT.DayOfWeek);
                                 DateTime newdt = currentDT.AddDays(daydif);
-                                ScheduleRoutineLastSyncDateTime = new DateTime(newdt.Year, newdt.Month, newdt.Day, Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0).ToString();
+                                ScheduleRoutineLastSyncDateTime = new DateTime(newdt.Year, newdt.Month, newdt.Day, Convert.ToInt32(splitTime[0]), Convert.ToInt32(splitTime[1]), 0).ToString();
 
                             }
-                            else if (currentDT.DayOfWeek > db)
+                            else if (currentDT.DayOfWeek > ScheduleDayOfWeek)
                             {
-                                int daydif = (((int)7 - (int)currentDT.DayOfWeek) + ((int)db));
+                                int daydif = ((7 - (int)currentDT.DayOfWeek) + ((int)ScheduleDayOfWeek));
                                 DateTime newdt = currentDT.AddDays(daydif);
-                                ScheduleRoutineLastSyncDateTime = new DateTime(newdt.Year, newdt.Month, newdt.Day, Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0).ToString();
+                                ScheduleRoutineLastSyncDateTime = new DateTime(newdt.Year, newdt.Month, newdt.Day, Convert.ToInt32(splitTime[0]), Convert.ToInt32(splitTime[1]), 0).ToString();
 
                             }
                         }
@@ -1259,9 +1232,9 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     else if (ScheduleDuration.ToString().Trim().ToLower() == "monthly")
                     {
                         DateTime currentDT = DateTime.Now;
-                        TimeSpan ts = new TimeSpan(Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0);
-                        DateTime newdt = new DateTime(currentDT.Year, currentDT.Month, Math.Min(Convert.ToInt32(ScheduleMonthDay), DateTime.DaysInMonth(currentDT.Year, currentDT.Month)), Convert.ToInt32(splitedTime[0]), Convert.ToInt32(splitedTime[1]), 0);
-                        if (currentDT >= Convert.ToDateTime(newdt))
+                        TimeSpan ts = new TimeSpan(Convert.ToInt32(splitTime[0]), Convert.ToInt32(splitTime[1]), 0);
+                        DateTime newdt = new DateTime(currentDT.Year, currentDT.Month, Math.Min(Convert.ToInt32(ScheduleMonthDay), DateTime.DaysInMonth(currentDT.Year, currentDT.Month)), Convert.ToInt32(splitTime[0]), Convert.ToInt32(splitTime[1]), 0);
+                        if (currentDT >= newdt)
                         {
                             if (currentDT.Date == newdt.Date)
                             {
@@ -1284,7 +1257,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 }
                 #region Update Original Schedule
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleOriginalDate".ToLower()).FirstOrDefault();
                 bool ScheduleDateUpdated;
                 if (objCurrentSystemFlag != null)
@@ -1307,7 +1279,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 #region Update Start Time
                 if (DurationCanUpdate)
                 {
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleRoutineStartTime".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1323,7 +1294,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 #region Update Duration
                 if (DurationCanUpdate)
                 {
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleRoutineDuration".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1340,7 +1310,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 #region Update Last Sync DateTime
                 if (DurationCanUpdate)
                 {
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleLastSyncCompletedDatetime".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1357,7 +1326,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                 if (DurationCanUpdate)
                 {
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleIsActive".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1374,12 +1342,11 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                 if (DurationCanUpdate)
                 {
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleWeekDay".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
-                        bool ScheduleIsActiveUpdated = ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ScheduleWeekDay, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
-                        if (!ScheduleIsActiveUpdated)
+                        bool ScheduleWeekDayUpdated = ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ScheduleWeekDay, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
+                        if (!ScheduleWeekDayUpdated)
                         {
                             DurationCanUpdate = false;
                         }
@@ -1391,12 +1358,11 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                 if (DurationCanUpdate)
                 {
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleMonthDay".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
-                        bool ScheduleIsActiveUpdated = ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ScheduleMonthDay, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
-                        if (!ScheduleIsActiveUpdated)
+                        bool ScheduleMonthDayUpdated = ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ScheduleMonthDay, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
+                        if (!ScheduleMonthDayUpdated)
                         {
                             DurationCanUpdate = false;
                         }
@@ -1442,7 +1408,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 bool SellerThreadStatusIsStopped = false;
 
                 List<object> lstChildObj = new List<object>();
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallyCategoryThreadOperation".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -1460,7 +1425,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     lstChildObj.Add("");
                 }
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysCategoryScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -1491,7 +1455,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 {
                     if (!string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                     {
-                        objCurrentSystemFlag.Value.ToString().Trim();
                         lstChildObj.Add(objCurrentSystemFlag.Value.ToString().Trim());
                     }
                     else
@@ -1507,7 +1470,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                 lstChildObj = new List<object>();
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallyItemThreadOperation".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -1525,7 +1487,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     lstChildObj.Add("");
                 }
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysItemScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -1551,14 +1512,12 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     lstChildObj.Add("");
                 }
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysNumberOfItemThreadJson".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
                     if (!string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                     {
                         lstChildObj.Add(objCurrentSystemFlag.Value.ToString().Trim());
-                        objCurrentSystemFlag.Value.ToString().Trim();
                     }
                     else
                     {
@@ -1574,7 +1533,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                 lstChildObj = new List<object>();
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallySellerThreadOperation".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -1592,7 +1550,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     lstChildObj.Add("");
                 }
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysSellerScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -1618,14 +1575,12 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     lstChildObj.Add("");
                 }
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysNumberOfSellerThreadJson".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
                     if (!string.IsNullOrEmpty(objCurrentSystemFlag.Value))
                     {
                         lstChildObj.Add(objCurrentSystemFlag.Value.ToString().Trim());
-                        objCurrentSystemFlag.Value.ToString().Trim();
                     }
                     else
                     {
@@ -1642,7 +1597,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                 lstChildObj = new List<object>();
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallyAllThreadOperation".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -1677,7 +1631,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     lstChildObj.Add("");
                 }
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysAllThreadCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -1721,7 +1674,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     lstChildObj.Add("");
                 }
 
-                objCurrentSystemFlag = null;
                 objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                 if (objCurrentSystemFlag != null)
                 {
@@ -1801,7 +1753,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                         lstThreadJSON.Add(objThreadJSON);
                     }
                 }
-                string ConvertJsObj = ObjBC.ConvertListToJson(lstThreadJSON);
+                string strThreadJson = ObjBC.ConvertListToJson(lstThreadJSON);
                 objCurrentSystemFlag = null;
 
                 if (TypeOfThread.ToString().Trim().ToLower() == "category")
@@ -1819,9 +1771,9 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
 
                 if (objCurrentSystemFlag != null)
                 {
-                    ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, ConvertJsObj, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
-                    objCurrentSystemFlag.Value = ConvertJsObj;
-                    result = ConvertJsObj;
+                    ObjBC.UpdateSystemFlag(objCurrentSystemFlag.ID, objCurrentSystemFlag.SystemFlagName, objCurrentSystemFlag.Title, objCurrentSystemFlag.FlagGroupID, strThreadJson, objCurrentSystemFlag.DefaultValue, objCurrentSystemFlag.DisplayOrder, objCurrentSystemFlag.IsActive, objCurrentSystemFlag.IsDelete);
+                    objCurrentSystemFlag.Value = strThreadJson;
+                    result = strThreadJson;
                 }
             }
         }
@@ -1871,7 +1823,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 if (TypeOfThread.ToString().Trim().ToLower() == "category" || TypeOfThread.ToString().Trim().ToLower() == "all")
                 {
                     lstCategoryChildObj = new List<object>();
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallyCategoryThreadOperation".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1887,7 +1838,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     {
                         lstCategoryChildObj.Add("");
                     }
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysCategoryScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1906,7 +1856,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 if (TypeOfThread.ToString().Trim().ToLower() == "item" || TypeOfThread.ToString().Trim().ToLower() == "all")
                 {
                     lstItemChildObj = new List<object>();
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallyItemThreadOperation".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1921,7 +1870,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     {
                         lstItemChildObj.Add("");
                     }
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysItemScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1940,7 +1888,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 if (TypeOfThread.ToString().Trim().ToLower() == "seller" || TypeOfThread.ToString().Trim().ToLower() == "all")
                 {
                     lstSellerChildObj = new List<object>();
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallySellerThreadOperation".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1955,7 +1902,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     {
                         lstSellerChildObj.Add("");
                     }
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysSellerScheduleRoutineCurrentStatus".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1975,7 +1921,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                 if (TypeOfThread.ToString().Trim().ToLower() == "all")
                 {
                     lstAllChildObj = new List<object>();
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysManuallyAllThreadOperation".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -1990,7 +1935,6 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                     {
                         lstAllChildObj.Add("");
                     }
-                    objCurrentSystemFlag = null;
                     objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToLower().ToString().Trim() == "SysAllThreadCurrentStatus".ToLower()).FirstOrDefault();
                     if (objCurrentSystemFlag != null)
                     {
@@ -2088,11 +2032,11 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
                         objThreadJSON.CurrentStatus = SelectedValue;
                     }
                     BusinessClass ObjBC = new BusinessClass();
-                    string ConvertJsObj = ObjBC.ConvertListToJson(lstThreadJSON);
-                    IsUpdated = ObjBC.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, ConvertJsObj, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
+                    string strThreadJson = ObjBC.ConvertListToJson(lstThreadJSON);
+                    IsUpdated = ObjBC.UpdateSystemFlag(objSystemFlag.ID, objSystemFlag.SystemFlagName, objSystemFlag.Title, objSystemFlag.FlagGroupID, strThreadJson, objSystemFlag.DefaultValue, objSystemFlag.DisplayOrder, objSystemFlag.IsActive, objSystemFlag.IsDelete);
                     if (IsUpdated)
                     {
-                        objSystemFlag.Value = ConvertJsObj;
+                        objSystemFlag.Value = strThreadJson;
                         result = objSystemFlag.Value;
                     }
                 }
@@ -2116,8 +2060,7 @@ public class Admin_Pages_ThreadSetting : BaseLogic.AdminBaseClass, System.Web.Se
             List<SystemFlag> lstSystemFlag = ObjBC.GetSystemFlags();
             if (lstSystemFlag != null && lstSystemFlag.Count > 0)
             {
-                SystemFlag objCurrentSystemFlag = null;
-                objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
+                SystemFlag objCurrentSystemFlag = lstSystemFlag.Where(x => x.SystemFlagName.ToString().Trim().ToLower() == "SysLogFilePath".ToLower()).FirstOrDefault();
 
                 if (objCurrentSystemFlag != null)
                 {
